@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace FirmwareTool.Export
+{
+    internal class ExportFormHandler
+    {
+        /// <summary>
+        /// Does nothing at present; callers see no change to the form.
+        /// </summary>
+        public static void RefreshForm(ref ExportForm formToHandle, string deviceFolder)
+        {
+        }
+
+        private static void RefreshRetainCSV(ref FileExportNode nodeToHandle, string deviceFolder)
+        {
+            switch (nodeToHandle.BinaryType)
+            {
+                default:
+                    break;
+            }
+        }
+        private static string GetDeviceNumber(string deviceFolder)
+        {
+            // Removes two characters before the last one. For example, "XP123" becomes "X3".
+            return deviceFolder.Remove(deviceFolder.Length - 3, 2);
+        }
+
+        private static string GetRetainDate(string retainFilePath)
+        {
+            // Drops the first 11 characters of the file name, then 4 characters before its last
+            // one. Names shorter than this throw.
+            string fileName = GetFileNameFromPath(retainFilePath).Remove(0, 11);
+            return fileName.Remove(fileName.Length - 5, 4);
+        }
+
+        private static string GetFileNameFromPath(string retainFilePath)
+        {
+            string fileName = "";
+            // This compares a char with a string, so the test is always false and neither branch
+            // that trims the path ever runs. fileName is never assigned, so the method always
+            // returns "".
+            if (retainFilePath[retainFilePath.Length - 1].Equals("\\"))
+            {
+                retainFilePath = retainFilePath.Remove(retainFilePath.Length - 1, 1);
+            }
+            for (int i = retainFilePath.Length - 1; i >= 0; i--)
+            {
+                if (retainFilePath[i].Equals("\\"))
+                {
+                    retainFilePath = retainFilePath.Remove(i, retainFilePath.Length - 1 - i);
+                    break;
+                }
+            }
+            return fileName;
+        }
+    }
+}

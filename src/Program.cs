@@ -1,0 +1,87 @@
+using System;
+using System.Windows.Forms;
+
+namespace FirmwareTool
+{
+
+    /// <summary>
+    /// Process-wide switches set once from the command line in Main.
+    /// </summary>
+    static class Settings
+    {
+        public static bool debug;
+        public static bool log_patmsg;
+        public static bool skip_test_6006u09;
+        public static bool skip_test_60111u00;
+    };
+
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main( string [] Args )
+        {
+            // Flags are OR'ed, so any occurrence turns a switch on; unknown arguments are ignored.
+            for ( int i = 0 ; i < Args.Length ; i++ )
+            {
+                Settings.debug |= Args[i] == "-d";
+                Settings.debug |= Args[i] == "--debug";
+                Settings.log_patmsg |= Args[i] == "-lpm";
+                Settings.log_patmsg |= Args[i] == "--log-patmsg";
+                Settings.skip_test_6006u09 |= Args[i] == "--skip-6.0.0.6-u09";
+                Settings.skip_test_60111u00 |= Args[i] == "--skip-6.0.1.11";
+            }
+
+            // Exceptions reaching these handlers are only logged through log4net.
+            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(GlobalUnhandledExceptionHandler);
+            Application.ThreadException += new System.Threading.ThreadExceptionEventHandler(GlobalThreadExceptionHandler);
+
+            Application.EnableVisualStyles();
+            FormFirmwareTool appFirmTool = new FormFirmwareTool();
+
+            // Restarts itself elevated through the UAC "runas" verb when ARP reset is enabled and
+            // the process is not an administrator; this instance then exits without showing the
+            // form.
+            if ( !IsAdministrator() && FormFirmwareTool.MyApp.bResetArpTable )
+            {
+                System.Diagnostics.ProcessStartInfo proc = new System.Diagnostics.ProcessStartInfo();
+                proc.UseShellExecute = true;
+                proc.FileName = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
+                proc.Verb = "runas"; // with UAC
+                // The restarted process receives the single argument "restart", which the loop
+                // above does not match.
+                proc.Arguments = "restart"; // Elevates before restarting
+                System.Diagnostics.Process.Start(proc);
+                Application.Exit();
+                return;
+            }
+
+            Application.Run( appFirmTool );
+        }
+
+        public static bool IsAdministrator()
+        {
+            var identity = System.Security.Principal.WindowsIdentity.GetCurrent();
+            var principal = new System.Security.Principal.WindowsPrincipal(identity);
+            return principal.IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator);
+        }
+
+
+        private static void GlobalUnhandledExceptionHandler( object sender , UnhandledExceptionEventArgs e )
+        {
+            Exception err = null;
+            err = (Exception)e.ExceptionObject;
+
+            log4net.LogManager.GetLogger(typeof(FirmwareTool.Program)).Error(err.Message + "\n" + err.StackTrace);
+        }
+
+        private static void GlobalThreadExceptionHandler( object sender , System.Threading.ThreadExceptionEventArgs e )
+        {
+            Exception err = null;
+            err = e.Exception;
+            log4net.LogManager.GetLogger(typeof(FirmwareTool.Program)).Error(err.Message + "\n" + err.StackTrace);
+        }
+    }
+}

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+
+namespace FirmwareTool.TFT_Logging
+{
+    /// <summary>
+    /// Fixed-size text of 11 UTF-16 characters, kept both as a zero-padded array and as a string.
+    /// </summary>
+    public class StatusText_Text
+    {
+        #region Members
+        public const int MaxTextLength = 11;
+        public const int ByteLength = 22;
+        private ushort[] _textArray = new ushort[MaxTextLength];
+        private string _text;
+        public ushort[] TextArray
+        {
+            get { return _textArray; }
+            set
+            {
+                ushort[] buffArray = value;
+                // Longer arrays are cut to the first 11 elements before the text is rebuilt.
+                if (buffArray.Length > MaxTextLength)
+                {
+                    _textArray = new ushort[MaxTextLength];
+                    buffArray.CopyTo(_textArray, 0);
+                }
+                else
+                {
+                    SetArray(buffArray);
+                }
+                SetText(_textArray);
+            }
+        }
+
+        public string Text
+        {
+            get { return _text; }
+            set
+            {
+                string buffText = value;
+                // When too long, the start is dropped and the last 11 characters are kept.
+                if (buffText.Length > MaxTextLength)
+                {
+                    _text = buffText.Remove(0, buffText.Length - MaxTextLength);
+                }
+                else
+                {
+                    _text = buffText;
+                }
+                SetArray(_text);
+            }
+        }
+        #endregion
+
+        #region Private Methods
+        /// <summary>
+        /// Reads up to the first zero, or to the end of the array if there is no zero.
+        /// </summary>
+        private void SetText(ushort[] textArray)
+        {
+            string text = "";
+            for (int i = 0; i < textArray.Length; i++)
+            {
+                if (textArray[i] == 0x00)
+                {
+                    break;
+                }
+                else
+                {
+                    char c = (char)(textArray[i]);
+                    text += c.ToString();
+                }
+            }
+            _text = text;
+        }
+
+        private void SetArray(string text)
+        {
+            // Shorter text is padded with zeros; text of exactly 11 characters fills the array
+            // with no closing zero.
+            if (text.Length < MaxTextLength)
+            {
+                int i = 0;
+                for (; i < text.Length; i++)
+                {
+                    _textArray[i] = text[i];
+                }
+                for (; i < _textArray.Length; i++)
+                {
+                    _textArray[i] = 0x00;
+                }
+            }
+            else
+            {
+                for (int i = 0; i < MaxTextLength; i++)
+                {
+                    _textArray[i] = text[i];
+                }
+            }
+        }
+
+        private void SetArray(ushort[] textArray)
+        {
+            if (textArray.Length > MaxTextLength)
+            {
+                return;
+            }
+            int i = 0;
+            for (; i < textArray.Length; i++)
+            {
+                _textArray[i] = textArray[i];
+            }
+            for (; i < MaxTextLength; i++)
+            {
+                _textArray[i] = 0x00;
+            }
+        } 
+        #endregion
+    }
+}

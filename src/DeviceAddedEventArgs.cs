@@ -12,7 +12,7 @@ namespace FirmwareTool
     {
         private int _deviceNumber;
         private IPAddress _deviceIP;
-        private FennozaDeviceNode _deviceNode;
+        private PraxisDeviceNode _deviceNode;
 
         public int DeviceNumber
         {
@@ -24,7 +24,7 @@ namespace FirmwareTool
             get { return _deviceIP; }
         }
 
-        public FennozaDeviceNode DeviceNode
+        public PraxisDeviceNode DeviceNode
         {
             get { return _deviceNode; }
         }
@@ -32,7 +32,7 @@ namespace FirmwareTool
         /// <summary>
         /// Values are fixed at construction, and the properties are read-only.
         /// </summary>
-        public DeviceAddedEventArgs(int deviceNumber, IPAddress deviceIP, FennozaDeviceNode deviceNode)
+        public DeviceAddedEventArgs(int deviceNumber, IPAddress deviceIP, PraxisDeviceNode deviceNode)
         {
             _deviceNumber = deviceNumber;
             _deviceIP = deviceIP;

@@ -80,9 +80,9 @@ namespace FirmwareTool
             {
                 if (collectionToDownload[i].Checked)
                 {
-                    // The "as" cast gives null for a checked node that is not an FennozaDeviceNode,
+                    // The "as" cast gives null for a checked node that is not an PraxisDeviceNode,
                     // and NodeDownloadHandler then throws on its first dereference.
-                    FennozaDeviceNode tempNode = collectionToDownload[i] as FennozaDeviceNode;
+                    PraxisDeviceNode tempNode = collectionToDownload[i] as PraxisDeviceNode;
                     // Each device adds 0 or 1, so successfulRetrieves never exceeds
                     // checkedDevices. For example, 3 checked and 2 successful gives the partial
                     // branch.
@@ -144,7 +144,7 @@ namespace FirmwareTool
         /// <param name="forceLoader"></param>
         /// <param name="autoRestart"></param>
         /// <returns></returns>
-        int NodeDownloadHandler(EthInfo_Collector infoCollector, ref FennozaDeviceNode nodeToHandle, 
+        int NodeDownloadHandler(EthInfo_Collector infoCollector, ref PraxisDeviceNode nodeToHandle, 
             bool forceLoader, bool autoRestart)
         {
             // Each downloader returns 1 on success or when its file was not requested, and 0 on
@@ -155,7 +155,7 @@ namespace FirmwareTool
             string deviceIP = nodeToHandle.IPAddress.ToString();
 
             TFTPClient deviceTalker = new TFTPClient(deviceIP);
-            FennozaUDP deviceTalk = new FennozaUDP();
+            PraxisUDP deviceTalk = new PraxisUDP();
 
             Console.WriteLine("Retrieving files from Device Number: " + nodeToHandle.DeviceNumber.ToString());
             InvokeChangeControlText("Retrieving files from Device Number: " + nodeToHandle.DeviceNumber.ToString());
@@ -182,7 +182,7 @@ namespace FirmwareTool
         /// Returns 1 when retain retrieval is not requested, so an unrequested file never fails the
         /// device. The result form is set to 1 on success and 2 on failure.
         /// </summary>
-        int RetainBinaryDownload(ref FennozaDeviceNode nodeToHandle, ref TFTPClient deviceTFTP)
+        int RetainBinaryDownload(ref PraxisDeviceNode nodeToHandle, ref TFTPClient deviceTFTP)
         {
             if (nodeToHandle.retrieveForm.retrieveRetainBinary)
             {
@@ -238,7 +238,7 @@ namespace FirmwareTool
         /// Mirrors RetainBinaryDownload for factory.bin. Unrequested counts as success, and the
         /// result form is set to 1 or 2.
         /// </summary>
-        int FactoryDefaultDownload(ref FennozaDeviceNode nodeToHandle, ref TFTPClient deviceTFTP)
+        int FactoryDefaultDownload(ref PraxisDeviceNode nodeToHandle, ref TFTPClient deviceTFTP)
         {
             if (nodeToHandle.retrieveForm.FactoryDefaultFile)
             {
@@ -293,16 +293,16 @@ namespace FirmwareTool
         /// <param name="nodeToHandle"></param>
         /// <param name="deviceTFTP"></param>
         /// <returns></returns>
-        int LogFileDownload(EthInfo_Collector infoCollector, ref FennozaDeviceNode nodeToHandle, ref TFTPClient deviceTFTP)
+        int LogFileDownload(EthInfo_Collector infoCollector, ref PraxisDeviceNode nodeToHandle, ref TFTPClient deviceTFTP)
         {
             if (nodeToHandle.retrieveForm.retrieveLogFile)
             {
                 string deviceNumberString = DeviceStringRepresentation(ref nodeToHandle);
                 string deviceIP = nodeToHandle.IPAddress.ToString();
 
-                FennozaUDP deviceTalk = new FennozaUDP();
+                PraxisUDP deviceTalk = new PraxisUDP();
                 //Here we check if the device is in LOADER mode. We need it active.
-                ZalleLor_Global_DotNet.FennozaUDPMessage myMessage = new FennozaUDPMessage();
+                ZalleLor_Global_DotNet.PraxisUDPMessage myMessage = new PraxisUDPMessage();
 
                 // Up to 3 info queries 100 ms apart. myMessage is filled by the successful query.
                 bool successfulCheck = false;
@@ -531,7 +531,7 @@ namespace FirmwareTool
         /// </summary>
         /// <param name="nodeToHandle"></param>
         /// <returns></returns>
-        string DeviceStringRepresentation(ref FennozaDeviceNode nodeToHandle)
+        string DeviceStringRepresentation(ref PraxisDeviceNode nodeToHandle)
         {
             string deviceNumberString = "";
             //We adjust the number to look like the IP, so that it can
@@ -626,7 +626,7 @@ namespace FirmwareTool
         /// Reads the loader flag from the TYPE payload, whose layout depends on its length. An
         /// unknown length, a missing message or a flag other than 1 all count as not in loader.
         /// </summary>
-        static internal bool GetLoaderStatus(FennozaUDPMessage patMSG)
+        static internal bool GetLoaderStatus(PraxisUDPMessage patMSG)
         {
             // TYPE = Type, ModelDescription, FPGAInfo, ProcessorInfo
             byte[] buffTYPE = GetTYPE_MSG_Data(patMSG);
@@ -654,7 +654,7 @@ namespace FirmwareTool
 
                 default:
                     if (Settings.log_patmsg)
-                        log4net.LogManager.GetLogger(typeof(FennozaMessage)).Debug("PAT_MSG_TYPE (2): invalid size " + buffTYPE.Length + "bytes");
+                        log4net.LogManager.GetLogger(typeof(PraxisMessage)).Debug("PAT_MSG_TYPE (2): invalid size " + buffTYPE.Length + "bytes");
                     return false;
             }
             switch (nLoaderStatus)
@@ -673,9 +673,9 @@ namespace FirmwareTool
         /// </summary>
         /// <param name="patMSG"></param>
         /// <returns></returns>
-        static byte[] GetTYPE_MSG_Data(FennozaUDPMessage patMSG)
+        static byte[] GetTYPE_MSG_Data(PraxisUDPMessage patMSG)
         {
-            FennozaMessage pmTYPE;
+            PraxisMessage pmTYPE;
             try
             {
                 pmTYPE = patMSG.Messages[PAT_MSG_TYPE.MG_ES_MT_TYPE];

@@ -194,7 +194,7 @@ namespace FirmwareTool
                 {
                     // We create a node and a Device event, and populate the arguments with the info we used to
                     // construct our node.
-                    FennozaDeviceNode fennozaToAdd = new FennozaDeviceNode(myCMS, deviceNumber, deviceIP, deviceDefault);
+                    PraxisDeviceNode fennozaToAdd = new PraxisDeviceNode(myCMS, deviceNumber, deviceIP, deviceDefault);
                     fennozaToAdd.ImageIndex = 0;
                     fennozaToAdd.SelectedImageIndex = 0;
 
@@ -205,7 +205,7 @@ namespace FirmwareTool
                     {
                         // Invoke is synchronous, so the node is already in the tree before the
                         // event is raised.
-                        myTreeView.Invoke(new Add(AddFennozaDeviceNode), new object[] { fennozaToAdd });
+                        myTreeView.Invoke(new Add(AddPraxisDeviceNode), new object[] { fennozaToAdd });
 
                         DeviceAddedEventArgs newDeviceAdded = new DeviceAddedEventArgs(deviceNumber, deviceIP, fennozaToAdd);
                         OnNewDeviceAdded(newDeviceAdded);
@@ -217,7 +217,7 @@ namespace FirmwareTool
             }
 
             // This is the actual method passed into the myTreeView.Invoke method.
-            private void AddFennozaDeviceNode(FennozaDeviceNode deviceNode)
+            private void AddPraxisDeviceNode(PraxisDeviceNode deviceNode)
             {
                 myTreeView.Nodes.Add(deviceNode);
             }
@@ -233,7 +233,7 @@ namespace FirmwareTool
                 TreeNodeCollection nodesCL = myTreeView.Nodes;
 
                 int nodeCollectionPosition = 0;
-                foreach (FennozaDeviceNode node in nodesCL)
+                foreach (PraxisDeviceNode node in nodesCL)
                 {
                     if (node.DeviceNumber == (int)deviceNumber)
                     {
@@ -257,7 +257,7 @@ namespace FirmwareTool
             public event EventHandler<DeviceAddedEventArgs> NewDeviceAdded;
 
 
-            private delegate void Add(FennozaDeviceNode deviceNode);
+            private delegate void Add(PraxisDeviceNode deviceNode);
         }
 
 

@@ -10,6 +10,72 @@ namespace FirmwareTool
 {
     #region Structures
 
+    /// <summary>
+    /// One processor of the system: its number, address and redundancy partners.
+    /// </summary>
+    public struct Table_XP
+    {
+        public int XP;
+        public string IPAddress;
+        public int BackupProc;
+        public int CopyOfNr;
+    }
+
+    /// <summary>
+    /// One board of a processor; board 0 is the processor itself.
+    /// </summary>
+    public struct Table_Board
+    {
+        public int XP;
+        public int BoardNr;
+        public int HW_ID;
+        public int SW_ID;
+        public long BoardType;
+    }
+
+    /// <summary>
+    /// One EAS panel of the system.
+    /// </summary>
+    public struct Table_EAS
+    {
+        public int Number;
+        public string IPAddress;
+        public bool UseTFTPanel;
+        public bool UseMPCPanel;
+    }
+
+    /// <summary>
+    /// A general-menu row of a processor's LCD; any row marks PAL 1131 logging.
+    /// </summary>
+    public struct Table_LCD_GeneralMenu
+    {
+        public int XP;
+    }
+
+    /// <summary>
+    /// The logging type of a processor.
+    /// </summary>
+    public struct List_Type_Logging
+    {
+        public int Number;
+        public int Type;
+    }
+
+    /// <summary>
+    /// Set when the system's data holds an OEM record, which asks for copy protection.
+    /// </summary>
+    public struct Table_OEM
+    {
+        public bool RecordFound;
+    }
+
+    /// <summary>
+    /// BIOS settings of a processor.
+    /// </summary>
+    public struct Table_BIOS
+    {
+    }
+
     public class GlobalApp
     {
         public const int _brdType_WinWipers = 130;

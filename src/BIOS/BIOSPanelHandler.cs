@@ -180,11 +180,11 @@ namespace FirmwareTool.BIOS {
             checkBoxToHandle.CheckedChanged += checkBoxHandler;
         }
 
-        public enum VlanMode : byte {
-              ABCD = 0,
-              AB_CD = 1,
-              ABC_D = 2,
-              ABD_C = 3
+        public enum BIOSVlanMode : byte {
+              VLAN_ABCD = 0,
+              VLAN_AB_CD = 1,
+              VLAN_ABC_D = 2,
+              VLAN_ABD_C = 3
         }
     }
 }

@@ -88,7 +88,7 @@ namespace FirmwareTool.Device
                 {
                     if (FirmwareChecker.FileCheck(
                         setupFiles[ctr],
-                        FirmwareChecker.BinaryTypeSignatures.CPL_SETUP) == FirmwareChecker.FileTypeResult.TypeMatches)
+                        FirmwareChecker.BinaryTypeSignatures.CPL_SETUP) == FirmwareChecker.FirmwareCheckResults.Passed)
                     {
                         setupFilePath = setupFiles[ctr];
                         break;

@@ -160,8 +160,8 @@ namespace FirmwareTool.Device
                     {
                         // Walks from the end of the list so the last name that passes the setup
                         // signature check wins; files that fail the check are skipped.
-                        FirmwareChecker.RETURN_CODES fileCheckerResult = FirmwareChecker.FileCheck(files[i], FirmwareChecker.BinaryTypeSignatures.CPL_SETUP);
-                        if (fileCheckerResult == FirmwareChecker.RETURN_CODES.PRG_CHECK_NO_ERROR)
+                        FirmwareChecker.FirmwareCheckResults fileCheckerResult = FirmwareChecker.FileCheck(files[i], FirmwareChecker.BinaryTypeSignatures.CPL_SETUP);
+                        if (fileCheckerResult == FirmwareChecker.FirmwareCheckResults.Passed)
                         {
                             setupFileName = files[i];
                             break;

@@ -99,14 +99,14 @@ namespace FirmwareTool.Export
             FileExportNode exportToAdd;
             if (IsLogFile(filePath) == true)
             {
-                exportToAdd = new FileExportNode(FirmwareChecker.BinaryTypeSignatures.TFT_LOG);
+                exportToAdd = new FileExportNode((int)FileExportNode.binaryTypeSignatures.TFT_LOG);
                 exportToAdd.Text = ParseDeviceFolderName(filePath);
                 exportToAdd.FileExportForm.LogFileCSVTarget = filePath;
                 exportToAdd.FileExportForm.LogFileCSVDestination = ParseParentDirectory(filePath);
             }
             else if (IsRetainFile(filePath))
             {
-                exportToAdd = new FileExportNode(FirmwareChecker.BinaryTypeSignatures.CPL_RETAIN);
+                exportToAdd = new FileExportNode((int)FileExportNode.binaryTypeSignatures.CPL_RETAIN);
                 exportToAdd.Text = ParseDeviceFolderName(filePath);
                 exportToAdd.FileExportForm.RetainCSVTarget = filePath;
                 exportToAdd.FileExportForm.RetainCSVDestination = ParseParentDirectory(filePath);
@@ -169,11 +169,11 @@ namespace FirmwareTool.Export
                 newExportFile.Text = ParseDeviceFolderName(newFilePath); ;
                 switch (newExportFile.BinaryType)
                 {
-                    case FirmwareChecker.BinaryTypeSignatures.CPL_RETAIN:
+                    case (int)FileExportNode.binaryTypeSignatures.CPL_RETAIN:
                         newExportFile.FileExportForm.RetainCSVTarget = newFilePath;
                         newExportFile.FileExportForm.RetainCSVDestination = ParseParentDirectory(newFilePath);
                         break;
-                    case FirmwareChecker.BinaryTypeSignatures.TFT_LOG:
+                    case (int)FileExportNode.binaryTypeSignatures.TFT_LOG:
                         newExportFile.FileExportForm.LogFileCSVTarget = newFilePath;
                         newExportFile.FileExportForm.LogFileCSVDestination = ParseParentDirectory(newFilePath);
                         break;
@@ -247,7 +247,7 @@ namespace FirmwareTool.Export
                             }
                             addedFolder = true;
                         }
-                        FileExportNode retainFileToAdd = new FileExportNode(FirmwareChecker.BinaryTypeSignatures.CPL_RETAIN);
+                        FileExportNode retainFileToAdd = new FileExportNode((int)FileExportNode.binaryTypeSignatures.CPL_RETAIN);
                         retainFileToAdd.FileExportForm.RetainCSVTarget = currentFile;
                         retainFileToAdd.FileExportForm.RetainCSVDestination = ParseParentDirectory(currentFile);
                         if (exportFileTreeView.InvokeRequired)
@@ -274,7 +274,7 @@ namespace FirmwareTool.Export
                             }
                             addedFolder = true;
                         }
-                        FileExportNode logFileToAdd = new FileExportNode(FirmwareChecker.BinaryTypeSignatures.TFT_LOG);
+                        FileExportNode logFileToAdd = new FileExportNode((int)FileExportNode.binaryTypeSignatures.TFT_LOG);
                         logFileToAdd.FileExportForm.LogFileCSVTarget = currentFile;
                         logFileToAdd.FileExportForm.LogFileCSVDestination = ParseParentDirectory(currentFile);
                         if (exportFileTreeView.InvokeRequired)

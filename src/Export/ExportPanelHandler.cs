@@ -33,7 +33,7 @@ namespace FirmwareTool.Export
        
         public void RefreshRetCSVGroup(FileExportNode nodeToHandle)
         {
-            if (nodeToHandle.BinaryType == FirmwareChecker.BinaryTypeSignatures.CPL_RETAIN)
+            if (nodeToHandle.BinaryType == (int)FileExportNode.binaryTypeSignatures.CPL_RETAIN)
             {
                 ExportForm formOfNode = nodeToHandle.FileExportForm;
                 retainCSVGroup.memberPanel.Enabled = true;
@@ -51,7 +51,7 @@ namespace FirmwareTool.Export
 
         public void RefreshLogFileCSVGroup(FileExportNode nodeTohandle)
         {
-            if (nodeTohandle.BinaryType == FirmwareChecker.BinaryTypeSignatures.TFT_LOG)
+            if (nodeTohandle.BinaryType == (int)FileExportNode.binaryTypeSignatures.TFT_LOG)
             {
                 ExportForm formOfNode = nodeTohandle.FileExportForm;
                 logFileCSVGroup.memberPanel.Enabled = true;

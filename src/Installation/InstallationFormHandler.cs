@@ -174,7 +174,7 @@ namespace FirmwareTool.Installation
 			{
 				// Check whether current file is OK
 				if( f.loaderFileName != null && !f.loaderFileName.Equals("") && 
-					FirmwareChecker.FileCheck(f.loaderFileName, devInfo.idBlockHW, devInfo.EthID_HW, signature, devInfo.idBlockProduct, bCheckEthIDOrRootDir) == FirmwareChecker.FileCheckReturns.FILE_OK )
+					FirmwareChecker.FileCheck(f.loaderFileName, devInfo.idBlockHW, devInfo.EthID_HW, signature, devInfo.idBlockProduct, bCheckEthIDOrRootDir) == FirmwareChecker.FirmwareCheckResults.Passed )
 				{
 					// A file that is already selected and still valid wins over the default one,
 					// so a manual choice survives a refresh.
@@ -183,7 +183,7 @@ namespace FirmwareTool.Installation
 
 				string fileToCheck = firmwareFolder + devInfo.loaderFile;
 
-				if( FirmwareChecker.FileCheck(fileToCheck, devInfo.idBlockHW, devInfo.EthID_HW, signature, devInfo.idBlockProduct, bCheckEthIDOrRootDir) != FirmwareChecker.FileCheckReturns.FILE_OK )
+				if( FirmwareChecker.FileCheck(fileToCheck, devInfo.idBlockHW, devInfo.EthID_HW, signature, devInfo.idBlockProduct, bCheckEthIDOrRootDir) != FirmwareChecker.FirmwareCheckResults.Passed )
 				{
 					// The flag stays true here even though no file is selected.
 					f.loaderFileName = null;
@@ -220,7 +220,7 @@ namespace FirmwareTool.Installation
 
 				// Check whether current file is OK
 				if( f.applicationFileName != null && !f.applicationFileName.Equals("") && 
-					FirmwareChecker.FileCheck(f.applicationFileName, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_FW, devInfo.idBlockProduct, bCheckEthIDOrRootDir) == FirmwareChecker.FileCheckReturns.FILE_OK )
+					FirmwareChecker.FileCheck(f.applicationFileName, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_FW, devInfo.idBlockProduct, bCheckEthIDOrRootDir) == FirmwareChecker.FirmwareCheckResults.Passed )
 					return;
 
 				// Check the first file found in the list of firmware files
@@ -230,7 +230,7 @@ namespace FirmwareTool.Installation
 				foreach(string file in appFiles)
 				{
 					fileToCheck = firmwareFolder + file;
-					if( FirmwareChecker.FileCheck(fileToCheck, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_FW, devInfo.idBlockProduct, bCheckEthIDOrRootDir) == FirmwareChecker.FileCheckReturns.FILE_OK )
+					if( FirmwareChecker.FileCheck(fileToCheck, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_FW, devInfo.idBlockProduct, bCheckEthIDOrRootDir) == FirmwareChecker.FirmwareCheckResults.Passed )
 					{
 						f.applicationFileName = fileToCheck;
 						return;
@@ -276,7 +276,7 @@ namespace FirmwareTool.Installation
 			{
 				// Check whether current file is OK
 				if( f.setupFileName != null && !f.setupFileName.Equals("") && !bStandAlone && 
-					FirmwareChecker.FileCheck(f.setupFileName, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_SETUP, devInfo.idBlockProduct, bCheckEthIDOrRootDir) == FirmwareChecker.FileCheckReturns.FILE_OK )
+					FirmwareChecker.FileCheck(f.setupFileName, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_SETUP, devInfo.idBlockProduct, bCheckEthIDOrRootDir) == FirmwareChecker.FirmwareCheckResults.Passed )
 				{
 					return;
 				}
@@ -315,7 +315,7 @@ namespace FirmwareTool.Installation
 			{
 				// Check whether current file is OK
 				if( f.retainFileName != null && !f.retainFileName.Equals("") && 
-					FirmwareChecker.FileCheck(f.retainFileName, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_RETAIN, devInfo.idBlockProduct, true) == FirmwareChecker.FileCheckReturns.FILE_OK )
+					FirmwareChecker.FileCheck(f.retainFileName, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_RETAIN, devInfo.idBlockProduct, true) == FirmwareChecker.FirmwareCheckResults.Passed )
 				{
 					return;
 				}
@@ -337,7 +337,7 @@ namespace FirmwareTool.Installation
 			{
 				// Check whether current file is OK
 				if( f.factoryDefaultFileName != null && !f.factoryDefaultFileName.Equals("") && 
-					FirmwareChecker.FileCheck(f.factoryDefaultFileName, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_FACTORY, devInfo.idBlockProduct, true) == FirmwareChecker.FileCheckReturns.FILE_OK )
+					FirmwareChecker.FileCheck(f.factoryDefaultFileName, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_FACTORY, devInfo.idBlockProduct, true) == FirmwareChecker.FirmwareCheckResults.Passed )
 				{
 					return;
 				}
@@ -366,7 +366,7 @@ namespace FirmwareTool.Installation
 			{
 				// Check whether current file is OK
 				if( f.p1131rFileName != null && !f.p1131rFileName.Equals("") && !bStandAlone && 
-					FirmwareChecker.FileCheck(f.p1131rFileName, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_RT_1131, devInfo.idBlockProduct, bCheckEthIDOrRootDir) == FirmwareChecker.FileCheckReturns.FILE_OK )
+					FirmwareChecker.FileCheck(f.p1131rFileName, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_RT_1131, devInfo.idBlockProduct, bCheckEthIDOrRootDir) == FirmwareChecker.FirmwareCheckResults.Passed )
 				{
 					return;
 				}
@@ -398,7 +398,7 @@ namespace FirmwareTool.Installation
 			{
 				// Check whether current file is OK
 				if( f.p1131gFileName != null && !f.p1131gFileName.Equals("") && 
-					FirmwareChecker.FileCheck(f.p1131gFileName, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_GPH_1131, devInfo.idBlockProduct, true) == FirmwareChecker.FileCheckReturns.FILE_OK )
+					FirmwareChecker.FileCheck(f.p1131gFileName, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_GPH_1131, devInfo.idBlockProduct, true) == FirmwareChecker.FirmwareCheckResults.Passed )
 				{
 					return;
 				}
@@ -424,7 +424,7 @@ namespace FirmwareTool.Installation
 			{
 				// Check whether current file is OK
 				if( f.lpFileName != null && !f.lpFileName.Equals("") && 
-					FirmwareChecker.FileCheck(f.lpFileName, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_LP, devInfo.idBlockProduct, true) == FirmwareChecker.FileCheckReturns.FILE_OK )
+					FirmwareChecker.FileCheck(f.lpFileName, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_LP, devInfo.idBlockProduct, true) == FirmwareChecker.FirmwareCheckResults.Passed )
 				{
 					return;
 				}
@@ -438,7 +438,7 @@ namespace FirmwareTool.Installation
 					{
 						fileToCheck = firmwareFolder + file;
 					
-						if( FirmwareChecker.FileCheck(fileToCheck, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_LP, devInfo.idBlockProduct, true) == FirmwareChecker.FileCheckReturns.FILE_OK )
+						if( FirmwareChecker.FileCheck(fileToCheck, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_LP, devInfo.idBlockProduct, true) == FirmwareChecker.FirmwareCheckResults.Passed )
 						{
 							f.lpFileName = fileToCheck;
 							return;
@@ -448,7 +448,7 @@ namespace FirmwareTool.Installation
 							// Drops what FirmwareChecker holds for this file before it is checked
 							// a second time with the other product id.
 							FirmwareChecker.RemoveCheckedFile(fileToCheck);
-							if( FirmwareChecker.FileCheck(fileToCheck, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_LP, "TFT", true) == FirmwareChecker.FileCheckReturns.FILE_OK )
+							if( FirmwareChecker.FileCheck(fileToCheck, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_LP, "TFT", true) == FirmwareChecker.FirmwareCheckResults.Passed )
 							{
 								f.lpFileName = fileToCheck;
 								return;
@@ -474,7 +474,7 @@ namespace FirmwareTool.Installation
 				// Check whether current file is OK
 				if( f.afasFileName != null && !f.afasFileName.Equals("") )
 				{
-					if( FirmwareChecker.FileCheck(f.afasFileName, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_CFG_AFAS_IO, devInfo.idBlockProduct, true) == FirmwareChecker.FileCheckReturns.FILE_OK )
+					if( FirmwareChecker.FileCheck(f.afasFileName, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_CFG_AFAS_IO, devInfo.idBlockProduct, true) == FirmwareChecker.FirmwareCheckResults.Passed )
 					{
 						return;
 					}
@@ -561,7 +561,7 @@ namespace FirmwareTool.Installation
 					// Take the last valid file 
 					for(int i = potentialFiles.Length-1; i >= 0; i-- )
 					{
-						if( FirmwareChecker.FileCheck(potentialFiles[i], devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_SETUP, devInfo.idBlockProduct, true) == FirmwareChecker.FileCheckReturns.FILE_OK )
+						if( FirmwareChecker.FileCheck(potentialFiles[i], devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_SETUP, devInfo.idBlockProduct, true) == FirmwareChecker.FirmwareCheckResults.Passed )
 						{
 							fileToCheck = potentialFiles[i];
 							return fileToCheck;
@@ -601,7 +601,7 @@ namespace FirmwareTool.Installation
 					// Take the last valid file 
 					for(int i = potentialFiles.Length-1; i >= 0; i-- )
 					{
-						if( FirmwareChecker.FileCheck(potentialFiles[i], devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_RETAIN, devInfo.idBlockProduct, true) == FirmwareChecker.FileCheckReturns.FILE_OK )
+						if( FirmwareChecker.FileCheck(potentialFiles[i], devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_RETAIN, devInfo.idBlockProduct, true) == FirmwareChecker.FirmwareCheckResults.Passed )
 						{
 							fileToCheck = potentialFiles[i];
 							return fileToCheck;
@@ -640,7 +640,7 @@ namespace FirmwareTool.Installation
 					// Take the last valid file 
 					for(int i = potentialFiles.Length-1; i >= 0; i-- )
 					{
-						if( FirmwareChecker.FileCheck(potentialFiles[i], devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_FACTORY, devInfo.idBlockProduct, true) == FirmwareChecker.FileCheckReturns.FILE_OK )
+						if( FirmwareChecker.FileCheck(potentialFiles[i], devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_FACTORY, devInfo.idBlockProduct, true) == FirmwareChecker.FirmwareCheckResults.Passed )
 						{
 							fileToCheck = potentialFiles[i];
 							return fileToCheck;
@@ -679,7 +679,7 @@ namespace FirmwareTool.Installation
 					// Take the last valid file 
 					for(int i = potentialFiles.Length-1; i >= 0; i-- )
 					{
-						if( FirmwareChecker.FileCheck(potentialFiles[i], devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_RT_1131, devInfo.idBlockProduct, true) == FirmwareChecker.FileCheckReturns.FILE_OK )
+						if( FirmwareChecker.FileCheck(potentialFiles[i], devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_RT_1131, devInfo.idBlockProduct, true) == FirmwareChecker.FirmwareCheckResults.Passed )
 						{
 							fileToCheck = potentialFiles[i];
 							return fileToCheck;
@@ -718,7 +718,7 @@ namespace FirmwareTool.Installation
 					// Take the last valid file 
 					for(int i = potentialFiles.Length-1; i >= 0; i-- )
 					{
-						if( FirmwareChecker.FileCheck(potentialFiles[i], devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_GPH_1131, devInfo.idBlockProduct, true) == FirmwareChecker.FileCheckReturns.FILE_OK )
+						if( FirmwareChecker.FileCheck(potentialFiles[i], devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_GPH_1131, devInfo.idBlockProduct, true) == FirmwareChecker.FirmwareCheckResults.Passed )
 						{
 							fileToCheck = potentialFiles[i];
 							return fileToCheck;
@@ -754,7 +754,7 @@ namespace FirmwareTool.Installation
 					// Take the last valid file 
 					for(int i = potentialFiles.Length-1; i >= 0; i-- )
 					{
-						if( FirmwareChecker.FileCheck(potentialFiles[i], devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_CFG_AFAS_IO, devInfo.idBlockProduct,true) == FirmwareChecker.FileCheckReturns.FILE_OK )
+						if( FirmwareChecker.FileCheck(potentialFiles[i], devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_CFG_AFAS_IO, devInfo.idBlockProduct,true) == FirmwareChecker.FirmwareCheckResults.Passed )
 						{
 							fileToCheck = potentialFiles[i];
 							return fileToCheck;

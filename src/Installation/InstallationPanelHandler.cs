@@ -230,7 +230,7 @@ namespace FirmwareTool.Installation
                             stanCheck = false;
                         }
 
-                        if ( FirmwareChecker.FileCheck( checkFile , devInfo.idBlockHW , devInfo.EthID_HW , FirmwareChecker.BinaryTypeSignatures.CPL_FW , devInfo.idBlockProduct , stanCheck ) == FirmwareChecker.Result.ValidBinary )
+                        if ( FirmwareChecker.FileCheck( checkFile , devInfo.idBlockHW , devInfo.EthID_HW , FirmwareChecker.BinaryTypeSignatures.CPL_FW , devInfo.idBlockProduct , stanCheck ) == FirmwareChecker.FirmwareCheckResults.Passed )
                         {
                             InvokeMethods.InvokeComboBoxAdd( comboAppCBox , appFile );
                         }
@@ -424,14 +424,14 @@ namespace FirmwareTool.Installation
                         {
                             string checkFile = parentDir + "\\" + langFile;
 
-                            if ( FirmwareChecker.FileCheck( checkFile , devInfo.idBlockHW , devInfo.EthID_HW , FirmwareChecker.BinaryTypeSignatures.CPL_LP , devInfo.idBlockProduct , true ) == FirmwareChecker.Result.ValidBinary )
+                            if ( FirmwareChecker.FileCheck( checkFile , devInfo.idBlockHW , devInfo.EthID_HW , FirmwareChecker.BinaryTypeSignatures.CPL_LP , devInfo.idBlockProduct , true ) == FirmwareChecker.FirmwareCheckResults.Passed )
                             {
                                 InvokeMethods.InvokeComboBoxAdd( cbox , langFile );
                             }
                             else if ( devInfo.idBlockProduct.Contains( "TFT" ) )
                             {
                                 FirmwareChecker.RemoveCheckedFile( checkFile );
-                                if ( FirmwareChecker.FileCheck( checkFile, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_LP, "TFT", true ) == FirmwareChecker.Result.ValidBinary )
+                                if ( FirmwareChecker.FileCheck( checkFile, devInfo.idBlockHW, devInfo.EthID_HW, FirmwareChecker.BinaryTypeSignatures.CPL_LP, "TFT", true ) == FirmwareChecker.FirmwareCheckResults.Passed )
                                 {
                                     InvokeMethods.InvokeComboBoxAdd( cbox , langFile );
                                 }

@@ -835,7 +835,7 @@ namespace FirmwareTool.Installation
                     try
                     {
                         deviceTFTP.Put(deviceTargetFile, loadFilePath, blockSize);
-                        iomNodeToUpload.uploadResultForm.loaderUpload = ProcessState.Successful;
+                        iomNodeToUpload.uploadResultForm.loaderUpload = (int)IOMUploadResultForm.UploadSuccess.Successful;
                         myLocalString = "Device " + deviceMasterNumber + " IOModule " + (iomNodeToUpload.Index + 1) + " loader successfully installed.";
                         Console.WriteLine(myLocalString);
                         InvokeChangeControlText(_textBoxStatus, myLocalString);
@@ -845,7 +845,7 @@ namespace FirmwareTool.Installation
                         myLocalString = "Error in installing file. Error in reading file or with device communication.";
                         Console.WriteLine(myLocalString);
                         InvokeChangeControlText(_textBoxStatus, myLocalString);
-                        iomNodeToUpload.uploadResultForm.loaderUpload = ProcessState.Failed;
+                        iomNodeToUpload.uploadResultForm.loaderUpload = (int)IOMUploadResultForm.UploadSuccess.FailedAttempt;
                         myLocalString = "Device " + deviceMasterNumber + " IOModule " + (iomNodeToUpload.Index + 1) + " loader installation failed.";
                         Console.WriteLine(myLocalString);
                         InvokeChangeControlText(_textBoxStatus, myLocalString);
@@ -904,7 +904,7 @@ namespace FirmwareTool.Installation
                     try
                     {
                         deviceTFTP.Put(deviceTargetFile, deviceTransferFilePath, blockSize);
-                        iomNodeToUpload.uploadResultForm.applicationUpload = ProcessState.Successful;
+                        iomNodeToUpload.uploadResultForm.applicationUpload = (int)IOMUploadResultForm.UploadSuccess.Successful;
                         myLocalString = "Device " + deviceMasterNumber + " IOModule " + (iomNodeToUpload.Index + 1) + " application successfully installed.";
                         Console.WriteLine(myLocalString);
                         InvokeChangeControlText(_textBoxStatus, myLocalString);
@@ -914,7 +914,7 @@ namespace FirmwareTool.Installation
                         myLocalString = "Error in installing file. Error in reading file or with device communication.";
                         Console.WriteLine(myLocalString);
                         InvokeChangeControlText(_textBoxStatus, myLocalString);
-                        iomNodeToUpload.uploadResultForm.applicationUpload = ProcessState.Failed;
+                        iomNodeToUpload.uploadResultForm.applicationUpload = (int)IOMUploadResultForm.UploadSuccess.FailedAttempt;
                         myLocalString = "Device " + deviceMasterNumber + " IOModule " + (iomNodeToUpload.Index + 1) + " application installation failed.";
                         Console.WriteLine(myLocalString);
                         InvokeChangeControlText(_textBoxStatus, myLocalString);

@@ -47,7 +47,7 @@ namespace FirmwareTool.BIOS
         /// <param name="b">Denominator.</param>
         static int MathMod(int a, int b)
         {
-            return (Math.Abs(a * b) + a) % b;
+            return (int)((Math.Abs((long)a * b) + a) % b);
         }
 
         /// <summary>

@@ -439,11 +439,12 @@ namespace FirmwareTool.Export
         {
             string deviceFolderName = "";
 
-            // Returns the text after the last backslash. For "C:\s\XP3\f.bin" the result is
-            // "f.bin". A path with no backslash gives "", and a trailing backslash also gives "".
+            // Returns the text after the last backslash or directory separator. For
+            // "C:\s\XP3\f.bin" the result is "f.bin". A path with neither gives "", and a
+            // trailing one also gives "".
             for (int i = folderPath.Length - 1; i >= 0; i--)
             {
-                if (folderPath[i].Equals('\\'))
+                if (folderPath[i].Equals('\\') || folderPath[i].Equals(Path.DirectorySeparatorChar))
                 {
                     deviceFolderName = folderPath.Remove(0, i + 1);
                     break;
@@ -468,7 +469,7 @@ namespace FirmwareTool.Export
 
             for (int i = childPath.Length - 1; i >= 0; i--)
             {
-                if (childPath[i].Equals('\\'))
+                if (childPath[i].Equals('\\') || childPath[i].Equals(Path.DirectorySeparatorChar))
                 {
                     parentDirectory = childPath.Remove(i, childPath.Length - i);
                     break;

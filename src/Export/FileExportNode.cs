@@ -90,15 +90,16 @@ namespace FirmwareTool.Export
         }
 
         /// <summary>
-        /// Returns the text after the last backslash, e.g. "C:\exports\dev1" gives "dev1". It
-        /// returns an empty string when there is no backslash or the path ends in one.
+        /// Returns the text after the last backslash or directory separator, e.g.
+        /// "C:\exports\dev1" gives "dev1". It returns an empty string when there is neither or the
+        /// path ends in one.
         /// </summary>
         private string ParseDeviceFolderName(string folderPath)
         {
             string retString = "";
             for (int i = folderPath.Length - 1; i >= 0; i--)
             {
-                if (folderPath[i].Equals('\\'))
+                if (folderPath[i].Equals('\\') || folderPath[i].Equals(System.IO.Path.DirectorySeparatorChar))
                 {
                     retString = folderPath.Remove(0, i + 1);
                     break;

@@ -293,7 +293,7 @@ namespace FirmwareTool.Export
 
             for (int i = folderPath.Length - 1; i >= 0; i--)
             {
-                if (folderPath[i].Equals('\\'))
+                if (folderPath[i].Equals('\\') || folderPath[i].Equals(Path.DirectorySeparatorChar))
                 {
                     deviceFolderName = folderPath.Remove(0, i + 1);
                     break;

@@ -426,7 +426,7 @@ namespace FirmwareTool.TFT_Logging
             // handles "stuff\\filename" and "stuff\\filename.extension"
             for (int i = targetFilePath.Length - 1; i >= 0; i--)
             {
-                if (targetFilePath[i].Equals('\\'))
+                if (targetFilePath[i].Equals('\\') || targetFilePath[i].Equals(Path.DirectorySeparatorChar))
                 {
                     fileName = targetFilePath.Remove(0, i + 1);
                     break;

@@ -88,9 +88,9 @@ namespace ZalleLor_Global_DotNet
         /// <returns>A 16-bit unsigned integer (CRC-16 value).</returns>
         public static UInt16 GetPATBinaryCRC(byte[] binaryData)
         {
-            // Skips the first 256 bytes; a file of 256 bytes or less gives a zero or negative
-            // length, and the cast of a negative one makes a huge length.
-            return CalcCRCI(binaryData, 256, (ulong)(binaryData.Length - 256)); 
+            // Skips the first 256 bytes; a file of 256 bytes or less has nothing to check and gives
+            // 0.
+            return CalcCRCI(binaryData, 256, binaryData.Length > 256 ? (ulong)(binaryData.Length - 256) : 0); 
         }
 
 

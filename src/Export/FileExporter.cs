@@ -153,7 +153,7 @@ namespace FirmwareTool.Export
 
             try
             {
-                CPLRetainOutput = new FileStream(targetFilePath + ".csv", FileMode.Create);
+                CPLRetainOutput = new FileStream(targetDestinationPath + "\\" + ParseDeviceFolderName(targetFilePath) + ".csv", FileMode.Create);
             }
             catch
             {

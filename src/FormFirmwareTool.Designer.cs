@@ -491,6 +491,7 @@ namespace FirmwareTool
             this.treeViewExport.Size = new System.Drawing.Size(200, 424);
             this.treeViewExport.TabIndex = 0;
             this.treeViewExport.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.treeViewExport_AfterSelect);
+            this.treeViewExport.AfterCheck += new System.Windows.Forms.TreeViewEventHandler(this.treeViewExport_AfterCheck);
             // 
             // userControlExport
             // 

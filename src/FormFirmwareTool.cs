@@ -501,6 +501,27 @@ namespace FirmwareTool
             userControlExport.CurrentExportNode = e.Node as FileExportNode;
         }
 
+        /// <summary>
+        /// A file checked or unchecked in the tree turns its export on or off, as the panel's
+        /// check box does.
+        /// </summary>
+        private void treeViewExport_AfterCheck(object sender, TreeViewEventArgs e)
+        {
+            FileExportNode fileNode = e.Node as FileExportNode;
+            if (e.Action == TreeViewAction.Unknown || fileNode == null)
+            {
+                return;
+            }
+            if (fileNode.BinaryType == (int)FileExportNode.binaryTypeSignatures.CPL_RETAIN)
+            {
+                fileNode.FileExportForm.RetainCSVExport = fileNode.Checked;
+            }
+            else
+            {
+                fileNode.FileExportForm.LogFileCSVExport = fileNode.Checked;
+            }
+        }
+
         private void buttonExport_Click(object sender, EventArgs e)
         {
             FileExporter exporter = new FileExporter(treeViewExport.Nodes, textBoxStatus);

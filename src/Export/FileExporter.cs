@@ -153,7 +153,7 @@ namespace FirmwareTool.Export
 
             try
             {
-                CPLRetainOutput = new FileStream(targetFilePath + ".csv", FileMode.Create);
+                CPLRetainOutput = new FileStream(targetDestinationPath + "\\" + ParseDeviceFolderName(targetFilePath) + ".csv", FileMode.Create);
             }
             catch
             {
@@ -293,7 +293,7 @@ namespace FirmwareTool.Export
 
             for (int i = folderPath.Length - 1; i >= 0; i--)
             {
-                if (folderPath[i].Equals('\\'))
+                if (folderPath[i].Equals('\\') || folderPath[i].Equals(Path.DirectorySeparatorChar))
                 {
                     deviceFolderName = folderPath.Remove(0, i + 1);
                     break;

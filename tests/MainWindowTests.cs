@@ -3,6 +3,9 @@ using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
+// Windows made by tests of different classes at once crash the test host under Mono.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace FirmwareTool.Tests
 {
     [Collection("Devices")]

@@ -122,10 +122,9 @@ namespace FirmwareTool.Device
                 //using this instead of IOMConfigCollection.Length so that each iom node is accounted for
                 foreach (SystemConfigIOM iomConfigInfo in deviceConfigInfo.IOMConfigCollection)
                 {
-                    // The first null entry ends the loop, so any entries after it are never
-                    // applied.
+                    // Slots the file does not list are null and are skipped.
                     if (iomConfigInfo == null)
-                        break;
+                        continue;
 
                     {   //scope this function to remove bad code
                         int iomNumber = iomConfigInfo.IOMNumber;

@@ -75,8 +75,8 @@ namespace FirmwareTool.Device
                     else
                     {
                         // The reader stops at the first node that is not a start element, such as
-                        // a declaration, whitespace or end tag. The early return also skips Close,
-                        // so the file stays open.
+                        // a declaration, whitespace or end tag.
+                        xmlFile.Close();
                         return configCollection;
                     }
                 }
@@ -89,7 +89,6 @@ namespace FirmwareTool.Device
                     + e.Message);
             }
 
-            // Not reached when the loop returns early above.
             xmlFile.Close();
             return configCollection;
         }

@@ -38,7 +38,8 @@ namespace FirmwareTool.Device
             // Move into an xml interpretation of the file
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Indent = true;
-            // Nothing is closed if a write throws, so the file handle can stay open.
+            // Closing the writer closes the file as well; a write that throws leaves it open.
+            settings.CloseOutput = true;
             XmlWriter xmlConfigWriter = XmlWriter.Create(xmlFile, settings);
             xmlConfigWriter.WriteStartDocument();
 

@@ -10,6 +10,7 @@ using log4net.Config;
 
 using FirmwareTool.BIOS;
 using FirmwareTool.Device;
+using FirmwareTool.Device.Upload_XmlData;
 using FirmwareTool.Export;
 using FirmwareTool.Installation;
 
@@ -174,6 +175,7 @@ namespace FirmwareTool
                 _statusChecker.RequestStop();
             }
 
+            SystemTables_Loader.LoadTables(setupFolder);
             PraxisDeviceNode[] devices = StartUpConfig_Loader.LoadConfiguration(userControlInstallation.FirmwareFolder, setupFolder,
                 MyApp.deviceTableCollection, _iomConfigCollection, contextMenuStripDevice, _defaultDevice, this);
             if (devices != null)

@@ -2,4 +2,3 @@
 namespace FirmwareTool.ErrorHandling { }
 namespace FirmwareTool.Utilities { }
 namespace PRIDEVIO.Praxis.EAgent.Firmware { }
-namespace FirmwareTool.Device.Upload_XmlData { }

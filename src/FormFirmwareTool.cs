@@ -370,12 +370,14 @@ namespace FirmwareTool
             LinkedList<SystemConfigDevice> deviceList = new LinkedList<SystemConfigDevice>();
             foreach (PraxisDeviceNode deviceNode in treeViewDevices.Nodes)
             {
+                // The file names the language pack inside the firmware folder, or "none".
+                string languagePack = deviceNode.installationForm.lpFileName == null ? "none" : Path.GetFileName(deviceNode.installationForm.lpFileName);
                 SystemConfigDevice device = new SystemConfigDevice(deviceNode.DeviceNumber, deviceNode.IPAddress,
-                    deviceNode.DeviceFileInfo.idBlockProduct, deviceNode.installationForm.lpFileName, deviceNode.Checked);
+                    deviceNode.DeviceFileInfo.idBlockProduct, languagePack, deviceNode.Checked);
                 foreach (PraxisIOMNode iomNode in deviceNode.Nodes)
                 {
                     device._iomConfigCollection[iomNode.DeviceNumber - 1] = new SystemConfigIOM(iomNode.DeviceNumber, iomNode.Checked,
-                        iomNode.installationForm.applicationFileName, iomNode.installationForm.loaderFile, iomNode.installationForm.applicationFile);
+                        IOMApplication(iomNode.installationForm.applicationFileName), iomNode.installationForm.loaderFile, iomNode.installationForm.applicationFile);
                 }
                 DeviceBIOSForm biosForm = deviceNode.biosForm;
                 device.BIOSOptions.NetworkSettings = biosForm.EdgePort && biosForm.LongCableSupport && biosForm.VLANMode;
@@ -390,6 +392,23 @@ namespace FirmwareTool
             string configFile = MyApp.strSetupFolder + "firmwaretool_sysconfig.xml";
             FirmwareTool_SystemConfigWriter.WriteConfigFile(configFile, "System", deviceList);
             textBoxStatus.Text = "Configuration saved to " + configFile + ".";
+        }
+
+        /// <summary>
+        /// The configuration file names an IO module's application by the IO-module set-up whose
+        /// first module runs it, with "STD" for Standard and "SAB" for Standalone (the reader
+        /// upper-cases it); "STD" when no set-up starts with that file.
+        /// </summary>
+        private string IOMApplication(string applicationFileName)
+        {
+            foreach (KeyValuePair<string, IOModuleConfigurationInformation> iomConfig in _iomConfigCollection)
+            {
+                if (iomConfig.Value.GetIOMCollection()[0].ApplicationFile == applicationFileName)
+                {
+                    return iomConfig.Key == "Standard" ? "STD" : iomConfig.Key == "Standalone" ? "SAB" : iomConfig.Key;
+                }
+            }
+            return "STD";
         }
 
         private void buttonLoadConfig_Click(object sender, EventArgs e)

@@ -24,7 +24,7 @@ namespace FirmwareTool
         bool _requestStop = false;
 
         // The expected range ip scanning range for the tool
-        string StartingIP = "192.168.1.1";
+        string StartingIP = Settings.device_network + ".1.1";
 
         public DeviceTreePopulator(TreeView deviceTreeView, ContextMenuStrip contextMenuStripTreeDeviceSelection)
         {
@@ -34,7 +34,7 @@ namespace FirmwareTool
 
         /// <summary>
         /// This method will continuously attempt to populate the request's treeView in 101 threads, in which each tries to connect to a different
-        /// ip corresponding to 192.168.1.(0-99) or 192.168.1.249, and generate a device tree node based on the responses found.
+        /// ip corresponding to &lt;device_network&gt;.1.(0-99) or .1.249, and generate a device tree node based on the responses found.
         /// No duplicates are allowed.
         /// 
         /// By the time a device appears in the tree, it is because he has already responded to the ping protocol.
@@ -65,8 +65,8 @@ namespace FirmwareTool
                         ipRange = 249;
                     }
 
-                    // ip starts from 192.168.1.0 and peaks at 192.168.1.99, plus 192.168.1.249
-                    IPAddress tempIP = IPAddress.Parse(string.Format("192.168.1.{0}", ipRange));
+                    // ip starts from <device_network>.1.0 and peaks at .1.99, plus .1.249
+                    IPAddress tempIP = IPAddress.Parse(string.Format("{0}.1.{1}", Settings.device_network, ipRange));
 
 
                     DeviceDetector newDevice = new DeviceDetector(i + 1, tempIP, _deviceTreeView, contextMenuStripTreeDeviceSelection, doneEvents[i]);

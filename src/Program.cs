@@ -13,6 +13,9 @@ namespace FirmwareTool
         public static bool log_patmsg;
         public static bool skip_test_6006u09;
         public static bool skip_test_60111u00;
+        // First two octets of every device address the program forms (device N is at
+        // <device_network>.1.N); set with --device-network, e.g. 198.18 for the stand-in devices.
+        public static string device_network = "192.168";
     };
 
     static class Program
@@ -32,6 +35,10 @@ namespace FirmwareTool
                 Settings.log_patmsg |= Args[i] == "--log-patmsg";
                 Settings.skip_test_6006u09 |= Args[i] == "--skip-6.0.0.6-u09";
                 Settings.skip_test_60111u00 |= Args[i] == "--skip-6.0.1.11";
+                if ( Args[i] == "--device-network" && i + 1 < Args.Length )
+                {
+                    Settings.device_network = Args[++i];
+                }
             }
 
             // Exceptions reaching these handlers are only logged through log4net.

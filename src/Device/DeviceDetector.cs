@@ -17,7 +17,7 @@ namespace FirmwareTool.Device
 {
 
     /// <summary>
-    /// Finds devices by pinging a fixed host list on 192.168.&lt;subnet&gt;.x. Addresses that
+    /// Finds devices by pinging a fixed host list on /// Finds devices by pinging a fixed host list on &lt;Settings.device_network&gt;.&lt;subnet&gt;.x. Addresses thatlt;device_network/// Finds devices by pinging a fixed host list on &lt;Settings.device_network&gt;.&lt;subnet&gt;.x. Addresses thatgt;./// Finds devices by pinging a fixed host list on &lt;Settings.device_network&gt;.&lt;subnet&gt;.x. Addresses thatlt;subnet/// Finds devices by pinging a fixed host list on &lt;Settings.device_network&gt;.&lt;subnet&gt;.x. Addresses thatgt;.x. Addresses that
     /// answer are removed from the list, so each device is reported once.
     /// </summary>
     class DeviceDetector
@@ -148,7 +148,7 @@ namespace FirmwareTool.Device
             {
                 if (actualHost == _hostRange)
                     actualHost = 249;
-                IPAddress hostIP = IPAddress.Parse(String.Format("192.168.{0}.{1}", _subnet, actualHost));
+                IPAddress hostIP = IPAddress.Parse(String.Format("{0}.{1}.{2}", Settings.device_network, _subnet, actualHost));
                 if (exclusionList == null || (exclusionList != null && !exclusionList.Contains(hostIP)))
                     hostProbeList.AddLast(hostIP);
             }

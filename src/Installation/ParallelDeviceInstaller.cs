@@ -183,7 +183,7 @@ namespace FirmwareTool.Installation
                 // Restores the configured number and .1.x address that the .249 alias may have
                 // overwritten. This is done for every input device, whatever its outcome.
                 device.DeviceNumber = device.DeviceNumberConfig;
-                device.IPAddress = IPAddress.Parse(string.Format("192.168.1.{0}", device.DeviceNumber));
+                device.IPAddress = IPAddress.Parse(string.Format("{0}.1.{1}", Settings.device_network, device.DeviceNumber));
             }
 
             return failedToInstall;
@@ -418,7 +418,7 @@ namespace FirmwareTool.Installation
             foreach (PraxisDeviceNode device in listToInstall)
             {
                 device.DeviceNumber = device.DeviceNumberConfig;
-                device.IPAddress = IPAddress.Parse(string.Format("192.168.1.{0}",device.DeviceNumber));
+                device.IPAddress = IPAddress.Parse(string.Format("{0}.1.{1}", Settings.device_network, device.DeviceNumber));
             }
             
             return failedToInstall;
@@ -545,7 +545,7 @@ namespace FirmwareTool.Installation
                         if (device.DeviceType.Contains("Fire Alarm Panel") || device.DeviceType.Contains("BNWAS Panel") || device.DeviceType.Contains("NaviLight Panel") || device.DeviceType.Contains("Window Wiper Panel") || device.DeviceType.Contains("16ch Alarm Panel"))
                         {
                             device.DeviceNumber = 249;
-                            device.IPAddress = IPAddress.Parse("192.168.1.249");
+                            device.IPAddress = IPAddress.Parse(Settings.device_network + ".1.249");
                             result = XPPinger(device.IPAddress.ToString(), getInfoMaxTries);
                         }
                     }
@@ -678,7 +678,7 @@ namespace FirmwareTool.Installation
                         if (device.DeviceType.Contains("Fire Alarm Panel") || device.DeviceType.Contains("BNWAS Panel") || device.DeviceType.Contains("NaviLight Panel") || device.DeviceType.Contains("Window Wiper Panel") || device.DeviceType.Contains("16ch Alarm Panel"))
                         {
                             device.DeviceNumber = 249;
-                            device.IPAddress = IPAddress.Parse("192.168.1.249");
+                            device.IPAddress = IPAddress.Parse(Settings.device_network + ".1.249");
                             result = XPPinger(device.IPAddress.ToString(), getInfoMaxTries);
                         }
                     }
@@ -785,7 +785,7 @@ namespace FirmwareTool.Installation
                         if (deviceType.Contains("Fire Alarm Panel") || deviceType.Contains("BNWAS Panel") || deviceType.Contains("NaviLight Panel") || deviceType.Contains("Window Wiper Panel") || deviceType.Contains("16ch Alarm Panel"))
                         {
                             device.DeviceNumber = 249;
-                            device.IPAddress = IPAddress.Parse("192.168.1.249");
+                            device.IPAddress = IPAddress.Parse(Settings.device_network + ".1.249");
                             for (int counter = 0; counter < 10 && result == 0 && _allowThread; counter++)
                             {
                                 result = XPPinger(device.IPAddress.ToString(), 3);

@@ -169,15 +169,15 @@ namespace FirmwareTool
             userControlInstallation.SetupFolder = setupFolder;
             userControlRetrieve.SetupFolder = setupFolder;
 
-            if (_statusChecker != null)
-            {
-                _statusChecker.RequestStop();
-            }
-
             PraxisDeviceNode[] devices = StartUpConfig_Loader.LoadConfiguration(userControlInstallation.FirmwareFolder, setupFolder,
                 MyApp.deviceTableCollection, _iomConfigCollection, contextMenuStripDevice, _defaultDevice, this);
             if (devices != null)
             {
+                // Only a new tree stops the pinging of the old one.
+                if (_statusChecker != null)
+                {
+                    _statusChecker.RequestStop();
+                }
                 treeViewDevices.Nodes.Clear();
                 StatusChecker compatibilityChecker = new StatusChecker(treeViewDevices.Nodes);
                 foreach (PraxisDeviceNode device in devices)
@@ -305,8 +305,12 @@ namespace FirmwareTool
                 iomConfigInfo = _iomConfigCollection[devInfo.iomoduleConfiguration];
             }
             deviceNode.SetDeviceType(devInfo, iomConfigInfo);
-            InstallationFormHandler.RefreshForm(deviceNode, devInfo, userControlInstallation.FirmwareFolder,
-                userControlInstallation.SetupFolder, userControlInstallation.FirmwareFolderStdAlone);
+            // The form's files are located in the setup folder; choosing one refreshes them.
+            if (MyApp.strSetupFolder != null)
+            {
+                InstallationFormHandler.RefreshForm(deviceNode, devInfo, userControlInstallation.FirmwareFolder,
+                    userControlInstallation.SetupFolder, userControlInstallation.FirmwareFolderStdAlone);
+            }
             userControlInstallation.Update(deviceNode, devInfo, iomConfigInfo);
         }
 
@@ -345,10 +349,14 @@ namespace FirmwareTool
             {
                 BeginInvoke((MethodInvoker)(() =>
                 {
-                    RefreshInstallationForms();
                     if (_statusChecker == null)
                     {
                         StartStatusChecker();
+                    }
+                    // The forms' files are located in the setup folder; choosing one refreshes them.
+                    if (MyApp.strSetupFolder != null)
+                    {
+                        RefreshInstallationForms();
                     }
                 }));
             }

@@ -149,9 +149,9 @@ namespace FirmwareTool.Device
             PraxisUDPMessage patMSG = new PraxisUDPMessage();
             bool bReceived = false;
             bool bTypeMSGAvail = false;
-            // Up to three attempts, 100 ms apart; the loop stops once a reply is received or a
-            // type message is found.
-            for (int i = 0; (i < 3) && !bTypeMSGAvail && !bReceived; i++)
+            // Up to three attempts, 100 ms apart; the loop stops once a reply with a type message
+            // is found.
+            for (int i = 0; (i < 3) && !bTypeMSGAvail; i++)
             {
                 bReceived = _infoCollector.GetDeviceInfo(nodeToHandle.IPAddress, patMSG);
                 bTypeMSGAvail = IsTypeMSGAvail(patMSG);

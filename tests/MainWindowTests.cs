@@ -5,6 +5,7 @@ using Xunit;
 
 namespace FirmwareTool.Tests
 {
+    [Collection("Devices")]
     public class MainWindowTests
     {
         /// <summary>

@@ -170,11 +170,6 @@ namespace FirmwareTool
             userControlInstallation.SetupFolder = setupFolder;
             userControlRetrieve.SetupFolder = setupFolder;
 
-            if (_statusChecker != null)
-            {
-                _statusChecker.RequestStop();
-            }
-
             SystemTables_Loader.LoadTables(setupFolder);
             PraxisDeviceNode[] devices = StartUpConfig_Loader.LoadConfiguration(userControlInstallation.FirmwareFolder, setupFolder,
                 MyApp.deviceTableCollection, _iomConfigCollection, contextMenuStripDevice, _defaultDevice, this);
@@ -217,6 +212,11 @@ namespace FirmwareTool
         /// </summary>
         private void RefreshInstallationForms()
         {
+            // The forms' files are located in the setup folder; choosing one refreshes them.
+            if (MyApp.strSetupFolder == null)
+            {
+                return;
+            }
             foreach (PraxisDeviceNode device in treeViewDevices.Nodes)
             {
                 InstallationFormHandler.RefreshForm(device, device.DeviceFileInfo, userControlInstallation.FirmwareFolder,
@@ -307,8 +307,12 @@ namespace FirmwareTool
                 iomConfigInfo = _iomConfigCollection[devInfo.iomoduleConfiguration];
             }
             deviceNode.SetDeviceType(devInfo, iomConfigInfo);
-            InstallationFormHandler.RefreshForm(deviceNode, devInfo, userControlInstallation.FirmwareFolder,
-                userControlInstallation.SetupFolder, userControlInstallation.FirmwareFolderStdAlone);
+            // The form's files are located in the setup folder; choosing one refreshes them.
+            if (MyApp.strSetupFolder != null)
+            {
+                InstallationFormHandler.RefreshForm(deviceNode, devInfo, userControlInstallation.FirmwareFolder,
+                    userControlInstallation.SetupFolder, userControlInstallation.FirmwareFolderStdAlone);
+            }
             userControlInstallation.Update(deviceNode, devInfo, iomConfigInfo);
         }
 
@@ -347,11 +351,11 @@ namespace FirmwareTool
             {
                 BeginInvoke((MethodInvoker)(() =>
                 {
-                    RefreshInstallationForms();
                     if (_statusChecker == null)
                     {
                         StartStatusChecker();
                     }
+                    RefreshInstallationForms();
                 }));
             }
         }

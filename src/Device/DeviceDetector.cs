@@ -17,7 +17,7 @@ namespace FirmwareTool.Device
 {
 
     /// <summary>
-    /// Finds devices by pinging a fixed host list on /// Finds devices by pinging a fixed host list on &lt;Settings.device_network&gt;.&lt;subnet&gt;.x. Addresses thatlt;device_network/// Finds devices by pinging a fixed host list on &lt;Settings.device_network&gt;.&lt;subnet&gt;.x. Addresses thatgt;./// Finds devices by pinging a fixed host list on &lt;Settings.device_network&gt;.&lt;subnet&gt;.x. Addresses thatlt;subnet/// Finds devices by pinging a fixed host list on &lt;Settings.device_network&gt;.&lt;subnet&gt;.x. Addresses thatgt;.x. Addresses that
+    /// Finds devices by pinging a fixed host list on &lt;Settings.device_network&gt;.&lt;subnet&gt;.x. Addresses that
     /// answer are removed from the list, so each device is reported once.
     /// </summary>
     class DeviceDetector

@@ -311,6 +311,10 @@ namespace FirmwareTool.BIOS
             BuildOperationLists(collection, validNodesToInstall1, validNodesToInstall2, validNodesToInstall3);
 
             bool BIOSWillBeRetrieved = false;
+            if (FormFirmwareTool.MyApp.iRetrieveBIOS == 1)  //Retrieve
+            {
+                BIOSWillBeRetrieved = true;
+            }
 
             BIOSSendReceive contactDeviceProcedure = new BIOSSendReceive(_infoCollector, _textBoxStatus);
             _currentOperator = contactDeviceProcedure;

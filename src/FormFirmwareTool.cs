@@ -712,8 +712,10 @@ namespace FirmwareTool
 
         private void comboBoxProtectCopy_SelectedIndexChanged(object sender, EventArgs e)
         {
+            // Only a choice other than the form's value is to be written: the panel showing the
+            // form selects its value too.
             DeviceBIOSForm biosForm = SelectedBIOSForm();
-            if (biosForm != null)
+            if (biosForm != null && biosForm.ProtectCopyCheckValue != (byte)comboBoxProtectCopy.SelectedIndex)
             {
                 biosForm.ProtectCopyCheckValue = (byte)comboBoxProtectCopy.SelectedIndex;
                 biosForm.ProtectCopyCheck = true;

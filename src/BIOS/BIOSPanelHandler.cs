@@ -27,6 +27,7 @@ namespace FirmwareTool.BIOS {
             UpdateEdgePortControls(biosForm);
             UpdateDebugModeCtrls(biosForm);
             UpdateDebugPortsControls(biosForm);
+            UpdateProtectCopyModeCtrls(biosForm);
         }
 
         private void UpdateNetWorkSettings(DeviceBIOSForm biosForm)

@@ -324,6 +324,8 @@ namespace FirmwareTool
                 // it never responds, the recheck is skipped and the download is still tried.
                 if (DeviceResponding(deviceIP, 90))
                 {
+                    // A fresh message: Populate keeps the reply from before the reset.
+                    myMessage = new PraxisUDPMessage();
                     successfulCheck = false;
                     for (int i = 0; i < 3 && (successfulCheck == false); i++)
                     {

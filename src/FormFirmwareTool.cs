@@ -259,7 +259,7 @@ namespace FirmwareTool
             if (deviceNode != null)
             {
                 userControlInstallation.Update(deviceNode, deviceNode.DeviceFileInfo, deviceNode.IOMConfigInfo);
-                RetrievalFormHandler.ReloadForm(ref deviceNode, MyApp.strSetupFolder);
+                RetrievalFormHandler.ReloadForm(ref deviceNode, MyApp.strSetupFolder + "XP");
                 userControlRetrieve.UpdatePanel(deviceNode);
                 _biosPanelHandler.UpdatePanel(deviceNode.biosForm);
             }

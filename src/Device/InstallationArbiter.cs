@@ -181,8 +181,8 @@ namespace FirmwareTool.Device
                 // If in doubt, then download an image file to the device and check
                 // each response byte with WireShark and Ethereal
                 case 14:
-                // The accepted lengths select the block layout: 14, 26, 38 and 110 put the four
-                // version bytes at offsets 6 to 9, while 28, 42 and 126 put them at 8 to 11.
+                // The accepted lengths select the block layout; both put the four loader version
+                // bytes at offsets 6 to 9.
                 case 26:
                 case 38:
                 case 110:
@@ -191,7 +191,7 @@ namespace FirmwareTool.Device
                 case 28:
                 case 42:
                 case 126:
-                    ldrVer = string.Format("v{0}.{1}.{2}.{3}", msgData[8], msgData[9], msgData[10], msgData[11]);
+                    ldrVer = string.Format("v{0}.{1}.{2}.{3}", msgData[6], msgData[7], msgData[8], msgData[9]);
                     break;
                 default:
                     // An unknown length leaves ldrVer empty, which will not match a non-empty file
@@ -272,11 +272,11 @@ namespace FirmwareTool.Device
         }
 
         /// <summary>
-        /// P1131R and P1131G depend on the retainFile entry, not on their own p1131 entries.
+        /// P1131R and P1131G act only when the device table lists their own p1131 entries.
         /// </summary>
         private static void FlagP1131R(PraxisDeviceNode nodeToHandle)
         {
-            if (!nodeToHandle.DeviceFileInfo.retainFile) return;
+            if (!nodeToHandle.DeviceFileInfo.p1131rFile) return;
 
             if (nodeToHandle.installationForm.applicationFile == true)
                 nodeToHandle.installationForm.p1131rFile = true;
@@ -286,7 +286,7 @@ namespace FirmwareTool.Device
 
         private static void FlagP1131G(PraxisDeviceNode nodeToHandle)
         {
-            if (!nodeToHandle.DeviceFileInfo.retainFile) return;
+            if (!nodeToHandle.DeviceFileInfo.p1131gFile) return;
 
             if (nodeToHandle.installationForm.applicationFile == true) 
                 nodeToHandle.installationForm.p1131gFile = true;
@@ -471,11 +471,15 @@ namespace FirmwareTool.Device
                 iomNodeToHandle.installationForm.applicationFile = true;
         }
 
+        /// <summary>
+        /// The module's version bytes come major first, so the little-endian value holds the major
+        /// number in its low byte, as the properties dialog reads it.
+        /// </summary>
         private static string GetIOMLVer(EthInfo_Module data)
         {
             string ver = "Unknown";
             if (data.nPresent != 0)
-                ver = string.Format("v{0}.{1}.{2}.{3}", data.dwBootloaderVersionNumber >> 24, 
+                ver = string.Format("v{3}.{2}.{1}.{0}", data.dwBootloaderVersionNumber >> 24, 
                     (data.dwBootloaderVersionNumber >> 16) & 0xFF,
                     (data.dwBootloaderVersionNumber >> 8) & 0xFF,                 
                     data.dwBootloaderVersionNumber & 0xFF);
@@ -486,7 +490,7 @@ namespace FirmwareTool.Device
         {
             string ver = "Unknown";
             if (data.nPresent != 0)
-                ver = string.Format("v{0}.{1}.{2}.{3}", data.dwFirmareVersionNumber >> 24,
+                ver = string.Format("v{3}.{2}.{1}.{0}", data.dwFirmareVersionNumber >> 24,
                     (data.dwFirmareVersionNumber >> 16) & 0xFF,
                     (data.dwFirmareVersionNumber >> 8) & 0xFF,
                     data.dwFirmareVersionNumber & 0xFF);

@@ -287,20 +287,21 @@ namespace FirmwareTool.Installation
 				string strSellectedFileName = nodeToHandle.installationForm.loaderFileName;
 				strSellectedFileName = strSellectedFileName.ToLower();
 
-				string strRegularExpressionToFindStringAfterLastSlash = "\\b\\\\w*\\b";
+				string strRegularExpressionToFindStringAfterLastSlash = "\\b[\\\\/]w*\\b";
 
 				string strFileName = "";
 				string strDirName = "";
 				string strNewInstallFileName = "";
 
 				// RightToLeft makes the match search from the end of the path, so Index is taken
-				// from the last match in the string; the name is split at Index + 1.
+				// from the last backslash or slash in the string; the name is split at Index + 1.
+				// The folder keeps its case, as file names do on other systems than Windows.
 				Match match = Regex.Match(strSellectedFileName, strRegularExpressionToFindStringAfterLastSlash, RegexOptions.RightToLeft);
 				if (match.Success)
 				{
                     //This calculated the index and then removes the filename to use for Path and for Copy new Filename
                     strFileName = strSellectedFileName.Substring(match.Index + 1, strSellectedFileName.Length - (match.Index + 1));
-					strDirName = strSellectedFileName.Substring(0, match.Index + 1);
+					strDirName = nodeToHandle.installationForm.loaderFileName.Substring(0, match.Index + 1);
 				}
 
 				// NOTE: LCD and XP4E loader require a different procedure when the loader version is different, 
@@ -898,12 +899,12 @@ namespace FirmwareTool.Installation
 		private static string FileNameExtractor(String filePath)
 		{
 			String fileName = null;
-			// With no backslash in the path the result is null, not the input. UploadFile would
-			// then pass a null remote name.
+			// The name after the last backslash or directory separator; with neither in the path
+			// the result is null, not the input.
 			if (filePath == null) return filePath;
 			for (int i = filePath.Length - 1; i >= 0; i--)
 			{
-				if (filePath[i].Equals('\\'))
+				if (filePath[i].Equals('\\') || filePath[i].Equals(System.IO.Path.DirectorySeparatorChar))
 				{
 					fileName = filePath.Remove(0, i + 1);
 					break;

@@ -578,9 +578,9 @@ namespace FirmwareTool.Installation
         #endregion
         #region Helper Methods
         /// <summary>
-        /// Returns the text after the last backslash, e.g. "C:\\fw\\app.bin" gives "app.bin". A
-        /// path with no backslash returns an empty string. A null or empty path returns the
-        /// placeholder text.
+        /// Returns the text after the last backslash or directory separator, e.g.
+        /// "C:\\fw\\app.bin" gives "app.bin". A path with neither returns an empty string. A null
+        /// or empty path returns the placeholder text.
         /// </summary>
         private static string ParseDeviceFolderName( string folderPath )
         {
@@ -594,7 +594,7 @@ namespace FirmwareTool.Installation
             {
                 for ( int i = folderPath.Length - 1; i >= 0; i-- )
                 {
-                    if ( folderPath[ i ].Equals( '\\' ) )
+                    if ( folderPath[ i ].Equals( '\\' ) || folderPath[ i ].Equals( Path.DirectorySeparatorChar ) )
                     {
                         folderName = folderPath.Remove( 0 , i + 1 );
                         break;
@@ -606,9 +606,9 @@ namespace FirmwareTool.Installation
         }
 
         /// <summary>
-        /// Returns everything before the last backslash after removing one trailing backslash, e.g.
-        /// "C:\\fw\\app.bin" gives "C:\\fw". Null or a path with no backslash returns an empty
-        /// string. An empty string throws at the index below.
+        /// Returns everything before the last backslash or directory separator after removing one
+        /// trailing one, e.g. "C:\\fw\\app.bin" gives "C:\\fw". Null or a path with neither returns
+        /// an empty string. An empty string throws at the index below.
         /// </summary>
         private static string ParseParentDirectory( string childPath )
         {
@@ -619,14 +619,14 @@ namespace FirmwareTool.Installation
                 return parentPath;
             }
 
-            if ( childPath[ childPath.Length - 1 ].Equals( '\\' ) )
+            if ( childPath[ childPath.Length - 1 ].Equals( '\\' ) || childPath[ childPath.Length - 1 ].Equals( Path.DirectorySeparatorChar ) )
             {
                 childPath = childPath.Remove( childPath.Length - 1 , 1 );
             }
 
             for ( int i = childPath.Length - 1; i >= 0; i-- )
             {
-                if ( childPath[ i ].Equals( '\\' ) )
+                if ( childPath[ i ].Equals( '\\' ) || childPath[ i ].Equals( Path.DirectorySeparatorChar ) )
                 {
                     parentPath = childPath.Remove( i , childPath.Length - i );
                     break;

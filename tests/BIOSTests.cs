@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows.Forms;
 using FirmwareTool.BIOS;
 using Xunit;
+using static FirmwareTool.Tests.TestWindow;
 
 namespace FirmwareTool.Tests
 {
@@ -156,11 +157,6 @@ namespace FirmwareTool.Tests
                 window.Close();
                 window.Dispose();
             }
-        }
-
-        private static T Find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true)[0];
         }
 
         private static PraxisDeviceNode Node(FormFirmwareTool window, int index)

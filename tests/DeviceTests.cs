@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
+using static FirmwareTool.Tests.TestWindow;
 
 using FirmwareTool.Device;
 using FirmwareTool.Installation;
@@ -234,60 +235,6 @@ namespace FirmwareTool.Tests
                     Assert.False(properties.userControlGeneralDevInfo1.ver_FirmwareVersion.IsValid());
                 }
             });
-        }
-
-        /// <summary>
-        /// Creates the main window as Program.Main does, runs the test body with it shown, and
-        /// closes it (which stops the scan, the status checker and the collector).
-        /// </summary>
-        private static void RunWindow(Action<FormFirmwareTool> body)
-        {
-            FormFirmwareTool window = new FormFirmwareTool();
-            try
-            {
-                window.Show();
-                body(window);
-            }
-            finally
-            {
-                window.Close();
-                window.Dispose();
-            }
-        }
-
-        /// <summary>
-        /// Hands addresses to the window as its scan does when they answer ping, on a thread of
-        /// their own, and waits until their nodes are in the tree.
-        /// </summary>
-        private static void Detect(FormFirmwareTool window, params int[] numbers)
-        {
-            LinkedList<IPAddress> found = new LinkedList<IPAddress>(numbers.Select(StandInDevices.Address));
-            MethodInfo handler = typeof(FormFirmwareTool).GetMethod("deviceDetector_DevicesDetected", BindingFlags.NonPublic | BindingFlags.Instance);
-            Thread scan = new Thread(() => handler.Invoke(window, new object[] { null, new DevicesDetectedEventArgs(found) }));
-            scan.IsBackground = true;
-            scan.Start();
-            Assert.True(PumpUntil(() => !scan.IsAlive && numbers.All(n => Node(window, n) != null), 20));
-        }
-
-        private static PraxisDeviceNode Node(FormFirmwareTool window, int number)
-        {
-            TreeView tree = (TreeView)window.Controls.Find("treeViewDevices", true)[0];
-            return tree.Nodes.OfType<PraxisDeviceNode>().FirstOrDefault(n => n.DeviceNumber == number);
-        }
-
-        private static bool PumpUntil(Func<bool> condition, int seconds)
-        {
-            DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.Now > end)
-                {
-                    return false;
-                }
-                Application.DoEvents();
-                Thread.Sleep(50);
-            }
-            return true;
         }
 
         private static void TimeoutClose(int seconds, Func<Form> form)

@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
+using static FirmwareTool.Tests.TestWindow;
 
 using FirmwareTool.Export;
 using FirmwareTool.TFT_Logging;
@@ -41,7 +42,7 @@ namespace FirmwareTool.Tests
                 file[0x100 + 9 * records.Length + i] = 0xFF;
             }
             afterEnd.CopyTo(file, file.Length - afterEnd.Length);
-            ushort crc = ModbusCrc(file, 256);
+            ushort crc = Crc16(file, 256);
             file[200] = (byte)crc;
             file[201] = (byte)(crc >> 8);
             return file;
@@ -251,23 +252,6 @@ namespace FirmwareTool.Tests
             return sector;
         }
 
-        /// <summary>
-        /// CRC-16/MODBUS (poly 0xA001 reflected, init 0xFFFF) of data[start..].
-        /// </summary>
-        private static ushort ModbusCrc(byte[] data, int start)
-        {
-            ushort crc = 0xFFFF;
-            for (int i = start; i < data.Length; i++)
-            {
-                crc ^= data[i];
-                for (int bit = 0; bit < 8; bit++)
-                {
-                    crc = (crc & 1) != 0 ? (ushort)((crc >> 1) ^ 0xA001) : (ushort)(crc >> 1);
-                }
-            }
-            return crc;
-        }
-
         private static byte[] Ascii(string text)
         {
             return Encoding.ASCII.GetBytes(text);
@@ -299,25 +283,10 @@ namespace FirmwareTool.Tests
             return Directory.CreateDirectory(Path.Combine(_setupFolder, "XP", deviceFolderName)).FullName;
         }
 
-        private static T Find<T>(Control window, string name) where T : Control
-        {
-            return (T)window.Controls.Find(name, true)[0];
-        }
-
         private static FileExportNode FileNode(TreeView exportTree, string deviceFolderName, string fileName)
         {
             TreeNode deviceNode = exportTree.Nodes.Cast<TreeNode>().FirstOrDefault(n => n.Text == deviceFolderName);
             return deviceNode == null ? null : deviceNode.Nodes.Cast<FileExportNode>().FirstOrDefault(n => n.Text == fileName);
-        }
-
-        private static void PumpUntil(Func<bool> condition)
-        {
-            DateTime giveUp = DateTime.Now.AddSeconds(20);
-            while (!condition() && DateTime.Now < giveUp)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
         }
 
         /// <summary>
@@ -343,8 +312,8 @@ namespace FirmwareTool.Tests
                     .Invoke(mainWindow, new object[] { exportTree, new TreeViewEventArgs(node, TreeViewAction.ByMouse) });
             }
             Find<Button>(mainWindow, "buttonExport").PerformClick();
-            PumpUntil(() => node.ForeColor != Color.Black);
-            PumpUntil(() => Find<TextBox>(mainWindow, "textBoxStatus").Text.StartsWith("Export of file"));
+            PumpUntil(() => node.ForeColor != Color.Black, 20);
+            PumpUntil(() => Find<TextBox>(mainWindow, "textBoxStatus").Text.StartsWith("Export of file"), 20);
             return node;
         }
 
@@ -370,7 +339,7 @@ namespace FirmwareTool.Tests
                 Assert.Equal((int)FileExportNode.binaryTypeSignatures.TFT_LOG, FileNode(exportTree, "XP05", "LogXP05_20240306.bin").BinaryType);
 
                 File.Delete(logFile);
-                PumpUntil(() => FileNode(exportTree, "XP05", "LogXP05_20240306.bin") == null);
+                PumpUntil(() => FileNode(exportTree, "XP05", "LogXP05_20240306.bin") == null, 20);
                 Assert.Null(FileNode(exportTree, "XP05", "LogXP05_20240306.bin"));
                 Assert.NotNull(FileNode(exportTree, "XP05", "RetainXP05_20240306.BIN"));
                 mainWindow.Close();

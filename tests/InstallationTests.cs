@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
+using static FirmwareTool.Tests.TestWindow;
 
 using FirmwareTool.Device;
 using FirmwareTool.Installation;
@@ -386,22 +387,8 @@ namespace FirmwareTool.Tests
             {
                 data[i] = (byte)(i * 7 + parts[3] * 13 + binaryType.Length);
             }
-            BitConverter.GetBytes(CRC16(data, 256)).CopyTo(data, 200);
+            BitConverter.GetBytes(Crc16(data, 256)).CopyTo(data, 200);
             return data;
-        }
-
-        private static ushort CRC16(byte[] data, int start)
-        {
-            ushort crc = 0xFFFF;
-            for (int i = start; i < data.Length; i++)
-            {
-                crc ^= data[i];
-                for (int bit = 0; bit < 8; bit++)
-                {
-                    crc = (crc & 1) != 0 ? (ushort)((crc >> 1) ^ 0xA001) : (ushort)(crc >> 1);
-                }
-            }
-            return crc;
         }
 
         /// <summary>
@@ -421,11 +408,6 @@ namespace FirmwareTool.Tests
         {
             return (EthInfo_Collector)typeof(FormFirmwareTool)
                 .GetField("_infoCollector", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
-        }
-
-        private static T Find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true)[0];
         }
 
         /// <summary>
@@ -449,64 +431,10 @@ namespace FirmwareTool.Tests
             return message.Messages[ZalleLor_Global_DotNet.PAT_MSG_TYPE.MG_ES_MT_FILE_CRC].Data.Data;
         }
 
-        /// <summary>
-        /// Creates and shows the main window as Program.Main does, runs the body and closes it.
-        /// </summary>
-        private static void RunWindow(Action<FormFirmwareTool> body)
-        {
-            FormFirmwareTool window = new FormFirmwareTool();
-            try
-            {
-                window.Show();
-                body(window);
-            }
-            finally
-            {
-                window.Close();
-                window.Dispose();
-            }
-        }
-
-        /// <summary>
-        /// Hands the addresses to the window as its scan does, on a thread of its own, and waits
-        /// for their nodes.
-        /// </summary>
-        private static void Detect(FormFirmwareTool window, params int[] numbers)
-        {
-            LinkedList<IPAddress> found = new LinkedList<IPAddress>(numbers.Select(StandInDevices.Address));
-            MethodInfo handler = typeof(FormFirmwareTool).GetMethod("deviceDetector_DevicesDetected", BindingFlags.NonPublic | BindingFlags.Instance);
-            Thread scan = new Thread(() => handler.Invoke(window, new object[] { null, new DevicesDetectedEventArgs(found) }));
-            scan.IsBackground = true;
-            scan.Start();
-            Assert.True(PumpUntil(() => !scan.IsAlive && numbers.All(n => Node(window, n) != null), 20));
-            PumpUntil(() => false, 1);
-        }
-
-        private static PraxisDeviceNode Node(FormFirmwareTool window, int number)
-        {
-            TreeView tree = (TreeView)window.Controls.Find("treeViewDevices", true)[0];
-            return tree.Nodes.OfType<PraxisDeviceNode>().FirstOrDefault(n => n.DeviceNumber == number);
-        }
-
         private static void Click(Control parent, string name)
         {
             ((Button)parent.Controls.Find(name, true)[0]).PerformClick();
             Application.DoEvents();
-        }
-
-        private static bool PumpUntil(Func<bool> condition, int seconds)
-        {
-            DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.Now > end)
-                {
-                    return false;
-                }
-                Application.DoEvents();
-                Thread.Sleep(50);
-            }
-            return true;
         }
 
         #endregion

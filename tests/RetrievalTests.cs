@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
+using static FirmwareTool.Tests.TestWindow;
 
 namespace FirmwareTool.Tests
 {
@@ -227,26 +228,6 @@ namespace FirmwareTool.Tests
         private static Control Panel(FormFirmwareTool window)
         {
             return window.Controls.Find("userControlRetrieve", true)[0];
-        }
-
-        private static T Find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true)[0];
-        }
-
-        private static bool PumpUntil(Func<bool> condition, int seconds)
-        {
-            DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.Now > end)
-                {
-                    return false;
-                }
-                Application.DoEvents();
-                Thread.Sleep(50);
-            }
-            return true;
         }
     }
 }

@@ -200,12 +200,12 @@ namespace FirmwareTool
             {
                 // Counter to find where to insert into array
                 int valueAtCollectionCounter;
-                // The null check runs before the bounds check, so a full array throws
-                // IndexOutOfRangeException instead of ending the loop.
-                for (valueAtCollectionCounter = 0; collectionToAddTo[valueAtCollectionCounter] != null && valueAtCollectionCounter < maximumFileAssociations; valueAtCollectionCounter++) {}
+                // The bounds check comes first, so a full array ends the loop with the counter at
+                // 8.
+                for (valueAtCollectionCounter = 0; valueAtCollectionCounter < maximumFileAssociations && collectionToAddTo[valueAtCollectionCounter] != null; valueAtCollectionCounter++) {}
 
                 // Maximum number of files have already been associated, do not add and simply return
-                if (valueAtCollectionCounter + 1 == maximumFileAssociations - 1)
+                if (valueAtCollectionCounter + 1 > maximumFileAssociations)
                 {
                     return;
                 }

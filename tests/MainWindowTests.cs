@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -29,6 +30,30 @@ namespace FirmwareTool.Tests
                 Assert.Contains("XP - Processor", deviceTypes.Items.Cast<object>());
                 mainWindow.Close();
             }
+        }
+
+        /// <summary>
+        /// The catalogue keeps up to eight application files of a device, and skips a device
+        /// without product or hardware ID.
+        /// </summary>
+        [Fact]
+        public void CatalogueKeepsEightApplicationFiles()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(folder);
+            string applications = string.Concat(Enumerable.Range(1, 9).Select(i => "<application_file>APP" + i + ".BIN</application_file>\n"));
+            File.WriteAllText(folder + "catalogue.xml", "<device_configuration>\n<device_collection>\n"
+                + "<device>\n<idBlockProduct>XP</idBlockProduct>\n<idBlockHW>129</idBlockHW>\n<deviceType>XP</deviceType>\n"
+                + "<deviceFunction>Processor</deviceFunction>\n<files>\n" + applications + "</files>\n</device>\n"
+                + "<device>\n<idBlockProduct>TFT</idBlockProduct>\n<deviceType>TFT</deviceType>\n<deviceFunction>Display</deviceFunction>\n</device>\n"
+                + "</device_collection>\n</device_configuration>\n");
+
+            DeviceConfigurationExtractor catalogue = new DeviceConfigurationExtractor(folder, "catalogue.xml");
+            Assert.Equal(1, catalogue.PopulateDeviceInformation());
+
+            Assert.Equal(new[] { "XP - Processor" }, catalogue.GetDeviceFileInfoCollection());
+            Assert.Equal(Enumerable.Range(1, 8).Select(i => "APP" + i + ".BIN"), catalogue.GetDeviceTableCollection()["XP"].GetApplicationFiles());
+            Directory.Delete(folder, true);
         }
     }
 }

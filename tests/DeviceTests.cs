@@ -68,7 +68,7 @@ namespace FirmwareTool.Tests
                 ((Button)window.Controls.Find("buttonScan", true)[0]).PerformClick();
 
                 Assert.True(PumpUntil(() => Node(window, 5) != null && Node(window, 7) != null
-                    && Node(window, 5).ImageIndex == (int)ImgIndex.ONLINE && Node(window, 7).ImageIndex == (int)ImgIndex.ONLINE, 90));
+                    && Node(window, 5).ImageIndex == (int)ImgIndex.ONLINE && Node(window, 7).ImageIndex == (int)ImgIndex.ONLINE, 180));
                 Assert.Equal("XP - Processor", Node(window, 5).DeviceType);
                 Assert.Equal(8, Node(window, 5).Nodes.Count);
                 Assert.Equal("TFT - Display", Node(window, 7).DeviceType);

@@ -17,6 +17,13 @@ namespace FirmwareTool.Tests
     /// </summary>
     internal static class TestWindow
     {
+        static TestWindow()
+        {
+            // Jobs of earlier tests may still hold pool threads that the scan's and the status
+            // checker's pings need; Mono adds pool threads only slowly.
+            ThreadPool.SetMinThreads(100, 100);
+        }
+
         public static T Find<T>(Control parent, string name) where T : Control
         {
             return (T)parent.Controls.Find(name, true)[0];

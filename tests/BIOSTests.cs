@@ -105,29 +105,19 @@ namespace FirmwareTool.Tests
         /// </summary>
         private string SetupWithDevices(byte[][] biosFiles, params int[] numbers)
         {
-            string devices = "";
-            for (int i = 0; i < numbers.Length; i++)
+            for (int i = 0; i < numbers.Length && i < biosFiles.Length; i++)
             {
-                if (i < biosFiles.Length)
+                string deviceFolder = DeviceFolder(numbers[i]);
+                Directory.CreateDirectory(deviceFolder);
+                if (biosFiles[i] != null)
                 {
-                    string deviceFolder = DeviceFolder(numbers[i]);
-                    Directory.CreateDirectory(deviceFolder);
-                    if (biosFiles[i] != null)
-                    {
-                        File.WriteAllBytes(Path.Combine(deviceFolder, "bios.bin"), biosFiles[i]);
-                    }
-                    StandInDevices.Start(numbers[i], deviceFolder, "--type", "XP");
+                    File.WriteAllBytes(Path.Combine(deviceFolder, "bios.bin"), biosFiles[i]);
                 }
-                devices += "<device>\n<device_number>" + numbers[i] + "</device_number>\n<device_ip>198.18.1." + numbers[i]
-                    + "</device_ip>\n<device_productid>XP</device_productid>\n<language_pack>none</language_pack>\n"
-                    + "<checked>true</checked>\n<iom_collection>\n<iomodule>\n<iom_number>1</iom_number>\n<checked>false</checked>\n"
-                    + "<application>std</application>\n<check_ldr>false</check_ldr>\n<check_app>false</check_app>\n</iomodule>\n"
-                    + "</iom_collection>\n</device>\n";
+                StandInDevices.Start(numbers[i], deviceFolder, "--type", "XP");
             }
             string setupFolder = Path.Combine(_folder, "setup") + "/";
             Directory.CreateDirectory(setupFolder);
-            File.WriteAllText(setupFolder + "firmwaretool_sysconfig.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n"
-                + "<system_configurations>\n<system name=\"System\">\n" + devices + "</system>\n</system_configurations>\n");
+            WriteSysConfig(setupFolder, numbers);
             return setupFolder;
         }
 

@@ -57,25 +57,6 @@ namespace FirmwareTool.Tests
     [Collection("Devices")]
     public class RetrievalTests : IClassFixture<RetrievalFixture>
     {
-        private const string SysConfigDevice =
-@"    <device>
-      <device_number>{0}</device_number>
-      <device_ip>198.18.1.{0}</device_ip>
-      <device_productid>XP</device_productid>
-      <language_pack>none</language_pack>
-      <checked>true</checked>
-      <iom_collection>
-        <iomodule>
-          <iom_number>1</iom_number>
-          <checked>true</checked>
-          <application>std</application>
-          <check_ldr>true</check_ldr>
-          <check_app>true</check_app>
-        </iomodule>
-      </iom_collection>
-    </device>
-";
-
         private readonly RetrievalFixture _devices;
 
         public RetrievalTests(RetrievalFixture devices)
@@ -180,10 +161,7 @@ namespace FirmwareTool.Tests
         {
             string setupFolder = Path.Combine(Path.GetTempPath(), "fwt-retrieval-setup-" + Guid.NewGuid().ToString("N")) + "/";
             Directory.CreateDirectory(setupFolder);
-            File.WriteAllText(setupFolder + "firmwaretool_sysconfig.xml",
-                "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<system_configurations>\n  <system name=\"System\">\n"
-                + string.Concat(numbers.Select(n => string.Format(SysConfigDevice, n)))
-                + "  </system>\n</system_configurations>\n");
+            WriteSysConfig(setupFolder, numbers);
             FormFirmwareTool window = new FormFirmwareTool();
             try
             {

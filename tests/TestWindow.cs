@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
@@ -81,6 +82,21 @@ namespace FirmwareTool.Tests
             scan.Start();
             Assert.True(PumpUntil(() => !scan.IsAlive && numbers.All(n => Node(window, n) != null), 20));
             PumpUntil(() => false, 1);
+        }
+
+        /// <summary>
+        /// Writes a system configuration listing checked XP devices at their stand-in addresses,
+        /// each with one unchecked IO module, so choosing the setup folder shows them.
+        /// </summary>
+        public static void WriteSysConfig(string setupFolder, params int[] numbers)
+        {
+            string devices = string.Concat(numbers.Select(n => "<device>\n<device_number>" + n + "</device_number>\n<device_ip>"
+                + StandInDevices.Address(n) + "</device_ip>\n<device_productid>XP</device_productid>\n<language_pack>none</language_pack>\n"
+                + "<checked>true</checked>\n<iom_collection>\n<iomodule>\n<iom_number>1</iom_number>\n<checked>false</checked>\n"
+                + "<application>std</application>\n<check_ldr>false</check_ldr>\n<check_app>false</check_app>\n</iomodule>\n"
+                + "</iom_collection>\n</device>\n"));
+            File.WriteAllText(setupFolder + "firmwaretool_sysconfig.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n"
+                + "<system_configurations>\n<system name=\"System\">\n" + devices + "</system>\n</system_configurations>\n");
         }
 
         /// <summary>

@@ -390,7 +390,6 @@ namespace FirmwareTool
                 device.BIOSOptions.EdgePort = biosForm.EdgePortValue;
                 device.BIOSOptions.DebugMode = biosForm.DebugModeValue;
                 device.BIOSOptions.DebugPorts = biosForm.DebugPortsValue;
-                device.BIOSOptions.ProtectCopyCheck = biosForm.ProtectCopyCheckValue;
                 deviceList.AddLast(device);
             }
             string configFile = MyApp.strSetupFolder + "firmwaretool_sysconfig.xml";

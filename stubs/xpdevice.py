@@ -3,7 +3,8 @@
 
 It stands in for the real device, which cannot be had here. Started by stubs/xpdev-start.sh inside
 the stand-in network namespace, it binds its own address 198.18.1.N and does what the program
-expects of a device (wire format: the shared NOTES.md, section 2):
+expects of a device (wire format: the README's "Stand-in devices" section and the code it
+answers, EthInfo_Collector, PraxisUDP and TftpClient):
 
 - UDP 502: answers the status request (LIFECHECK, TYPE, TYPE_AND_CRC, APP_CRC, FILE_CRC,
   BSP_DETECTED_TYPE) to the source address and port of the request, and goes to its loader or

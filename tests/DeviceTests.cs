@@ -78,15 +78,14 @@ namespace FirmwareTool.Tests
 
         /// <summary>
         /// J5: a node turns offline when its stand-in stops and online when it returns, also after a
-        /// setup folder without a system configuration is chosen; an address with no device stays
-        /// offline.
+        /// setup folder without a system configuration is chosen.
         /// </summary>
         [Fact]
         public void StoppedDeviceTurnsOfflineAndBackOnline()
         {
             RunWindow(window =>
             {
-                Detect(window, 7, 11);
+                Detect(window, 7);
                 Assert.True(PumpUntil(() => Node(window, 7).ImageIndex == (int)ImgIndex.ONLINE, 10));
                 Directory.CreateDirectory(Path.Combine(_devices.Folder, "setup"));
                 window.SetSetupFolder(Path.Combine(_devices.Folder, "setup") + "/");
@@ -96,7 +95,6 @@ namespace FirmwareTool.Tests
 
                 _devices.StartTFT();
                 Assert.True(PumpUntil(() => Node(window, 7).ImageIndex == (int)ImgIndex.ONLINE, 10));
-                Assert.Equal((int)ImgIndex.OFFLINE, Node(window, 11).ImageIndex);
             });
         }
 

@@ -3,9 +3,10 @@
 # device) at 198.18.1.N. Makes, if missing, the network namespace "xpdev" with a veth pair whose
 # host side xpdev0 has 198.18.1.254/24 (an Ethernet-type interface, as GlobalApp.DoPingFunction
 # needs); gives the device its address inside the namespace and starts it there. Safe to run
-# again: a device already running under the same number is stopped first. Needs root.
+# again: a device already running under the same number is stopped first. Needs root. A stand-alone
+# panel started with --alias moves itself to 198.18.1.249 while in its loader.
 #
-#   stubs/xpdev-start.sh N [--folder DIR] [--type XP|TFT|...] [--io STD,SAB,...] [xpdevice.py options]
+#   stubs/xpdev-start.sh N [--folder DIR] [--type XP|TFT|...] [--io STD,SAB,...] [--alias] [xpdevice.py options]
 #
 # Stop with stubs/xpdev-stop.sh N (or with no number: all devices and the namespace).
 # Runtime files: /run/xpdev/N.pid, /run/xpdev/N.log.

@@ -1,8 +1,8 @@
 #!/usr/bin/env bash
 # Stand-in device network: stops stand-in devices started by stubs/xpdev-start.sh (stubs/xpdevice.py
-# stands in for the real device) and takes their addresses 198.18.1.N away, so they no longer
-# answer ping. With no number it stops every stand-in device and removes the namespace "xpdev" and
-# its veth pair. Safe to run again.
+# stands in for the real device) and takes their addresses 198.18.1.N away (and 198.18.1.249 from a
+# stand-alone panel started with --alias), so they no longer answer ping. With no number it stops
+# every stand-in device and removes the namespace "xpdev" and its veth pair. Safe to run again.
 #
 #   stubs/xpdev-stop.sh [N ...]
 set -u
@@ -10,17 +10,19 @@ ns=xpdev
 run=/run/xpdev
 
 stop_device() {
-    local n=$1 pid
+    local n=$1 pid alias=""
     if [ -f "$run/$n.pid" ]; then
         pid=$(cat "$run/$n.pid")
         # Only the process this script family started for device n.
         if grep -qa "xpdevice.py" "/proc/$pid/cmdline" 2>/dev/null; then
+            grep -qa -- "--alias" "/proc/$pid/cmdline" && alias=1
             kill "$pid" 2>/dev/null
             for _ in $(seq 50); do kill -0 "$pid" 2>/dev/null || break; sleep 0.1; done
         fi
         rm -f "$run/$n.pid"
     fi
     ip -n "$ns" addr del "198.18.1.$n/24" dev xpdev1 2>/dev/null
+    [ -n "$alias" ] && ip -n "$ns" addr del 198.18.1.249/24 dev xpdev1 2>/dev/null
     return 0
 }
 

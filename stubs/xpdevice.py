@@ -18,6 +18,9 @@ the newest files there whose ID block (0x58) names CPL-BL-ETH and CPL-FW; their 
 io<n>_cl.bin / io<n>_fw.bin. An empty folder first gets a loader and an application (and the IO
 modules' files) built for its type from the catalogue. Number, type and IO modules come from the
 command line or from the folder's .device.cfg (the command line wins and is saved there).
+
+With --alias (a stand-alone panel) the device, while in its loader, holds 198.18.1.249 in place of
+its own address (on the namespace's xpdev1) and answers ping, UDP 502 and TFTP only there.
 """
 import argparse
 import json
@@ -25,6 +28,7 @@ import os
 import signal
 import socket
 import struct
+import subprocess
 import sys
 import threading
 import time
@@ -50,6 +54,9 @@ SLOT_OF_NAME = {"bios.bin": "BIOS", "retain.bin": "RETAIN", "factory.bin": "FACT
 BSP_OF_HW = {129: (3, 1), 132: (4, 4), 136: (5, 8)}
 
 CONFIG_FILE = ".device.cfg"
+
+# The address a stand-alone panel answers at while in its loader (ParallelDeviceInstaller).
+ALIAS_ADDRESS = "198.18.1.249"
 
 
 def crc16(data):
@@ -236,7 +243,15 @@ class Device:
             self.in_loader = True
         elif kind == 0x02:
             self.in_loader = self.newest("APP") is None
+        self.place()
         print("device %d reset 0x%02x: now in %s" % (self.number, kind, "loader" if self.in_loader else "application"), flush=True)
+
+    def place(self):
+        """With --alias: the loader holds only the alias address, the application only its own."""
+        if self.cfg["alias"]:
+            held, dropped = (ALIAS_ADDRESS, self.address) if self.in_loader else (self.address, ALIAS_ADDRESS)
+            subprocess.run(["ip", "addr", "replace", held + "/24", "dev", "xpdev1"])
+            subprocess.run(["ip", "addr", "del", dropped + "/24", "dev", "xpdev1"], stderr=subprocess.DEVNULL)
 
     def serve_status(self, sock):
         while True:
@@ -255,11 +270,11 @@ class Device:
     def serve_tftp(self, sock):
         while True:
             packet, source = sock.recvfrom(2048)
-            threading.Thread(target=self.tftp_session, args=(packet, source), daemon=True).start()
+            threading.Thread(target=self.tftp_session, args=(packet, source, sock.getsockname()[0]), daemon=True).start()
 
-    def tftp_session(self, packet, client):
+    def tftp_session(self, packet, client, address):
         sock = socket.socket(socket.AF_INET, socket.SOCK_DGRAM)
-        sock.bind((self.address, 0))
+        sock.bind((address, 0))
         sock.settimeout(1.0)
         try:
             opcode = struct.unpack_from(">H", packet)[0]
@@ -349,15 +364,22 @@ class Device:
 
     # ---- running ----------------------------------------------------------------------------
     def run(self):
-        status_sock = socket.socket(socket.AF_INET, socket.SOCK_DGRAM)
-        status_sock.bind((self.address, 502))
-        tftp_sock = socket.socket(socket.AF_INET, socket.SOCK_DGRAM)
-        tftp_sock.bind((self.address, 69))
-        threading.Thread(target=self.serve_tftp, args=(tftp_sock,), daemon=True).start()
+        sockets = []
+        for address in [self.address] + ([ALIAS_ADDRESS] if self.cfg["alias"] else []):
+            for port in (502, 69):
+                sock = socket.socket(socket.AF_INET, socket.SOCK_DGRAM)
+                # IP_FREEBIND: the address the device does not hold now is bound all the same.
+                sock.setsockopt(socket.SOL_IP, 15, 1)
+                sock.bind((address, port))
+                sockets.append(sock)
+        for sock in sockets[1:]:
+            serve = self.serve_tftp if sock.getsockname()[1] == 69 else self.serve_status
+            threading.Thread(target=serve, args=(sock,), daemon=True).start()
+        self.place()
         print("device %d (%s, IO modules %s) ready at %s, folder %s, %s" % (
             self.number, self.product, ",".join(self.cfg["io"]) or "none", self.address, self.folder,
             "in loader" if self.in_loader else "in application"), flush=True)
-        self.serve_status(status_sock)
+        self.serve_status(sockets[0])
 
 
 def main():
@@ -373,6 +395,7 @@ def main():
     parser.add_argument("--bsp", help="processor code,board code,revision letter, e.g. 3,1,B")
     parser.add_argument("--loader", action="store_true", help="start in the loader")
     parser.add_argument("--mute", action="store_true", help="answer no status request (a hung device)")
+    parser.add_argument("--alias", action="store_true", help="a stand-alone panel: in its loader only at " + ALIAS_ADDRESS)
     args = parser.parse_args()
 
     folder = args.folder or "/tmp/xpdev/%d" % args.number
@@ -394,7 +417,7 @@ def main():
     with open(cfg_path, "w") as f:
         json.dump(cfg, f, indent=1)
     cfg.update(folder=folder, address=args.address or "198.18.1.%d" % args.number,
-               catalogue=args.catalogue, loader=args.loader, mute=args.mute)
+               catalogue=args.catalogue, loader=args.loader, mute=args.mute, alias=args.alias)
 
     signal.signal(signal.SIGTERM, lambda *_: sys.exit(0))
     Device(cfg).run()

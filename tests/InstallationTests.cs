@@ -16,7 +16,7 @@ using FirmwareTool.Installation;
 namespace FirmwareTool.Tests
 {
     /// <summary>
-    /// J9-J11 from the main window against stand-in devices 12-15, and the rules they rest on.
+    /// J9-J11 and J20 from the main window against stand-in devices 12-17, and the rules they rest on.
     /// Every test starts its devices in folders of its own under _folder.
     /// </summary>
     [Collection("Devices")]
@@ -79,6 +79,58 @@ namespace FirmwareTool.Tests
                 Assert.Equal(FirmwareChecker.GetFileCRC(firmware + "XP_FW.BIN"), BitConverter.ToUInt16(crcs, 4));
                 Assert.Equal(FirmwareChecker.GetFileCRC(setup + "XP/XP12/SetupXP12_20260101.BIN"), BitConverter.ToUInt16(crcs, 6));
                 Assert.Equal(System.Drawing.Color.Green, node.ForeColor);
+            });
+        }
+
+        /// <summary>
+        /// J20: stand-alone panels take their loader and application from the Stand-alone Firmware
+        /// Folder. Panel 16 receives them under their own names; panel 17, which answers only at
+        /// .249 while in its loader, is reached there and receives PANEL_BL.BIN and PANEL_FW.BIN.
+        /// Both end in their application, at their own number and address.
+        /// </summary>
+        [Fact]
+        public void StandAlonePanelsGetTheirFilesFromTheStandAloneFolder()
+        {
+            string panel = StartDevice(16, "--type", "WIPERS-CPL");
+            string aliased = StartDevice(17, "--type", "WIPERS-CPL", "--alias");
+            string standAlone = _folder + "/StandAlone/";
+            Write(standAlone + "WIPERS_BL.BIN", Image("CPL-BL-USB", "WIPERS-CPL", "1.0.0.5", 4));
+            Write(standAlone + "WIPERS_FW.BIN", Image("CPL-FW", "WIPERS-CPL", "2.1.0.9", 4));
+            Directory.CreateDirectory(_folder + "/setup");
+
+            RunWindow(window =>
+            {
+                window.SetSetupFolder(_folder + "/setup/");
+                window.SetFirmwareFolderStdAlone(standAlone);
+                Detect(window, 16, 17);
+                Assert.Equal("WIPERS-CPL - Window Wiper Panel", Node(window, 17).DeviceType);
+                foreach (int number in new[] { 16, 17 })
+                {
+                    Node(window, number).TreeView.SelectedNode = Node(window, number);
+                    Node(window, number).Checked = true;
+                    Click(window, "buttonSelectAll");
+                }
+                Assert.Equal("WIPERS_BL.BIN", Find<TextBox>(window, "textBoxLoader").Text);
+                Assert.Equal("WIPERS_FW.BIN", Find<ComboBox>(window, "comboBoxApplication").Text);
+                Click(window, "buttonInstall");
+
+                TextBox status = Find<TextBox>(window, "textBoxStatus");
+                Assert.True(PumpUntil(() => status.Text == "Installation successful.", 240), status.Text);
+                Assert.Equal(File.ReadAllBytes(standAlone + "WIPERS_BL.BIN"), File.ReadAllBytes(Path.Combine(panel, "WIPERS_BL.BIN")));
+                Assert.Equal(File.ReadAllBytes(standAlone + "WIPERS_FW.BIN"), File.ReadAllBytes(Path.Combine(panel, "WIPERS_FW.BIN")));
+                Assert.Equal(File.ReadAllBytes(standAlone + "WIPERS_BL.BIN"), File.ReadAllBytes(Path.Combine(aliased, "PANEL_BL.BIN")));
+                Assert.Equal(File.ReadAllBytes(standAlone + "WIPERS_FW.BIN"), File.ReadAllBytes(Path.Combine(aliased, "PANEL_FW.BIN")));
+                Assert.Equal(17, Node(window, 17).DeviceNumber);
+                Assert.Equal(StandInDevices.Address(17), Node(window, 17).IPAddress);
+                EthInfo_Collector collector = Collector(window);
+                foreach (int number in new[] { 16, 17 })
+                {
+                    // The loader flag of the TYPE reply: byte 4 of the short layout, bit 0 of byte 2 of the long one.
+                    ZalleLor_Global_DotNet.PraxisUDPMessage message = new ZalleLor_Global_DotNet.PraxisUDPMessage();
+                    Assert.True(PumpUntil(() => collector.GetDeviceInfo(StandInDevices.Address(number), message), 10));
+                    byte[] type = message.Messages[ZalleLor_Global_DotNet.PAT_MSG_TYPE.MG_ES_MT_TYPE].Data.Data;
+                    Assert.Equal(0, type.Length == 110 ? type[4] : type[2] & 1);
+                }
             });
         }
 

@@ -541,11 +541,13 @@ namespace FirmwareTool.Installation
                     {
                         // Panels of these types may answer only on the alias address .249 while in
                         // the loader. The node's number and address are overwritten here and stay
-                        // overwritten until the caller restores them from DeviceNumberConfig.
+                        // overwritten until the caller restores them from DeviceNumberConfig. The
+                        // collector is told of the alias so that its status replies are kept.
                         if (device.DeviceType.Contains("Fire Alarm Panel") || device.DeviceType.Contains("BNWAS Panel") || device.DeviceType.Contains("NaviLight Panel") || device.DeviceType.Contains("Window Wiper Panel") || device.DeviceType.Contains("16ch Alarm Panel"))
                         {
                             device.DeviceNumber = 249;
                             device.IPAddress = IPAddress.Parse(Settings.device_network + ".1.249");
+                            infoCollector.AddSingleIP(device.IPAddress);
                             result = XPPinger(device.IPAddress.ToString(), getInfoMaxTries);
                         }
                     }
@@ -679,6 +681,7 @@ namespace FirmwareTool.Installation
                         {
                             device.DeviceNumber = 249;
                             device.IPAddress = IPAddress.Parse(Settings.device_network + ".1.249");
+                            infoCollector.AddSingleIP(device.IPAddress);
                             result = XPPinger(device.IPAddress.ToString(), getInfoMaxTries);
                         }
                     }

@@ -789,6 +789,7 @@ namespace FirmwareTool.Installation
                         {
                             device.DeviceNumber = 249;
                             device.IPAddress = IPAddress.Parse(Settings.device_network + ".1.249");
+                            infoCollector.AddSingleIP(device.IPAddress);
                             for (int counter = 0; counter < 10 && result == 0 && _allowThread; counter++)
                             {
                                 result = XPPinger(device.IPAddress.ToString(), 3);

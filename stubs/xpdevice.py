@@ -364,22 +364,18 @@ class Device:
 
     # ---- running ----------------------------------------------------------------------------
     def run(self):
-        sockets = []
         for address in [self.address] + ([ALIAS_ADDRESS] if self.cfg["alias"] else []):
-            for port in (502, 69):
+            for port, serve in ((502, self.serve_status), (69, self.serve_tftp)):
                 sock = socket.socket(socket.AF_INET, socket.SOCK_DGRAM)
                 # IP_FREEBIND: the address the device does not hold now is bound all the same.
                 sock.setsockopt(socket.SOL_IP, 15, 1)
                 sock.bind((address, port))
-                sockets.append(sock)
-        for sock in sockets[1:]:
-            serve = self.serve_tftp if sock.getsockname()[1] == 69 else self.serve_status
-            threading.Thread(target=serve, args=(sock,), daemon=True).start()
+                threading.Thread(target=serve, args=(sock,), daemon=True).start()
         self.place()
         print("device %d (%s, IO modules %s) ready at %s, folder %s, %s" % (
             self.number, self.product, ",".join(self.cfg["io"]) or "none", self.address, self.folder,
             "in loader" if self.in_loader else "in application"), flush=True)
-        self.serve_status(sockets[0])
+        signal.pause()
 
 
 def main():

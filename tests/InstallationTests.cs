@@ -74,7 +74,7 @@ namespace FirmwareTool.Tests
                     Assert.Equal(File.ReadAllBytes(firmware + file), File.ReadAllBytes(Path.Combine(device, file)));
                 }
                 Assert.Equal(File.ReadAllBytes(setup + "XP/XP12/SetupXP12_20260101.BIN"), File.ReadAllBytes(Path.Combine(device, "SetupXP12_20260101.BIN")));
-                byte[] crcs = FileCRCs(window, 12);
+                byte[] crcs = Reply(window, 12, ZalleLor_Global_DotNet.PAT_MSG_TYPE.MG_ES_MT_FILE_CRC);
                 Assert.Equal(FirmwareChecker.GetFileCRC(firmware + "XP_BL.BIN"), BitConverter.ToUInt16(crcs, 2));
                 Assert.Equal(FirmwareChecker.GetFileCRC(firmware + "XP_FW.BIN"), BitConverter.ToUInt16(crcs, 4));
                 Assert.Equal(FirmwareChecker.GetFileCRC(setup + "XP/XP12/SetupXP12_20260101.BIN"), BitConverter.ToUInt16(crcs, 6));
@@ -122,13 +122,10 @@ namespace FirmwareTool.Tests
                 Assert.Equal(File.ReadAllBytes(standAlone + "WIPERS_FW.BIN"), File.ReadAllBytes(Path.Combine(aliased, "PANEL_FW.BIN")));
                 Assert.Equal(17, Node(window, 17).DeviceNumber);
                 Assert.Equal(StandInDevices.Address(17), Node(window, 17).IPAddress);
-                EthInfo_Collector collector = Collector(window);
                 foreach (int number in new[] { 16, 17 })
                 {
                     // The loader flag of the TYPE reply: byte 4 of the short layout, bit 0 of byte 2 of the long one.
-                    ZalleLor_Global_DotNet.PraxisUDPMessage message = new ZalleLor_Global_DotNet.PraxisUDPMessage();
-                    Assert.True(PumpUntil(() => collector.GetDeviceInfo(StandInDevices.Address(number), message), 10));
-                    byte[] type = message.Messages[ZalleLor_Global_DotNet.PAT_MSG_TYPE.MG_ES_MT_TYPE].Data.Data;
+                    byte[] type = Reply(window, number, ZalleLor_Global_DotNet.PAT_MSG_TYPE.MG_ES_MT_TYPE);
                     Assert.Equal(0, type.Length == 110 ? type[4] : type[2] & 1);
                 }
             });
@@ -473,14 +470,16 @@ namespace FirmwareTool.Tests
         }
 
         /// <summary>
-        /// The FILE_CRC reply the window's collector holds for the device.
+        /// The reply of the given type that the window's collector holds for the device.
         /// </summary>
-        private static byte[] FileCRCs(FormFirmwareTool window, int number)
+        private static byte[] Reply(FormFirmwareTool window, int number, ZalleLor_Global_DotNet.PAT_MSG_TYPE messageType)
         {
             EthInfo_Collector collector = Collector(window);
-            ZalleLor_Global_DotNet.PraxisUDPMessage message = new ZalleLor_Global_DotNet.PraxisUDPMessage();
-            Assert.True(PumpUntil(() => collector.GetDeviceInfo(StandInDevices.Address(number), message), 5));
-            return message.Messages[ZalleLor_Global_DotNet.PAT_MSG_TYPE.MG_ES_MT_FILE_CRC].Data.Data;
+            // The collector may cull its table between its check and its read, which leaves the
+            // message empty; such a read is tried again.
+            ZalleLor_Global_DotNet.PraxisUDPMessage message = null;
+            Assert.True(PumpUntil(() => collector.GetDeviceInfo(StandInDevices.Address(number), message = new ZalleLor_Global_DotNet.PraxisUDPMessage()) && message.Length > 7, 5));
+            return message.Messages[messageType].Data.Data;
         }
 
         private static void Click(Control parent, string name)

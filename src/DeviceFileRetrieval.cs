@@ -437,8 +437,8 @@ namespace FirmwareTool
         /// <returns></returns>
         bool LogFileMerge(string part1Location, string part2Location, string logFileDestination)
         {
-            FileStream part1Log;
-            FileStream part2Log;
+            FileStream part1Log = null;
+            FileStream part2Log = null;
             FileStream savedLog;
 
             const int seekPosition = 0;
@@ -461,6 +461,9 @@ namespace FirmwareTool
                     "not have sufficient read/write permissions.");
                 InvokeChangeControlText("Error accessing temporary files or creating log file. Application might " +
                     "not have sufficient read/write permissions.");
+                // Parts opened before the failure are closed, so the temporary files stay free.
+                if (part1Log != null) part1Log.Close();
+                if (part2Log != null) part2Log.Close();
 
                 return false;
             }

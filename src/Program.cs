@@ -57,10 +57,22 @@ namespace FirmwareTool
                 proc.UseShellExecute = true;
                 proc.FileName = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
                 proc.Verb = "runas"; // with UAC
-                // The restarted process receives the single argument "restart", which the loop
-                // above does not match.
+                // The restarted process receives "restart", which the loop above does not match,
+                // followed by this one's arguments, each quoted.
                 proc.Arguments = "restart"; // Elevates before restarting
-                System.Diagnostics.Process.Start(proc);
+                foreach ( string arg in Args )
+                {
+                    proc.Arguments += " \"" + arg + "\"";
+                }
+                // Declining the elevation prompt throws; this instance then exits all the same.
+                try
+                {
+                    System.Diagnostics.Process.Start(proc);
+                }
+                catch ( System.ComponentModel.Win32Exception e )
+                {
+                    Console.WriteLine(e.Message);
+                }
                 Application.Exit();
                 return;
             }

@@ -187,7 +187,15 @@ namespace FirmwareTool
         private void CheckBoxNoTriggerChange(ref CheckBox checkBoxToHandle, EventHandler checkBoxHandler, bool value)
         {
             // The handler is removed so the assignment does not reach it. Removing a handler that
-            // is not subscribed does nothing, and the handler is always re-added afterwards.
+            // is not subscribed does nothing, and the handler is always re-added afterwards. Off
+            // the UI thread all three steps are posted there together, so the posted change
+            // still runs without the handler.
+            if (checkBoxToHandle.InvokeRequired)
+            {
+                CheckBox checkBox = checkBoxToHandle;
+                checkBox.BeginInvoke((MethodInvoker)delegate { CheckBoxNoTriggerChange(ref checkBox, checkBoxHandler, value); });
+                return;
+            }
             checkBoxToHandle.CheckedChanged -= checkBoxHandler;
             InvokeCheckChange(checkBoxToHandle, value);
             checkBoxToHandle.CheckedChanged += checkBoxHandler;

@@ -240,6 +240,43 @@ namespace FirmwareTool.Tests
         }
 
         /// <summary>
+        /// J17 after the one-device read an OEM install makes first: Get BIOS still reads every
+        /// checked device, not only that one.
+        /// </summary>
+        [Fact]
+        public void GetBIOSAfterAOneDeviceReadReadsEveryCheckedDevice()
+        {
+            string setupFolder = SetupWithDevices(new[] { BiosFile(1, 2, 5, 1, 3, 1), BiosFile(0, 1, 2, 0, 0, 2) }, 31, 32);
+            RunWindow(setupFolder, window =>
+            {
+                Thread oneDevice = new Thread(() => FormFirmwareTool.MyApp.GetBIOSFile(31));
+                oneDevice.IsBackground = true;
+                oneDevice.Start();
+                Assert.True(PumpUntil(() => !oneDevice.IsAlive, 90));
+
+                Assert.Equal("All devices BIOS options successfully retrieved.", RunBIOSJob(window, "buttonGetBIOS", 90));
+                Assert.True(File.Exists(setupFolder + "XP/XP32/BIOSXP32_" + DateTime.Now.ToString("yyyyMMdd") + ".BIN"));
+            });
+        }
+
+        /// <summary>
+        /// J18 error path: a device whose every write of bios.bin fails (the stand-in writes
+        /// through .bios.bin.part, here a folder) fails Set BIOS, also on the retry, and turns red.
+        /// </summary>
+        [Fact]
+        public void SetBIOSFailsForADeviceThatTakesNoBiosFile()
+        {
+            string setupFolder = SetupWithDevices(new[] { BiosFile(1, 2, 5, 1, 3, 1) }, 33);
+            Directory.CreateDirectory(Path.Combine(DeviceFolder(33), ".bios.bin.part"));
+            RunWindow(setupFolder, window =>
+            {
+                Find<CheckBox>(window, "checkBoxNetworkSettings").Checked = true;
+                Assert.Equal("Failed to set device BIOS options.", RunBIOSJob(window, "buttonSetBIOS", 180));
+                Assert.Equal(System.Drawing.Color.Red, Node(window, 0).ForeColor);
+            });
+        }
+
+        /// <summary>
         /// J17 error paths: a device without bios.bin and a device that does not answer both fail
         /// and turn red, and the status says so.
         /// </summary>

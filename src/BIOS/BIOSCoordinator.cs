@@ -126,6 +126,7 @@ namespace FirmwareTool.BIOS
         {
             _continueThread = true;
             _setupFolder = setupFolder;
+            _XPNr = 0;
 
             String sMessage = @"Retrieving BIOS Options.";
             InvokeMethods.InvokeUpdateText(_textBoxStatus, sMessage);
@@ -186,6 +187,7 @@ namespace FirmwareTool.BIOS
         {
             _continueThread = true;
             _setupFolder = setupFolder;
+            _XPNr = 0;
 
             String sMessage;
             if (FormFirmwareTool.MyApp.iRetrieveBIOS == 1)
@@ -321,14 +323,14 @@ namespace FirmwareTool.BIOS
 
             //Send to all good lists.
             LinkedList<PraxisDeviceNode> completedReceive1;
-            LinkedList<PraxisDeviceNode> completedFileHandling1;
-            LinkedList<PraxisDeviceNode> completedSend1;
+            LinkedList<PraxisDeviceNode> completedFileHandling1 = new LinkedList<PraxisDeviceNode>();
+            LinkedList<PraxisDeviceNode> completedSend1 = new LinkedList<PraxisDeviceNode>();
             LinkedList<PraxisDeviceNode> completedReceive2;
-            LinkedList<PraxisDeviceNode> completedFileHandling2;
-            LinkedList<PraxisDeviceNode> completedSend2;
+            LinkedList<PraxisDeviceNode> completedFileHandling2 = new LinkedList<PraxisDeviceNode>();
+            LinkedList<PraxisDeviceNode> completedSend2 = new LinkedList<PraxisDeviceNode>();
             LinkedList<PraxisDeviceNode> completedReceive3;
-            LinkedList<PraxisDeviceNode> completedFileHandling3;
-            LinkedList<PraxisDeviceNode> completedSend3;
+            LinkedList<PraxisDeviceNode> completedFileHandling3 = new LinkedList<PraxisDeviceNode>();
+            LinkedList<PraxisDeviceNode> completedSend3 = new LinkedList<PraxisDeviceNode>();
 
             if (_continueThread == true)
             {
@@ -352,7 +354,9 @@ namespace FirmwareTool.BIOS
             }
             else
             {
-                return validNodesToInstall;
+                // After a stop the lists not yet handled count as failed, beside the failures
+                // of the lists handled before it.
+                completedReceive1 = validNodesToInstall1;
             }
 
             if (_continueThread == true)
@@ -377,7 +381,7 @@ namespace FirmwareTool.BIOS
             }
             else
             {
-                return validNodesToInstall;
+                completedReceive2 = validNodesToInstall2;
             }
 
             if (_continueThread == true)
@@ -402,7 +406,7 @@ namespace FirmwareTool.BIOS
             }
             else
             {
-                return validNodesToInstall;
+                completedReceive3 = validNodesToInstall3;
             }
 
             //Populate the return list.
@@ -713,6 +717,7 @@ namespace FirmwareTool.BIOS
                                 continue;
                             }
                     }
+                    counter++;
                 }  
             }
 

@@ -86,7 +86,8 @@ namespace FirmwareTool.BIOS
             {
                 if (!this._allowThread)
                 {
-                    return failedList;
+                    this._otherProcessStarted = false;
+                    return listToSend;
                 }
                 ThreadPool.QueueUserWorkItem(new WaitCallback(sender.Send), new object[] { setupFolder, forceLoader, autoRestart });
             }
@@ -98,7 +99,8 @@ namespace FirmwareTool.BIOS
             }
             if (!this._allowThread)
             {
-                return failedList;
+                this._otherProcessStarted = false;
+                return listToSend;
             }
             LinkedList<BIOSSendReceive.BIOSSender> retrySenders = new LinkedList<BIOSSendReceive.BIOSSender>();
             LinkedList<ManualResetEvent> retryDoneEvents = new LinkedList<ManualResetEvent>();
@@ -129,13 +131,27 @@ namespace FirmwareTool.BIOS
             {
                 if (!this._allowThread)
                 {
-                    return failedList;
+                    this._otherProcessStarted = false;
+                    return listToSend;
                 }
                 ThreadPool.QueueUserWorkItem(new WaitCallback(sender.Send), new object[] { setupFolder, forceLoader, autoRestart });
             }
             foreach (ManualResetEvent doneEvent in retryDoneEvents)
             {
                 doneEvent.WaitOne();
+            }
+            // Devices that failed the retry too, or could not be reached for it, are returned as
+            // failed and are not restarted below.
+            foreach (BIOSSendReceive.BIOSSender sender in retrySenders)
+            {
+                if (!sender.SuccessfulUpload)
+                {
+                    failedList.AddLast(sender.DeviceNode);
+                }
+            }
+            foreach (PraxisDeviceNode node in unreachableRetryList)
+            {
+                failedList.AddLast(node);
             }
             LinkedList<PraxisDeviceNode> restartList = new LinkedList<PraxisDeviceNode>();
             foreach (PraxisDeviceNode node in listToSend)
@@ -190,6 +206,7 @@ namespace FirmwareTool.BIOS
             {
                 if (!this._allowThread)
                 {
+                    this._otherProcessStarted = false;
                     return failedList;
                 }
                 ThreadPool.QueueUserWorkItem(new WaitCallback(receiver.Recieve), new object[] { setupFolder, forceLoader, autoRestart });
@@ -200,6 +217,7 @@ namespace FirmwareTool.BIOS
             }
             if (!this._allowThread)
             {
+                this._otherProcessStarted = false;
                 return failedList;
             }
             LinkedList<BIOSSendReceive.BIOSReciever> retryReceivers = new LinkedList<BIOSSendReceive.BIOSReciever>();
@@ -234,6 +252,7 @@ namespace FirmwareTool.BIOS
             {
                 if (!this._allowThread)
                 {
+                    this._otherProcessStarted = false;
                     return failedList;
                 }
                 ThreadPool.QueueUserWorkItem(new WaitCallback(receiver.Recieve), new object[] { setupFolder, forceLoader, autoRestart });
@@ -288,6 +307,7 @@ namespace FirmwareTool.BIOS
             {
                 if (!this._allowThread)
                 {
+                    this._otherProcessStarted = false;
                     return failedList;
                 }
                 ThreadPool.QueueUserWorkItem(new WaitCallback(receiver.Recieve), new object[] { setupFolder, false, false });
@@ -298,6 +318,7 @@ namespace FirmwareTool.BIOS
             }
             if (!this._allowThread)
             {
+                this._otherProcessStarted = false;
                 return failedList;
             }
             foreach (BIOSSendReceive.BIOSReciever receiver in receivers)
@@ -631,13 +652,14 @@ namespace FirmwareTool.BIOS
                 // setupFolder is joined with no separator, so it must end with one. For example,
                 // "C:\\Setup\\" with device 7 gives "C:\\Setup\\XP\\XP07".
                 string str2 = string.Concat(new string[] { setupFolder, "XP", "\\", "XP", str });
-                this.DeleteOldBIOSFiles(str2);
                 string[] strArrays = new string[] { "Retrieving BIOS file from device number: ", str, "." };
                 string str3 = string.Concat(strArrays);
                 Console.WriteLine(str3);
                 InvokeMethods.InvokeUpdateText(this._textBoxStatus, str3);
                 try
                 {
+                    // An old file that cannot be deleted fails this retrieve like a failed Get.
+                    this.DeleteOldBIOSFiles(str2);
                     if (!Directory.Exists(str2))
                     {
                         Directory.CreateDirectory(str2);

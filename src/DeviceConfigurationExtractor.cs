@@ -188,20 +188,21 @@ namespace FirmwareTool
                         case "idBlockHW":
                             {
                                 // Throws if the element text is not a valid integer, and the
-                                // exception ends the whole parse.
-                                int m_iIDBlockHW = xmlDeviceReader.ReadElementContentAsInt();
+                                // exception ends the whole parse. Read as a string, which stops on
+                                // the end tag, so the loop's Read reaches the next element.
+                                int m_iIDBlockHW = XmlConvert.ToInt32(xmlDeviceReader.ReadString());
                                 deviceToBeAdded.idBlockHW = m_iIDBlockHW;
                                 break;
                             }
                         case "ethIDHW":
                             {
-                                int ethIDHW = xmlDeviceReader.ReadElementContentAsInt();
+                                int ethIDHW = XmlConvert.ToInt32(xmlDeviceReader.ReadString());
                                 deviceToBeAdded.EthID_HW = ethIDHW;
                                 break;
                             }
                         case "ethIDSW":
                             {
-                                int ethIDSW = xmlDeviceReader.ReadElementContentAsInt();
+                                int ethIDSW = XmlConvert.ToInt32(xmlDeviceReader.ReadString());
                                 deviceToBeAdded.EthID_SW = ethIDSW;
                                 break;
                             }
@@ -224,7 +225,7 @@ namespace FirmwareTool
                             }
                         case "IOModule_Count":
                             {
-                                int numberofiomodules = xmlDeviceReader.ReadElementContentAsInt();
+                                int numberofiomodules = XmlConvert.ToInt32(xmlDeviceReader.ReadString());
                                 deviceToBeAdded.iomoduleCount = numberofiomodules;
                                 // Without an IOModule_Count element the value stays at the class
                                 // default of 8.
@@ -333,11 +334,11 @@ namespace FirmwareTool
                             break;
                     }
                 }
-                else
+                if (!xmlDeviceReader.IsStartElement() || xmlDeviceReader.IsEmptyElement)
                 {
-                    // Empty elements such as <retain_file/> never produce an end tag with
-                    // ReadString, so the flags are also set here when an end tag comes; some of
-                    // these flags have no start-tag case at all.
+                    // The flags are set here when an end tag comes, and for an empty element such
+                    // as <retain_file/>, which has none; some of these flags have no start-tag
+                    // case at all.
                     switch (xmlDeviceReader.Name.ToString())
                     {
                         case "setup_file":

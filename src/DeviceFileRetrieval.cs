@@ -705,8 +705,9 @@ namespace FirmwareTool
                     return null;
                 }
                 byte[] data0 = pmTYPE.Data.Data;
-                // A TYPE_AND_CRC payload shorter than 21 bytes gives a negative array size and
-                // throws here, because this is outside the try.
+                // A TYPE_AND_CRC payload shorter than 21 bytes holds no type data.
+                if (data0.Length < 21)
+                    return null;
                 data = new byte[data0.Length - 21];
                 for (int i = 0; i < data.Length; i++)
                     data[i] = data0[i + 21];

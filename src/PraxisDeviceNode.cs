@@ -165,11 +165,19 @@ namespace FirmwareTool
                  devInfo.iomoduleConfiguration.Length > 0 )
             {
                 // Node additions are also queued with BeginInvoke when off the UI thread, so
-                // Nodes.Count may still be short when SetIOMNodes reads it.
+                // SetIOMNodes is queued after them there, to read the nodes once they are added.
                 AddIOMNodes( devInfo.iomoduleCount );
                 // give some time to complete adding nodes
                 System.Threading.Thread.Sleep(100);
-                SetIOMNodes( iomConfigInfo ); // set the IOM configuration labels
+                if ( TreeView != null &&
+                     TreeView.InvokeRequired )
+                {
+                    TreeView.BeginInvoke( new Action<IOModuleConfigurationInformation>( SetIOMNodes ) , new object[] { iomConfigInfo } );
+                }
+                else
+                {
+                    SetIOMNodes( iomConfigInfo ); // set the IOM configuration labels
+                }
             }
 
             // Reset(clear) the labels in the forms related to this Device's type... 

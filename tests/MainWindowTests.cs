@@ -34,7 +34,8 @@ namespace FirmwareTool.Tests
 
         /// <summary>
         /// The catalogue keeps up to eight application files of a device, and skips a device
-        /// without product or hardware ID.
+        /// without product or hardware ID; elements with no whitespace between them and empty
+        /// ones such as &lt;retain_file/&gt; are read as the indented pairs are.
         /// </summary>
         [Fact]
         public void CatalogueKeepsEightApplicationFiles()
@@ -43,8 +44,8 @@ namespace FirmwareTool.Tests
             Directory.CreateDirectory(folder);
             string applications = string.Concat(Enumerable.Range(1, 9).Select(i => "<application_file>APP" + i + ".BIN</application_file>\n"));
             File.WriteAllText(folder + "catalogue.xml", "<device_configuration>\n<device_collection>\n"
-                + "<device>\n<idBlockProduct>XP</idBlockProduct>\n<idBlockHW>129</idBlockHW>\n<deviceType>XP</deviceType>\n"
-                + "<deviceFunction>Processor</deviceFunction>\n<files>\n" + applications + "</files>\n</device>\n"
+                + "<device>\n<idBlockProduct>XP</idBlockProduct>\n<idBlockHW>129</idBlockHW><ethIDHW>130</ethIDHW><deviceType>XP</deviceType>\n"
+                + "<deviceFunction>Processor</deviceFunction>\n<files>\n" + applications + "<retain_file/><log_file/></files>\n</device>\n"
                 + "<device>\n<idBlockProduct>TFT</idBlockProduct>\n<deviceType>TFT</deviceType>\n<deviceFunction>Display</deviceFunction>\n</device>\n"
                 + "</device_collection>\n</device_configuration>\n");
 
@@ -52,7 +53,10 @@ namespace FirmwareTool.Tests
             Assert.Equal(1, catalogue.PopulateDeviceInformation());
 
             Assert.Equal(new[] { "XP - Processor" }, catalogue.GetDeviceFileInfoCollection());
-            Assert.Equal(Enumerable.Range(1, 8).Select(i => "APP" + i + ".BIN"), catalogue.GetDeviceTableCollection()["XP"].GetApplicationFiles());
+            DeviceFileInformation xp = catalogue.GetDeviceTableCollection()["XP"];
+            Assert.Equal(Enumerable.Range(1, 8).Select(i => "APP" + i + ".BIN"), xp.GetApplicationFiles());
+            Assert.Equal(130, xp.EthID_HW);
+            Assert.True(xp.retainFile && xp.logFile);
             Directory.Delete(folder, true);
         }
     }

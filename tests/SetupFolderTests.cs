@@ -306,6 +306,41 @@ namespace FirmwareTool.Tests
         }
 
         /// <summary>
+        /// A configuration file written without whitespace between its elements loads as the
+        /// indented one does, and a device entry without a number, listed first with a module and
+        /// BIOS settings, is skipped without losing the devices after it.
+        /// </summary>
+        [Fact]
+        public void LoadReadsACompactFileAndSkipsAnIncompleteDevice()
+        {
+            string setupFolder = NewSetupFolder();
+            File.WriteAllText(setupFolder + "firmwaretool_sysconfig.xml", SysConfigThreeDevices);
+            string incomplete = "<device><device_ip>198.18.1.9</device_ip><iom_collection><iomodule><iom_number>1</iom_number></iomodule>"
+                + "</iom_collection><bios_settings><edgeport>1</edgeport></bios_settings></device>";
+            File.WriteAllText(setupFolder + "compact.xml", System.Text.RegularExpressions.Regex.Replace(SysConfigThreeDevices, @">\s+<", "><")
+                .Replace("<system name=\"System\">", "<system name=\"System\">" + incomplete));
+            using (FormFirmwareTool mainWindow = new FormFirmwareTool())
+            {
+                mainWindow.Show();
+                mainWindow.SetSetupFolder(setupFolder);
+                PraxisDeviceNode xp = Device(mainWindow, 0);
+                xp.Nodes[0].Checked = false;
+                xp.biosForm.EdgePortValue = 0;
+                xp.biosForm.DebugPortsValue = 0;
+                Device(mainWindow, 1).Checked = true;
+
+                LoadConfig(mainWindow, setupFolder + "compact.xml");
+
+                Assert.True(xp.Nodes[0].Checked);
+                Assert.False(xp.Nodes[1].Checked);
+                Assert.Equal(5, xp.biosForm.EdgePortValue);
+                Assert.Equal(3, xp.biosForm.DebugPortsValue);
+                Assert.False(Device(mainWindow, 1).Checked);
+                mainWindow.Close();
+            }
+        }
+
+        /// <summary>
         /// A missing or malformed configuration file loads nothing and leaves the tree as it was;
         /// without either file the setup folder gives no devices.
         /// </summary>

@@ -490,6 +490,10 @@ namespace FirmwareTool.BIOS
                     return null;
                 }
                 byte[] fullData = message.Data.Data;
+                if (fullData.Length < 21)
+                {
+                    return null;
+                }
                 data = new byte[fullData.Length - 21];
                 for (int i = 0; i < data.Length; i++)
                 {

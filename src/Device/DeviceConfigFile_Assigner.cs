@@ -138,8 +138,9 @@ namespace FirmwareTool.Device
                             deviceNode.installationForm.iomSetupFiles[iomNumber - 1].applicationFile = iomConfigInfo.CheckApp;
 
                             string iomConfigKey = iomConfigInfo.Application;
-                            // The name is upper-cased first, so the exact match and the STD/SAB
-                            // aliases below compare upper-case text only.
+                            // The name is upper-cased first, so the exact match and the aliases
+                            // below (STD or STANDARD, SAB or STANDALONE) compare upper-case text
+                            // only.
                             string iomConfigString = iomConfigKey == null ? null : iomConfigKey.ToUpper();
                             if (!string.IsNullOrEmpty(iomConfigString))
                             {
@@ -153,9 +154,9 @@ namespace FirmwareTool.Device
                                 }
                                 else
                                 {
-                                    if (iomConfigString == "STD")
+                                    if (iomConfigString == "STD" || iomConfigString == "STANDARD")
                                         lookupString = "Standard";
-                                    else if (iomConfigString == "SAB")
+                                    else if (iomConfigString == "SAB" || iomConfigString == "STANDALONE")
                                         lookupString = "Standalone";
                                     else
                                         lookupString = iomConfigString;

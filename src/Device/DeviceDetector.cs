@@ -68,7 +68,13 @@ namespace FirmwareTool.Device
         public int Subnet
         {
             get { return _subnet; }
-            set { _subnet = value; }
+            set
+            {
+                _subnet = value;
+                // A subnet probed for the first time gets its host list, which Probe reads.
+                if (_addressesToProbe[_subnet] == null)
+                    CreateProbeList();
+            }
         }
 
         public DeviceDetector() : this(1) { }

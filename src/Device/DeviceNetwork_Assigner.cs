@@ -149,8 +149,11 @@ namespace FirmwareTool.Device
                 // Extract TYPE_MSG_Data
                 byte[] MSG_Data = PMsg.Data.Data;
                 // In a type-and-CRC message the type data starts at byte 21; a 131-byte message
-                // yields 110 bytes. A message shorter than 21 bytes makes the length negative and
-                // throws.
+                // yields 110 bytes. A message shorter than 21 bytes holds no type data.
+                if (MSG_Data.Length < 21)
+                {
+                    return null;
+                }
                 TYPE_MSG_Data = new byte[MSG_Data.Length - 21];
                 for (int i = 0; i < TYPE_MSG_Data.Length; i++)
                 {

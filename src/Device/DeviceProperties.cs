@@ -18,16 +18,16 @@ namespace FirmwareTool.Device
         private volatile bool _continueCollection;
 
         /// <summary>
-        /// The title is set before InitializeComponent, which then overwrites it with "Device
-        /// Properties".
+        /// The title is set after InitializeComponent, which would otherwise overwrite it with
+        /// "Device Properties".
         /// </summary>
         public DeviceProperties(Dictionary<String, DeviceFileInformation> deviceTableCollection, PraxisDeviceNode nodeToHandle, EthInfo_Collector infoCollector)
         {
-            this.Text = "Device " + nodeToHandle.DeviceNumber.ToString() + " Properties.";
             _deviceNode = nodeToHandle;
             _infoCollector = infoCollector;
 
             InitializeComponent();
+            this.Text = "Device " + nodeToHandle.DeviceNumber.ToString() + " Properties.";
 
             userControlDevFileCRC1.DeviceNode = nodeToHandle;
             userControlDevFileCRC1.InitializeFileList();
@@ -155,6 +155,10 @@ namespace FirmwareTool.Device
 
                 // Extract TYPE_MSG_Data
                 byte[] MSG_Data = PMsg.Data.Data;
+                if (MSG_Data.Length < 21)
+                {
+                    return null;
+                }
                 TYPE_MSG_Data = new byte[MSG_Data.Length - 21];
                 for (int i = 0; i < TYPE_MSG_Data.Length; i++)
                 {

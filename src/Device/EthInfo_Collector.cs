@@ -105,6 +105,9 @@ namespace FirmwareTool.Device
                 this._lifeCheck.RequestStop();
             if (this._culler != null)
                 this._culler.RequestStop();
+            // Leaves the group CollectionStart joined, so that a later start can join it again.
+            this._udpClient.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.DropMembership,
+                new MulticastOption(System.Net.IPAddress.Parse("239.255.239.253"), this.GetHostIP()));
         }
 
         /// <summary>
@@ -119,6 +122,10 @@ namespace FirmwareTool.Device
         {
             if (this._infoTable.ContainsKey(ipToAdd) == true)
                 return false;
+
+            // Noted first, so that after the add the threads that ran start again.
+            bool lifeCheckRan = this._lifeCheckThread != null && this._lifeCheckThread.IsAlive;
+            bool cullerRan = this._cullerThread.IsAlive;
 
             // Make sure collection is stopped before adding to dictionary
             while ((this._lifeCheckThread != null && this._lifeCheckThread.IsAlive == true) || this._cullerThread.IsAlive == true || this._culler.ReadInProgress == true || this._culler.WriteinProgress == true)
@@ -156,6 +163,18 @@ namespace FirmwareTool.Device
                 if (this._lifeCheckerList.Contains(ipToAdd) == false)
                     this._lifeCheckerList.AddLast(ipToAdd);
             }
+            if (lifeCheckRan)
+            {
+                this._lifeCheckThread = new Thread(new ThreadStart(this._lifeCheck.DoWork));
+                this._lifeCheckThread.IsBackground = true;
+                this._lifeCheckThread.Start();
+            }
+            if (cullerRan)
+            {
+                this._cullerThread = new Thread(new ThreadStart(this._culler.DoWork));
+                this._cullerThread.IsBackground = true;
+                this._cullerThread.Start();
+            }
             // The fixed pause gives the new address time to reach the life-check list before the
             // caller goes on.
             Thread.Sleep(200);
@@ -169,11 +188,12 @@ namespace FirmwareTool.Device
                 try
                 {
                     // Lock the info table while the Ethernet driver adds the IP Address
-                    if (this._infoTable.ContainsKey(ipToAdd) == false)
+                    lock (this._infoTable)
                     {
-                        // The table is written here without taking its lock, while the culler and
-                        // the receive callback do lock it.
-                        this._infoTable.Add(ipToAdd, new byte[0]);
+                        if (this._infoTable.ContainsKey(ipToAdd) == false)
+                        {
+                            this._infoTable.Add(ipToAdd, new byte[0]);
+                        }
                     }
                     // Allow the tool to read from the info table and bring info
                     // back from devices
@@ -210,9 +230,12 @@ namespace FirmwareTool.Device
                 {
                     try
                     {
-                        if (this._infoTable.ContainsKey(ip) == false)
+                        lock (this._infoTable)
                         {
-                            this._infoTable.Add(ip, new byte[0]);
+                            if (this._infoTable.ContainsKey(ip) == false)
+                            {
+                                this._infoTable.Add(ip, new byte[0]);
+                            }
                         }
                         this._culler.WriteinProgress = false;
                         done = true;
@@ -247,7 +270,10 @@ namespace FirmwareTool.Device
                 return false;
             // The address is only removed from the info table. It stays in the life-check list, so
             // requests keep going to it, but its replies are no longer stored.
-            this._infoTable.Remove(ipToRemove);
+            lock (this._infoTable)
+            {
+                this._infoTable.Remove(ipToRemove);
+            }
             return true;
         }
 
@@ -455,6 +481,12 @@ namespace FirmwareTool.Device
         {
             this._udpClient = udpClient;
             this._lifeCheckerList = new LinkedList<IPAddress>();
+
+            // Start Culler, as the other constructor does
+            this._culler = new DataCull(this._infoTable);
+            this._cullerThread = new Thread(new ThreadStart(this._culler.DoWork));
+            this._cullerThread.IsBackground = true;
+            this._cullerThread.Start();
         }
 
         public EthInfo_Collector()
@@ -476,7 +508,7 @@ namespace FirmwareTool.Device
 
             // Start Culler
             this._culler = new DataCull(this._infoTable);
-            // The culler thread is started here, once, and is never restarted after a RequestStop.
+            // The culler thread is started here; AddIP, which stops it, starts it again.
             this._cullerThread = new Thread(new ThreadStart(this._culler.DoWork));
             this._cullerThread.IsBackground = true;
             this._cullerThread.Start();

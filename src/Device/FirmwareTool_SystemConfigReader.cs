@@ -248,9 +248,9 @@ namespace FirmwareTool.Device
                         // The number for the device
                         case "device_number":
                             {
-                                // ReadElementContentAsInt moves past the end tag, so the following
-                                // Read can skip a sibling that comes right after it.
-                                deviceNumber = xmlConfigReader.ReadElementContentAsInt();
+                                // Read as a string, which stops on the end tag as the other
+                                // elements do, so the following Read reaches the next sibling.
+                                deviceNumber = XmlConvert.ToInt32(xmlConfigReader.ReadString());
                                 break;
                             }
                         // The IP Address for the device
@@ -286,7 +286,7 @@ namespace FirmwareTool.Device
                             {
                                 // Needs "true"/"false" or "1"/"0" in XML boolean form; other text
                                 // throws.
-                                checkedState = xmlConfigReader.ReadElementContentAsBoolean();
+                                checkedState = XmlConvert.ToBoolean(xmlConfigReader.ReadString());
                                 break;
                             }
                         case "bios_settings":
@@ -304,12 +304,12 @@ namespace FirmwareTool.Device
                     if (deviceNumber != 0 && deviceIP != null && productType != null)
                     {
                         // If the required fields are missing, configDevice stays null, and
-                        // applying IOMs or BIOS options below throws.
+                        // the entry's IOMs and BIOS options are not applied.
                         configDevice = new SystemConfigDevice(deviceNumber, deviceIP,
                             productType, languagePack, checkedState);
 
                     }
-                    if (iomConfigCollection != null)
+                    if (iomConfigCollection != null && configDevice != null)
                     {
                         foreach (SystemConfigIOM iomConfig in iomConfigCollection)
                         {
@@ -327,7 +327,7 @@ namespace FirmwareTool.Device
                                 = iomConfig;
                         }
                     }
-                    if (biosOptions != null)
+                    if (biosOptions != null && configDevice != null)
                     {
                         // The options are copied field by field into the device's own BIOSOptions
                         // instance; ProtectCopyCheck is not copied.
@@ -359,17 +359,17 @@ namespace FirmwareTool.Device
                     {
                         case "networksettings":
                             {
-                                biosOptions.NetworkSettings = xmlConfigReader.ReadElementContentAsBoolean();
+                                biosOptions.NetworkSettings = XmlConvert.ToBoolean(xmlConfigReader.ReadString());
                                 break;
                             }
                         case "lcssupport":
                             {
-                                biosOptions.LCSSupport = xmlConfigReader.ReadElementContentAsBoolean();
+                                biosOptions.LCSSupport = XmlConvert.ToBoolean(xmlConfigReader.ReadString());
                                 break;
                             }
                         case "vlansupport":
                             {
-                                string value = xmlConfigReader.ReadElementContentAsString();
+                                string value = xmlConfigReader.ReadString();
                                 // Accepts either a byte number or an older true/false value, which
                                 // becomes 1 or 0.
                                 if (!byte.TryParse(value, out biosOptions.VLANPort))
@@ -382,17 +382,17 @@ namespace FirmwareTool.Device
                             {
                                 // Byte.Parse throws on text outside 0 to 255, and the exception
                                 // aborts the whole load.
-                                biosOptions.EdgePort = Byte.Parse(xmlConfigReader.ReadElementContentAsString());
+                                biosOptions.EdgePort = Byte.Parse(xmlConfigReader.ReadString());
                                 break;
                             }
                         case "debugmode":
                             {
-                                biosOptions.DebugMode = Byte.Parse(xmlConfigReader.ReadElementContentAsString());
+                                biosOptions.DebugMode = Byte.Parse(xmlConfigReader.ReadString());
                                 break;
                             }
                         case "debugports":
                             {
-                                biosOptions.DebugPorts = Byte.Parse(xmlConfigReader.ReadElementContentAsString());
+                                biosOptions.DebugPorts = Byte.Parse(xmlConfigReader.ReadString());
                                 break;
                             }
                             
@@ -483,29 +483,29 @@ namespace FirmwareTool.Device
                     {
                         case "iom_number":
                             {
-                                iomNumber = xmlConfigReader.ReadElementContentAsInt();
+                                iomNumber = XmlConvert.ToInt32(xmlConfigReader.ReadString());
                                 break;
                             }
                         case "checked":
                             {
-                                iisChecked = xmlConfigReader.ReadElementContentAsBoolean();
+                                iisChecked = XmlConvert.ToBoolean(xmlConfigReader.ReadString());
                                 break;
                             }
                         case "check_ldr":
                             {
-                                iis_Ldr = xmlConfigReader.ReadElementContentAsBoolean();
+                                iis_Ldr = XmlConvert.ToBoolean(xmlConfigReader.ReadString());
                                 break;
                             }
                         case "check_app":
                             {
-                                iis_App = xmlConfigReader.ReadElementContentAsBoolean();
+                                iis_App = XmlConvert.ToBoolean(xmlConfigReader.ReadString());
                                 break;
                             }
                         case "application":
                             {
                                 // Stored in upper case, while the writer saves it in lower case,
                                 // so round trips always come back upper case.
-                                application = xmlConfigReader.ReadElementContentAsString().ToUpper();
+                                application = xmlConfigReader.ReadString().ToUpper();
                                 break;
                             }
                     }

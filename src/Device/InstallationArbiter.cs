@@ -435,7 +435,10 @@ namespace FirmwareTool.Device
             //Expand node if iom is checked:
             foreach (TreeNode node in nodeToHandle.Nodes)
             {
-                if (node.Checked)
+                // Read from the module's form, which the check above follows: off the UI thread
+                // that check is only queued and Checked may still hold the old value.
+                IOMInstallationForm iomForm = ((PraxisIOMNode)node).installationForm;
+                if (iomForm.loaderFile || iomForm.applicationFile)
                 {
                     // The parent is expanded once when any module is checked, so the flagged
                     // modules show in the tree.

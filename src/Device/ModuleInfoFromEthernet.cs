@@ -39,9 +39,9 @@ namespace FirmwareTool.Device
 
         public void FromNetwork(byte[] Module, int Offset, UInt32 Size)
         {
-            // Cleared before the size check, so IsValid returns true even when the size matches
-            // neither layout and no field has been set.
-            m_nDummy = 0;           // Means Data integrity flag is 0 'normal'
+            // Marked not decoded until one of the two layouts below clears it, so IsValid is false
+            // for any other size.
+            m_nDummy = 0xFF;
 
             if (Size == 12)
             {

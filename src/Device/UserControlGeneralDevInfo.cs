@@ -439,14 +439,14 @@ namespace FirmwareTool.Device
 					versionInfo.MakeInvalid();
 					break;
 				}
-				if (!i_bDialog)
-				{
-					this.ver_FirmwareVersion = versionInfo;
-				}
 			}
 			else
 			{
 				versionInfo.MakeInvalid();
+			}
+			if (!i_bDialog)
+			{
+				this.ver_FirmwareVersion = versionInfo;
 			}
 			if (i_bDialog)
 			{
@@ -486,8 +486,12 @@ namespace FirmwareTool.Device
 					return null;
 				}
 				byte[] data = praxisMessage.Data.Data;
-				// The fallback payload must be at least 21 bytes long. A 47-byte payload gives a
-				// 26-byte result that starts at source byte 21.
+				// A fallback payload shorter than 21 bytes holds no type data. A 47-byte payload
+				// gives a 26-byte result that starts at source byte 21.
+				if (data.Length < 21)
+				{
+					return null;
+				}
 				array = new byte[data.Length - 21];
 				for (int i = 0; i < array.Length; i++)
 				{
@@ -513,11 +517,11 @@ namespace FirmwareTool.Device
 
 		private void UpdateText(Control controlToUpdate, string text)
 		{
-			// Off the UI thread the change is posted asynchronously. A later read of the label
-			// text may still see the old value.
+			// Off the UI thread the change is made there before this returns, so a later read of
+			// the label text, as HandleHWRevLabel's, sees it.
 			if (controlToUpdate.InvokeRequired)
 			{
-				controlToUpdate.BeginInvoke(new UserControlGeneralDevInfo.ChangeControlText(this.changeControlText), new object[]
+				controlToUpdate.Invoke(new UserControlGeneralDevInfo.ChangeControlText(this.changeControlText), new object[]
 				{
 					controlToUpdate,
 					text

@@ -445,8 +445,8 @@ namespace FirmwareTool
         }
 
         /// <summary>
-        /// Compares a prefix byte by byte, then requires a zero at position length+1, not at length
-        /// itself, unless that index is past the end of the buffer.
+        /// Compares a prefix byte by byte, then requires the zero that ends the name right after
+        /// it, unless the name fills the buffer.
         /// </summary>
         private static bool CheckIDStringType( String idStringTypeToCheck, byte[] bufferToCheckAgainst )
         {
@@ -459,11 +459,11 @@ namespace FirmwareTool
                     return false;
                 }
             }
-            if ( (i + 1) >= bufferToCheckAgainst.Length )
+            if ( i >= bufferToCheckAgainst.Length )
             {
                 return true;
             }
-            if ( bufferToCheckAgainst[i + 1] != (byte)0x00 )
+            if ( bufferToCheckAgainst[i] != (byte)0x00 )
             {
                 return false;
             }
@@ -472,8 +472,7 @@ namespace FirmwareTool
         }
 
         /// <summary>
-        /// Same rule as CheckIDStringType: prefix match plus a zero byte one position past the
-        /// name.
+        /// Same rule as CheckIDStringType: prefix match plus the zero byte that ends the name.
         /// </summary>
         private static bool CheckProductName( String productNameToCheck, byte[] bufferToCheckAgainst )
         {
@@ -485,11 +484,11 @@ namespace FirmwareTool
                     return false;
                 }
             }
-            if ( ( i + 1 ) >= bufferToCheckAgainst.Length )
+            if ( i >= bufferToCheckAgainst.Length )
             {
                 return true;
             }
-            if ( bufferToCheckAgainst[ i + 1 ] != ( byte ) 0x00 )
+            if ( bufferToCheckAgainst[ i ] != ( byte ) 0x00 )
             {
                 return false;
             }

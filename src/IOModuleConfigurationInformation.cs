@@ -36,9 +36,8 @@ namespace FirmwareTool
                //move through _iomCollection until find a blank "IOModuleFirmwareInfo"
                 int valueAtCollectionCounter = 0;
 
-                // Slots that are still empty hold null, so reaching one before the array is full
-                // throws a NullReferenceException on ApplicationFile, and a module with either
-                // file name missing counts as a free slot.
+                // Slots that are still empty hold a module with no file names, so the first one
+                // ends the loop, and a module with either file name missing counts as a free slot.
                 for (valueAtCollectionCounter = 0; valueAtCollectionCounter < 8 && _iomCollection[valueAtCollectionCounter].ApplicationFile != null && _iomCollection[valueAtCollectionCounter].LoaderFile != null; valueAtCollectionCounter++)
                 {
                     

@@ -132,6 +132,39 @@ namespace FirmwareTool.Tests
         }
 
         /// <summary>
+        /// J20 Stop: a panel stopped after it was reached at the .249 alias gets back its own
+        /// number and address once the run ends.
+        /// </summary>
+        [Fact]
+        public void StopAfterAPanelMovedToItsAliasGivesItBackItsAddress()
+        {
+            StartDevice(17, "--type", "WIPERS-CPL", "--alias");
+            string standAlone = _folder + "/StandAlone/";
+            Write(standAlone + "WIPERS_BL.BIN", Image("CPL-BL-USB", "WIPERS-CPL", "1.0.0.5", 4));
+            Write(standAlone + "WIPERS_FW.BIN", Image("CPL-FW", "WIPERS-CPL", "2.1.0.9", 4));
+            Directory.CreateDirectory(_folder + "/setup");
+
+            RunWindow(window =>
+            {
+                window.SetSetupFolder(_folder + "/setup/");
+                window.SetFirmwareFolderStdAlone(standAlone);
+                Detect(window, 17);
+                PraxisDeviceNode panel = Node(window, 17);
+                panel.TreeView.SelectedNode = panel;
+                panel.Checked = true;
+                Click(window, "buttonSelectAll");
+                Click(window, "buttonInstall");
+                Assert.True(PumpUntil(() => panel.DeviceNumber == 249, 60));
+                Click(window, "buttonStop");
+
+                TextBox status = Find<TextBox>(window, "textBoxStatus");
+                Assert.True(PumpUntil(() => status.Text == "Partial installation success." || status.Text == "Full installation failure.", 120), status.Text);
+                Assert.Equal(17, panel.DeviceNumber);
+                Assert.Equal(StandInDevices.Address(17), panel.IPAddress);
+            });
+        }
+
+        /// <summary>
         /// J9: the panel shows the files located for the selected device; after Select all, Flag
         /// needed files keeps only what differs from the device: the application whose CRC differs
         /// (and the setup file with it) on 13, nothing on 12, whose loader, application and IO
@@ -261,8 +294,47 @@ namespace FirmwareTool.Tests
         }
 
         /// <summary>
-        /// FirmwareChecker passes a file only with the expected binary type, product (not asked of
-        /// loaders), hardware (the EthID_HW bit or the whole idBlockHW) and CRC; a firmware folder
+        /// J11 Stop: a stop between an IO module's loader and its application leaves the module
+        /// red and ticked, to be installed again, with its application not sent.
+        /// </summary>
+        [Fact]
+        public void StopBetweenAModulesLoaderAndApplicationLeavesItToInstallAgain()
+        {
+            string device = StartDevice(12, "--type", "XP", "--io", "STD");
+            string firmware = _folder + "/Firmware/";
+            Write(firmware + "Loader-IOM.bin", Image("IOB-BL-CAN", "IOB", "1.0.0.5", 2));
+            Write(firmware + "IOB_STD.BIN", Image("IOB-FW", "IOB", "2.1.0.9", 2));
+            Directory.CreateDirectory(_folder + "/setup");
+            byte[] application = File.ReadAllBytes(Path.Combine(device, "io1_fw.bin"));
+
+            RunWindow(window =>
+            {
+                window.SetSetupFolder(_folder + "/setup/");
+                window.SetFirmwareFolder(firmware);
+                Detect(window, 12);
+                PraxisIOMNode module = (PraxisIOMNode)Node(window, 12).Nodes[0];
+                module.Checked = true;
+                module.installationForm.loaderFileName = "Loader-IOM.bin";
+                module.installationForm.applicationFileName = "IOB_STD.BIN";
+                module.installationForm.loaderFile = true;
+                module.installationForm.applicationFile = true;
+
+                Click(window, "buttonInstall");
+                TextBox status = Find<TextBox>(window, "textBoxStatus");
+                Assert.True(PumpUntil(() => status.Text == "Device 12 IOModule 1 loader successfully installed.", 150), status.Text);
+                Click(window, "buttonStop");
+                PumpUntil(() => false, 3);
+
+                Assert.Equal(System.Drawing.Color.Red, module.ForeColor);
+                Assert.True(module.Checked);
+                Assert.Equal(application, File.ReadAllBytes(Path.Combine(device, "io1_fw.bin")));
+            });
+        }
+
+        /// <summary>
+        /// FirmwareChecker passes a file only with the expected binary type and product (whole
+        /// names, not longer ones; the product is not asked of loaders), hardware (the EthID_HW
+        /// bit or the whole idBlockHW) and CRC; a firmware folder
         /// whose application fails its CRC offers no application, only the loader.
         /// </summary>
         [Fact]
@@ -273,6 +345,8 @@ namespace FirmwareTool.Tests
             Write(firmware + "word.bin", Image("CPL-FW", "XP", "2.1.0.9", 129));
             Write(firmware + "setup.bin", Image("CPL-SETUP", "XP", "2.1.0.9", 2));
             Write(firmware + "tft.bin", Image("CPL-FW", "TFT", "2.1.0.9", 2));
+            Write(firmware + "xpx.bin", Image("CPL-FW", "XPX", "2.1.0.9", 2));
+            Write(firmware + "fwx.bin", Image("CPL-FWX", "XP", "2.1.0.9", 2));
             Write(firmware + "hw.bin", Image("CPL-FW", "XP", "2.1.0.9", 4));
             Write(firmware + "XP_BL.BIN", Image("CPL-BL-ETH", "TFT", "1.0.0.5", 2));
             byte[] corrupt = Image("CPL-FW", "XP", "2.1.0.9", 2);
@@ -285,6 +359,8 @@ namespace FirmwareTool.Tests
             Assert.Equal(FirmwareChecker.FirmwareCheckResults.Passed, check("word.bin", FirmwareChecker.BinaryTypeSignatures.CPL_FW));
             Assert.Equal(FirmwareChecker.FirmwareCheckResults.FAILED_BinaryType, check("setup.bin", FirmwareChecker.BinaryTypeSignatures.CPL_FW));
             Assert.Equal(FirmwareChecker.FirmwareCheckResults.FAILED_IDProduct, check("tft.bin", FirmwareChecker.BinaryTypeSignatures.CPL_FW));
+            Assert.Equal(FirmwareChecker.FirmwareCheckResults.FAILED_IDProduct, check("xpx.bin", FirmwareChecker.BinaryTypeSignatures.CPL_FW));
+            Assert.Equal(FirmwareChecker.FirmwareCheckResults.FAILED_BinaryType, check("fwx.bin", FirmwareChecker.BinaryTypeSignatures.CPL_FW));
             Assert.Equal(FirmwareChecker.FirmwareCheckResults.FAILED_IDHWType, check("hw.bin", FirmwareChecker.BinaryTypeSignatures.CPL_FW));
             Assert.Equal(FirmwareChecker.FirmwareCheckResults.FAILED_CRC, check("XP_FW.BIN", FirmwareChecker.BinaryTypeSignatures.CPL_FW));
             Assert.Equal(FirmwareChecker.FirmwareCheckResults.Passed, check("XP_BL.BIN", FirmwareChecker.BinaryTypeSignatures.CPL_BL_ETH));
@@ -302,18 +378,29 @@ namespace FirmwareTool.Tests
         /// <summary>
         /// The TFT loader version gate: a loader-tft.bin at 2.24 is refused for a device whose
         /// loader is 2.5 (below 6.0.0.6-U09's 2.6), then, with --skip-6.0.0.6-u09, for being below
-        /// 6.0.1.11's 2.18; with --skip-6.0.1.11 as well it is installed.
+        /// 6.0.1.11's 2.18; with --skip-6.0.1.11 as well it is installed. A loader-xp4e.bin goes to
+        /// an XP whose loader is older than 2.17 (here 1.20) after loader-xp.bin.
         /// </summary>
         [Fact]
         public void LoaderVersionGateRefusesALoaderThatSkipsARelease()
         {
             string device = StartDevice(13, "--type", "TFT", "--loader-version", "2.5.0.0");
+            string xp = StartDevice(12, "--type", "XP", "--loader-version", "1.20.0.0");
             string firmware = _folder + "/Firmware/";
             Write(firmware + "loader-tft.bin", Image("CPL-BL-ETH", "TFT", "2.24.0.0", 256));
+            Write(firmware + "loader-xp.bin", Image("CPL-BL-ETH", "XP", "2.17.0.0", 2));
+            Write(firmware + "loader-xp4e.bin", Image("CPL-BL-ETH", "XP", "2.20.0.0", 2));
 
             RunWindow(window =>
             {
-                Detect(window, 13);
+                Detect(window, 13, 12);
+                PraxisDeviceNode xpNode = Node(window, 12);
+                xpNode.installationForm.loaderFile = true;
+                xpNode.installationForm.loaderFileName = firmware + "loader-xp4e.bin";
+                Assert.True(RunInstaller(window, xpNode));
+                Assert.Equal(File.ReadAllBytes(firmware + "loader-xp.bin"), File.ReadAllBytes(Path.Combine(xp, "loader-xp.bin")));
+                Assert.Equal(File.ReadAllBytes(firmware + "loader-xp4e.bin"), File.ReadAllBytes(Path.Combine(xp, "loader-xp4e.bin")));
+
                 PraxisDeviceNode node = Node(window, 13);
                 node.installationForm.loaderFile = true;
                 node.installationForm.loaderFileName = firmware + "loader-tft.bin";

@@ -136,21 +136,26 @@ namespace FirmwareTool.Tests
         }
 
         /// <summary>
-        /// A device that does not answer (no stand-in at 25) fails its file: all retrieves fail.
-        /// Only its retain file is asked for, as a log waits up to 90 ping rounds for a device.
+        /// A device that does not answer (no stand-in at 25) fails its file, and so does a retain
+        /// file that cannot be written (a folder of its name is in the way): all retrieves fail.
+        /// Only retain files are asked for, as a log waits up to 90 ping rounds for a device.
         /// </summary>
         [Fact]
-        public void DeviceThatDoesNotAnswerFails()
+        public void DeviceThatDoesNotAnswerOrFileThatCannotBeWrittenFails()
         {
-            RunWindow(new[] { 25 }, (window, setupFolder) =>
+            RunWindow(new[] { 25, 21 }, (window, setupFolder) =>
             {
                 PraxisDeviceNode silent = Select(window, 0);
                 Find<CheckBox>(Panel(window), "checkBoxRetBin").Checked = true;
+                PraxisDeviceNode blocked = Select(window, 1);
+                Find<CheckBox>(Panel(window), "checkBoxRetBin").Checked = true;
+                Directory.CreateDirectory(setupFolder + "XP/XP21/RetainXP21_" + DateTime.Now.ToString("yyyyMMdd") + ".BIN");
 
                 Retrieve(window, "All retrieves failed.");
 
                 Assert.Equal(2, silent.retrieveResultForm.retainBinFile);
                 Assert.Equal(System.Drawing.Color.Red, silent.ForeColor);
+                Assert.Equal(2, blocked.retrieveResultForm.retainBinFile);
             });
         }
 

@@ -57,8 +57,8 @@ namespace FirmwareTool.Installation
 
         /// <summary>
         /// The reported loader version is turned into a dotted string and the first two fields are
-        /// read from it. It returns true when both are at or below i_iVer1 and i_iVer2, so the
-        /// check is field by field and not a full ordered compare. When no loader is known,
+        /// read from it. It returns true when that version is at or below i_iVer1.i_iVer2, the
+        /// first field deciding unless it equals i_iVer1. When no loader is known,
         /// MakeInvalid is used and parsing may fail, which leaves fields at 0. In that case 0 &lt;=
         /// limit gives true, so an unknown version counts as needing the update.
         /// </summary>
@@ -116,7 +116,7 @@ namespace FirmwareTool.Installation
 
             if ((curVersion_1 >= 0) && (curVersion_1 <= i_iVer1))
             { // XP-Loader Version 
-                if ((curVersion_2 >= 0) && (curVersion_2 <= i_iVer2))
+                if ((curVersion_1 < i_iVer1) || ((curVersion_2 >= 0) && (curVersion_2 <= i_iVer2)))
                 { // XP-Loader Revision 
                     UpgradeNeeded = true;
                 }
@@ -138,7 +138,7 @@ namespace FirmwareTool.Installation
 
             if ((Ver1 >= 0) && (Ver1 <= i_Ver1))
             { // XP-Loader Version 
-                if ((Ver2 >= 0) && (Ver2 <= i_Ver2))
+                if ((Ver1 < i_Ver1) || ((Ver2 >= 0) && (Ver2 <= i_Ver2)))
                 { // XP-Loader Revision 
                     return true;
                 }

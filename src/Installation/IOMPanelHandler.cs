@@ -37,6 +37,9 @@ namespace FirmwareTool.Installation
         public TextBox TextBoxLoader;
         public ComboBox ComboBoxApplication;
 
+        // The application list as first populated, which each module shown starts from again.
+        private object[] _allApplications;
+
         /// <summary>
         /// Resets all values to a neutral state and turns all check boxes off without raising their
         /// handlers.
@@ -114,12 +117,21 @@ namespace FirmwareTool.Installation
         #region Combobox Control
         /// <summary>
         /// If the chosen app contains "IOBoards.bin", every other item is removed. Otherwise only
-        /// the exact "IOBoards.bin" entry is removed. Items are removed permanently from the combo
-        /// box, and the loop runs backwards so RemoveAt does not shift items not yet checked.
+        /// the exact "IOBoards.bin" entry is removed. The removals hold for the module shown only:
+        /// the box is filled with the whole list again first. The loop runs backwards so RemoveAt
+        /// does not shift items not yet checked.
         /// </summary>
         private void IOMAppComboBoxSelector( string iomApp )
         {
             if ( iomApp == null ) return;
+
+            if ( _allApplications == null )
+            {
+                _allApplications = new object[ ComboBoxApplication.Items.Count ];
+                ComboBoxApplication.Items.CopyTo( _allApplications , 0 );
+            }
+            ComboBoxApplication.Items.Clear();
+            ComboBoxApplication.Items.AddRange( _allApplications );
 
             for(int i = ComboBoxApplication.Items.Count - 1; i >= 0;i--)
             {
@@ -148,7 +160,8 @@ namespace FirmwareTool.Installation
                 }
             }
 
-            // Falls back to the first item. This throws if the removals above left the box empty.
+            // Falls back to the first item, if the removals above left one.
+            if ( ComboBoxApplication.Items.Count == 0 ) return;
             ComboBoxApplication.SelectedIndex = 0;
             InvokeMethods.InvokeUpdateSelectedIndex( ComboBoxApplication , 0 );
         }

@@ -100,13 +100,14 @@ namespace FirmwareTool.Installation
                         _progressBar.Maximum = 100;
                         // Step is integer-divided from a fixed maximum of 100. For example, 8
                         // files give a Step of 12, and 8 completions fill 96 of 100. The bar
-                        // therefore ends close to full rather than exactly at the end.
-                        _progressBar.Step = 100 / InstallFileNumber;
+                        // therefore ends close to full rather than exactly at the end. No file
+                        // (only IO modules without files) counts as one.
+                        _progressBar.Step = 100 / Math.Max(1, InstallFileNumber);
                     }));
                 else
                 {
                     _progressBar.Maximum = 100;
-                    _progressBar.Step = 100 / InstallFileNumber;
+                    _progressBar.Step = 100 / Math.Max(1, InstallFileNumber);
                 }
 
                 nonStartableDevices = HandleDeviceInstallation(forceLoader, autoRestart, isNonLoopMode);
@@ -140,9 +141,10 @@ namespace FirmwareTool.Installation
             }
             catch (Exception ex)
             {
-                // Any exception ends the run with only a console message. The status box keeps
-                // whatever text it last showed.
+                // Any exception ends the run, shown as a failure in the status box.
                 Console.WriteLine(ex.Message);
+                StatusBoxColorChange(failedUploadColor);
+                InvokeChangeControlText(_textBoxStatus, "Installation failed: " + ex.Message);
             }
         }
 

@@ -266,8 +266,8 @@ namespace FirmwareTool.Installation
                 // device's installation form is changed as a side effect of showing it.
                 string setupPath = nodeToHandle.installationForm.setupFileName;
 
-                //Profile Configuration Setup
-                if(bStandAlone)
+                //Profile Configuration Setup, for a setup file already chosen
+                if(bStandAlone && setupPath != null)
                 {
                     string ptn = @"\b\\w*\b";
                     string currCfgName = "";
@@ -344,8 +344,8 @@ namespace FirmwareTool.Installation
                 // runtime file name.
                 string firmWarePath = nodeToHandle.installationForm.p1131rFileName;
 
-                //1131 Runtime SPM/PMD Setup
-                if(bStandAlone)
+                //1131 Runtime SPM/PMD Setup, for a runtime file already chosen
+                if(bStandAlone && firmWarePath != null)
                 {
                     string ptn = @"\b\\w*\b";
                     string currFWName = "";

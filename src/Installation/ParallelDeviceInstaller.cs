@@ -56,12 +56,22 @@ namespace FirmwareTool.Installation
 
         /// <summary>
         /// This re-enables the stop flag, so it can be used after a RequestStop. It returns the
-        /// devices that never reported running the application within the time window.
+        /// devices that never reported running the application within the time window. Devices
+        /// reached at the .249 alias get back their configured number and address.
         /// </summary>
         public LinkedList<PraxisDeviceNode> CheckRestartToApplication(LinkedList<PraxisDeviceNode> listToRestart, FirmwareTool.Device.EthInfo_Collector infoCollector)
         {
             _allowThread = true;
-            return ResetDevicesTApplication(listToRestart, infoCollector);
+            LinkedList<PraxisDeviceNode> failedList = ResetDevicesTApplication(listToRestart, infoCollector);
+            foreach (PraxisDeviceNode device in listToRestart)
+            {
+                if (device.DeviceNumber != device.DeviceNumberConfig)
+                {
+                    device.DeviceNumber = device.DeviceNumberConfig;
+                    device.IPAddress = IPAddress.Parse(string.Format("{0}.1.{1}", Settings.device_network, device.DeviceNumber));
+                }
+            }
+            return failedList;
         }
 
         /// <summary>
@@ -121,9 +131,20 @@ namespace FirmwareTool.Installation
             foreach (DeviceInstaller deviceInstaller in deviceInstallers)
             {
                 // A stop request stops further queuing and returns only the loader failures
-                // collected so far. Installers already queued keep running.
+                // collected so far. Installers already queued keep running; those from this one
+                // on never run, so their events are set for RequestStop, which waits on them. The
+                // devices get back their configured number and address, as at the end below.
                 if (!_allowThread)
                 {
+                    for (LinkedListNode<DeviceInstaller> notQueued = deviceInstallers.Find(deviceInstaller); notQueued != null; notQueued = notQueued.Next)
+                    {
+                        notQueued.Value.DoneEvent.Set();
+                    }
+                    foreach (PraxisDeviceNode device in listToInstall)
+                    {
+                        device.DeviceNumber = device.DeviceNumberConfig;
+                        device.IPAddress = IPAddress.Parse(string.Format("{0}.1.{1}", Settings.device_network, device.DeviceNumber));
+                    }
                     return failedToInstall;
                 }
 
@@ -170,6 +191,11 @@ namespace FirmwareTool.Installation
 
             if (!_allowThread)
             {
+                foreach (PraxisDeviceNode device in listToInstall)
+                {
+                    device.DeviceNumber = device.DeviceNumberConfig;
+                    device.IPAddress = IPAddress.Parse(string.Format("{0}.1.{1}", Settings.device_network, device.DeviceNumber));
+                }
                 return failedToInstall;
             }
 
@@ -293,11 +319,15 @@ namespace FirmwareTool.Installation
             
             foreach (DeviceInstaller deviceInstaller in deviceInstallers)
             {
-                // Nodes that failed but are marked DoNoRetry are never retried and are not added
+                // Nodes that failed but are marked DoNoRetry are never retried; they go straight
                 // to the returned failure list.
                 if (!deviceInstaller.SuccesfulInstall && !deviceInstaller.DoNoRetry)
                 {
                     restartFailedList.AddLast(deviceInstaller.DeviceNode);
+                }
+                else if (!deviceInstaller.SuccesfulInstall)
+                {
+                    failedToInstall.AddLast(deviceInstaller.DeviceNode);
                 }
             }
 
@@ -380,8 +410,8 @@ namespace FirmwareTool.Installation
                     {
                         successfulInstalled.AddLast(deviceInstaller.DeviceNode);
                     } else {
-                        // Second-wave failures are added here and again in the loop below, so in
-                        // codebaking mode the returned list can contain the same node twice.
+                        // Second-wave failures are added here; the loop below leaves out those
+                        // already added, so no node is listed twice.
                         failedToInstall.AddLast(deviceInstaller.DeviceNode);
                     }
 
@@ -402,7 +432,7 @@ namespace FirmwareTool.Installation
             //insert second wave bad installed to final failed list
             foreach (DeviceInstaller deviceInstaller in secondWaveDeviceInstallers)
             {
-                if (!deviceInstaller.SuccesfulInstall)
+                if (!deviceInstaller.SuccesfulInstall && !failedToInstall.Contains(deviceInstaller.DeviceNode))
                 {
                     failedToInstall.AddLast(deviceInstaller.DeviceNode);
                 }
@@ -698,8 +728,8 @@ namespace FirmwareTool.Installation
 
                         if (gotDevice == true)
                         {
-                            // Status 0 here means running the application, which is only true for
-                            // the 28/42/126-byte layout; the other layout uses 0 for the loader.
+                            // Status 0 here means running the application, in both layouts (see
+                            // GetLoaderStatus, where 1 means the loader).
                             if (GetDeviceStatus(packet)==0) // evaluate xp 340 status
                             {
                                 readyList.AddLast(device);
@@ -860,15 +890,15 @@ namespace FirmwareTool.Installation
 
             int result;
             // The payload length selects the layout. For 14, 26, 38 and 110 bytes byte 4 holds the
-            // mode; for 28, 42 and 126 bytes only bit 0 of byte 2 does, and the meaning of 0 and 1
-            // differs between the two layouts.
+            // mode; for 28, 42 and 126 bytes only bit 0 of byte 2 does. In both, 0 is the
+            // application and 1 the loader.
             switch (data.Length)
             {
                 case 14:
                 case 26:
                 case 38:
                 case 110:
-                    result = data[4]; // app mode, 0=loader, 1-application
+                    result = data[4]; // app mode, 1=loader, 0-application
                     break;
                 case 28:
                 case 42:
@@ -958,7 +988,8 @@ namespace FirmwareTool.Installation
                 // The combined-with-CRC variant carries 21 leading bytes before the type payload;
                 // they are skipped so both variants yield the same layout. A payload of 35 bytes
                 // gives data of 14 bytes, which GetLoaderStatus and GetDeviceStatus then read the
-                // same way as the plain message.
+                // same way as the plain message. A shorter payload holds no type data.
+                if (data1.Length < 21) { return null; }
                 data = new byte[data1.Length - 21];
                 const int off = 21;
                 for (int i = 0; i < data.Length; i++) { data[i] = data1[i + off]; }

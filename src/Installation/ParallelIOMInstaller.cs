@@ -490,8 +490,11 @@ namespace FirmwareTool.Installation
 
                 // The TYPE_AND_CRC payload carries 21 leading bytes before the type data, which
                 // are dropped here so GetLoaderStatus sees the same layout as MG_ES_MT_TYPE. A
-                // payload of 30 bytes yields 9; one shorter than 21 bytes makes the array size
-                // negative and throws.
+                // payload of 30 bytes yields 9; one shorter than 21 bytes holds no type data.
+                if (dataNotStripped.Length < 21)
+                {
+                    return null;
+                }
                 MsgData = new byte[dataNotStripped.Length - 21];
                 for (int i = 0; i < MsgData.Length; i++)
                 {
@@ -585,6 +588,8 @@ namespace FirmwareTool.Installation
                 this._infoCollector = infoCollector;
                 this._mrEvent = mrEvent;
                 this._textBoxStatus = textBox;
+                // Set here and not when the worker starts, so a stop requested before then holds.
+                this._allowThread = true;
             }
 
             public void Install(Object threadContext)
@@ -620,10 +625,6 @@ namespace FirmwareTool.Installation
                 bool udpMsgStatus;
                 bool isStandAlone;
                 bool isTCPPanel;
-
-                // The flag is set again at the start, so a stop request made before this worker
-                // runs is lost for this device.
-                _allowThread = true;
 
                 for (int i = 0; i < nodeToUpload.Nodes.Count && _allowThread; i++)
                 {
@@ -755,8 +756,9 @@ namespace FirmwareTool.Installation
                 }
 
                 // The loader adds 1 and the application adds 1 only once it succeeds, so fewer
-                // than 2 means one of them failed or was skipped by a stop.
-                if (uploadResult < 2)    // Load or firmware upload failed
+                // than 2 means one of them failed; after a stop the uploaders return 1 without
+                // uploading, so a stopped module fails too.
+                if (uploadResult < 2 || _allowThread == false)    // Load or firmware upload failed
                 {
                     iomNodeToUpload.ForeColor = ParallelIOMInstaller.failedUploadColor;
                     return 0;

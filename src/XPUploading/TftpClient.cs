@@ -114,7 +114,7 @@ namespace XPUploading
 
                 Console.WriteLine("Error creating file.");
                 Console.WriteLine(e.Message);
-                return;
+                throw e;
             }
             
             var ep = new IPEndPoint(IPAddress.Parse(tftpServer), Port);
@@ -159,8 +159,10 @@ namespace XPUploading
                     throw new TFTPException(errorCode, msgStr);
                 }
 
-                // Block number is big-endian in bytes 2 and 3.
-                int rcvAckPkgNr = (rcvBuffer[2] << 8 & 0xFF00) | rcvBuffer[3];
+                // Block number is big-endian in bytes 2 and 3. An option acknowledgement, the
+                // server's answer when it takes the blksize option, counts as block 0, so it is
+                // acknowledged with ACK 0 below and the transfer goes on with block 1.
+                int rcvAckPkgNr = rcvBuffer[1] == (int)Opcodes.OAck ? 0 : (rcvBuffer[2] << 8 & 0xFF00) | rcvBuffer[3];
 
                 if (rcvAckPkgNr == ackPacketNr)
                 {
@@ -179,8 +181,8 @@ namespace XPUploading
                     }
                 }
                 // A packet shorter than a full block marks the end of the transfer, including a
-                // repeat of the last block.
-                if (bytesRecevied < blockSize + 4)
+                // repeat of the last block; an option acknowledgement is no block.
+                if (bytesRecevied < blockSize + 4 && rcvBuffer[1] != (int)Opcodes.OAck)
                 {
                     break;
                 }

@@ -139,9 +139,10 @@ namespace ZalleLor_Global_DotNet
                 // Each message starts with its own total length, low byte first, counting these
                 // bytes.
                 UInt16 length = (UInt16)(((UInt16)dataArray[i+1] << 8) | ((UInt16)dataArray[i]));
-                // A zero length would loop forever and an overlong one would read past the end, so
-                // parsing stops at the first such entry.
-                if (length == 0 || length > dataArray.Length - i)
+                // A length below the 4 header bytes would loop forever or give a message without
+                // its type, and an overlong one would read past the end, so parsing stops at the
+                // first such entry.
+                if (length < 4 || length > dataArray.Length - i)
                 {
                     break;
                 }

@@ -519,6 +519,25 @@ namespace FirmwareTool.Tests
         }
 
         /// <summary>
+        /// The TFT log setup keeps channel tags and units as 16-bit characters, low byte first: a
+        /// tag and a unit beyond Latin-1 read as written.
+        /// </summary>
+        [Fact]
+        public void TftLogSetupReadsSixteenBitTagsAndUnits()
+        {
+            byte[] setup = ExportTestFiles.TftSetup();
+            int channel1 = 2 * 5976 + 2 + 56;
+            Encoding.Unicode.GetBytes("\u0394P\0\0\0").CopyTo(setup, channel1 + 10);
+            Encoding.Unicode.GetBytes("k\u03A9\0").CopyTo(setup, channel1 + 32);
+            string logFile = Path.Combine(DeviceFolder("XP05"), "LogXP05_20240306.bin");
+            ExportTestFiles.WriteLog(logFile, setup, ExportTestFiles.Erased());
+
+            TFTLogSetup parsed = new TFTLogDataSet(logFile).CurrentLogSetup;
+            Assert.Equal("\u0394P", parsed.GetAssociatedTag(1));
+            Assert.Equal("k\u03A9", parsed.GetAssociatedEngUnit(1));
+        }
+
+        /// <summary>
         /// A log file cut short of a whole sector holds no log: its export fails, shown in red and
         /// in the status box, and writes no CSV.
         /// </summary>

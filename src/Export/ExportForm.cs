@@ -47,10 +47,6 @@ namespace FirmwareTool.Export
             }
         }
 
-        /// <summary>
-        /// This setter raises the target-changed event, not RetainCSVDestinationChanged, so
-        /// subscribers to the destination event are not notified.
-        /// </summary>
         public string RetainCSVDestination
         {
             get
@@ -60,7 +56,7 @@ namespace FirmwareTool.Export
             set
             {
                 _retainCSVDestination = value;
-                OnRetainCSVTargetChanged(EventArgs.Empty);
+                OnRetainCSVDestinationChanged(EventArgs.Empty);
             }
         }
 
@@ -90,9 +86,6 @@ namespace FirmwareTool.Export
             }
         }
 
-        /// <summary>
-        /// This setter raises RetainCSVDestinationChanged, not the log-file destination event.
-        /// </summary>
         public string LogFileCSVDestination
         {
             get
@@ -102,7 +95,7 @@ namespace FirmwareTool.Export
             set
             {
                 _logFileCSVDestination = value;
-                OnRetainCSVDestinationChanged(EventArgs.Empty);
+                OnLogFileCSVDestinationChanged(EventArgs.Empty);
             }
         }
 

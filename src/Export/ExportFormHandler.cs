@@ -38,18 +38,17 @@ namespace FirmwareTool.Export
         private static string GetFileNameFromPath(string retainFilePath)
         {
             string fileName = "";
-            // This compares a char with a string, so the test is always false and neither branch
-            // that trims the path ever runs. fileName is never assigned, so the method always
-            // returns "".
-            if (retainFilePath[retainFilePath.Length - 1].Equals("\\"))
+            // A trailing backslash is dropped, then the name after the last one is returned; a
+            // path with none gives "".
+            if (retainFilePath[retainFilePath.Length - 1].Equals('\\'))
             {
                 retainFilePath = retainFilePath.Remove(retainFilePath.Length - 1, 1);
             }
             for (int i = retainFilePath.Length - 1; i >= 0; i--)
             {
-                if (retainFilePath[i].Equals("\\"))
+                if (retainFilePath[i].Equals('\\'))
                 {
-                    retainFilePath = retainFilePath.Remove(i, retainFilePath.Length - 1 - i);
+                    fileName = retainFilePath.Remove(0, i + 1);
                     break;
                 }
             }

@@ -10,14 +10,19 @@ namespace FirmwareTool.Export
         private ExportForm _currentExportForm;
 
         /// <summary>
-        /// Each assignment adds both handlers again. A form that is assigned twice raises
-        /// UpdateInformation twice per change.
+        /// Each assignment moves both handlers from the form shown before to the new one, so each
+        /// change raises UpdateInformation once.
         /// </summary>
         public ExportForm CurrentExportForm
         {
             get { return _currentExportForm; }
             private set
             {
+                if (_currentExportForm != null)
+                {
+                    _currentExportForm.RetainCSVExportChanged -= CurrentExportForm_FormChanged;
+                    _currentExportForm.LogFileCSVExportChanged -= CurrentExportForm_FormChanged;
+                }
                 _currentExportForm = value;
                 if (_currentExportForm != null)
                 {

@@ -137,9 +137,8 @@ namespace FirmwareTool.TFT_Logging
                 // If the string is longer than 16 characters, it is trimmed.
                 if (newText.Length > MaxTextLength)
                 {
-                    // This trims from the front and keeps the last 16 characters, the same rule as
-                    // the 11-character label.
-                    _text = newText.Remove(0, newText.Length - MaxTextLength);
+                    // This keeps the first 16 characters, the same rule as the 11-character label.
+                    _text = newText.Substring(0, MaxTextLength);
                 }
                 else
                 {

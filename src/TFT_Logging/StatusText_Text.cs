@@ -23,7 +23,7 @@ namespace FirmwareTool.TFT_Logging
                 if (buffArray.Length > MaxTextLength)
                 {
                     _textArray = new ushort[MaxTextLength];
-                    buffArray.CopyTo(_textArray, 0);
+                    Array.Copy(buffArray, _textArray, MaxTextLength);
                 }
                 else
                 {
@@ -39,10 +39,10 @@ namespace FirmwareTool.TFT_Logging
             set
             {
                 string buffText = value;
-                // When too long, the start is dropped and the last 11 characters are kept.
+                // When too long, the end is cut off and the first 11 characters are kept.
                 if (buffText.Length > MaxTextLength)
                 {
-                    _text = buffText.Remove(0, buffText.Length - MaxTextLength);
+                    _text = buffText.Substring(0, MaxTextLength);
                 }
                 else
                 {

@@ -392,7 +392,7 @@ namespace FirmwareTool.TFT_Logging
             }
             for (int i = 0; i < textArray.Length; i++)
             {
-                textArray[i] = (ushort)((rawRows[i * 2 + 1] | rawRows[i * 2]));
+                textArray[i] = (ushort)((rawRows[i * 2 + 1] << 8) | rawRows[i * 2]);
             }
 
             retVal.TextArray = textArray;
@@ -412,7 +412,7 @@ namespace FirmwareTool.TFT_Logging
             }
             for (int i = 0; i < textArray.Length; i++)
             {
-                textArray[i] = (ushort)((rawRows[i * 2 + 1] | rawRows[i * 2]));
+                textArray[i] = (ushort)((rawRows[i * 2 + 1] << 8) | rawRows[i * 2]);
             }
 
             retVal.TextArray = textArray;

@@ -120,7 +120,10 @@ namespace FirmwareTool.TFT_Logging
             }
             catch
             {
+                // A truncated export is a failed one.
                 Console.WriteLine("Error parsing through log file");
+                currentStreamWriter.Close();
+                return 0;
             }
 
             currentStreamWriter.Close();
@@ -172,6 +175,8 @@ namespace FirmwareTool.TFT_Logging
             catch
             {
                 Console.WriteLine("Error Parsing through log file.");
+                currentStreamWriter.Close();
+                return 0;
             }
 
             currentStreamWriter.Close();
@@ -223,6 +228,8 @@ namespace FirmwareTool.TFT_Logging
             catch
             {
                 Console.WriteLine("Error Parsing through log file.");
+                currentStreamWriter.Close();
+                return 0;
             }
 
             currentStreamWriter.Close();

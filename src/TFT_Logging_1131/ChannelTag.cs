@@ -56,10 +56,9 @@ namespace FirmwareTool.TFT_Logging_1131
                 // If the string is longer than 11 characters, it is trimmed.
                 if (newText.Length > MaxTextLength)
                 {
-                    // This trims from the front and keeps the last 11 characters, e.g.
-                    // "ABCDEFGHIJKLM" becomes "CDEFGHIJKLM", while the array setter keeps the
-                    // first ones.
-                    _text = newText.Remove(0, newText.Length - MaxTextLength);
+                    // The first 11 characters are kept, e.g. "ABCDEFGHIJKLM" becomes
+                    // "ABCDEFGHIJK", as the array setter keeps the first ones.
+                    _text = newText.Substring(0, MaxTextLength);
                 }
                 else
                 {

@@ -54,9 +54,9 @@ namespace FirmwareTool.TFT_Logging_1131
 
                 if (valueToSet.Length > MaxTextLength)
                 {
-                    // This drops leading characters: a 60-character string keeps its last 50. A
-                    // null value throws at the Length check.
-                    _text = valueToSet.Remove(0, valueToSet.Length - MaxTextLength);
+                    // The end is cut off: a 60-character string keeps its first 50. A null value
+                    // throws at the Length check.
+                    _text = valueToSet.Substring(0, MaxTextLength);
                 }
                 else
                 {

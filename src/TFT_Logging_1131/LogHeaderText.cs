@@ -25,8 +25,8 @@ namespace FirmwareTool.TFT_Logging_1131
             {
                 var valueToSet = value;
 
-                // An oversized array keeps its first 16 bytes, whereas the Text setter keeps the
-                // last 16 characters.
+                // An oversized array keeps its first 16 bytes, as the Text setter keeps the first
+                // 16 characters.
                 if (valueToSet.Length > MaxTextLength)
                 {
                     // in this case, there are too many items and the end needs to be cut off
@@ -54,9 +54,9 @@ namespace FirmwareTool.TFT_Logging_1131
 
                 if (valueToSet.Length > MaxTextLength)
                 {
-                    // This drops leading characters: a 20-character string keeps its last 16. A
-                    // null value throws at the Length check.
-                    _text = valueToSet.Remove(0, valueToSet.Length - MaxTextLength);
+                    // The end is cut off: a 20-character string keeps its first 16. A null value
+                    // throws at the Length check.
+                    _text = valueToSet.Substring(0, MaxTextLength);
                 }
                 else
                 {

@@ -47,11 +47,11 @@ namespace FirmwareTool.TFT_Logging_1131
             get { return _count; }
             private set
             {
-                // CountChanged fires before ByteLength is updated, so a handler reading ByteLength
-                // sees the old value.
+                // ByteLength is updated before CountChanged fires, so a handler reading it sees the
+                // new value.
                 _count = value;
-                OnCountChanged(EventArgs.Empty);
                 ByteLength = _count * LoggingChannelInfo.ByteLength;
+                OnCountChanged(EventArgs.Empty);
             }
         }
 

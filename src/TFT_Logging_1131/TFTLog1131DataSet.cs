@@ -80,7 +80,8 @@ namespace FirmwareTool.TFT_Logging_1131
             long iStart = 80;
             int iRet = GetLogSetupVersion(ref logFileStream, iStart);
 
-            if (iRet > 2)
+            // Only versions 1 and 2 have a setup start point.
+            if (iRet > 2 || iRet < 1)
             {
                 logFileStream.Close();
                 return false;

@@ -115,9 +115,9 @@ namespace FirmwareTool.TFT_Logging_1131
 
             foreach (var memory in _logMemoryList)
             {
-                // Records are matched on Index, not by reference, so the first record with the
-                // same Index is returned even if it is a different object.
-                if (memory.Index == memoryToLocate.Index)
+                // Records are matched by reference, so a later record logged for the same Index
+                // gets its own position.
+                if (memory == memoryToLocate)
                 {
                     idxToReturn = idx;
                     break;

@@ -46,7 +46,11 @@ namespace FirmwareTool.TFT_Logging_1131
         public uint NumberOfItemsCount
         {
             get => _numberOfItemsCount;
-            set => _numberOfItemsCount = value;
+            set
+            {
+                _numberOfItemsCount = value;
+                OnNrOfItemsCountChanged(EventArgs.Empty);
+            }
         }
 
         /// <summary>

@@ -254,7 +254,9 @@ namespace FirmwareTool.Tests
 
         /// <summary>
         /// J11: one IO module chosen in the IO module panel (range 1 to 1, its application) is
-        /// installed after the devices as io1_cl.bin and io1_fw.bin and turns green.
+        /// installed after the devices as io1_cl.bin and io1_fw.bin and turns green. A stop between
+        /// the next module's loader and its application leaves that module red and ticked, to be
+        /// installed again, with its application not sent.
         /// </summary>
         [Fact]
         public void InstallPutsTheChosenIOModuleOnTheDevice()
@@ -290,44 +292,20 @@ namespace FirmwareTool.Tests
                 Assert.Equal(File.ReadAllBytes(firmware + "IOB_STD.BIN"), File.ReadAllBytes(Path.Combine(device, "io1_fw.bin")));
                 Assert.Equal(module2, File.ReadAllBytes(Path.Combine(device, "io2_fw.bin")));
                 Assert.Equal(System.Drawing.Color.Green, module.ForeColor);
-            });
-        }
 
-        /// <summary>
-        /// J11 Stop: a stop between an IO module's loader and its application leaves the module
-        /// red and ticked, to be installed again, with its application not sent.
-        /// </summary>
-        [Fact]
-        public void StopBetweenAModulesLoaderAndApplicationLeavesItToInstallAgain()
-        {
-            string device = StartDevice(12, "--type", "XP", "--io", "STD");
-            string firmware = _folder + "/Firmware/";
-            Write(firmware + "Loader-IOM.bin", Image("IOB-BL-CAN", "IOB", "1.0.0.5", 2));
-            Write(firmware + "IOB_STD.BIN", Image("IOB-FW", "IOB", "2.1.0.9", 2));
-            Directory.CreateDirectory(_folder + "/setup");
-            byte[] application = File.ReadAllBytes(Path.Combine(device, "io1_fw.bin"));
-
-            RunWindow(window =>
-            {
-                window.SetSetupFolder(_folder + "/setup/");
-                window.SetFirmwareFolder(firmware);
-                Detect(window, 12);
-                PraxisIOMNode module = (PraxisIOMNode)Node(window, 12).Nodes[0];
-                module.Checked = true;
-                module.installationForm.loaderFileName = "Loader-IOM.bin";
-                module.installationForm.applicationFileName = "IOB_STD.BIN";
-                module.installationForm.loaderFile = true;
-                module.installationForm.applicationFile = true;
-
+                PraxisIOMNode second = (PraxisIOMNode)module.NextNode;
+                second.Checked = true;
+                second.installationForm.loaderFileName = "Loader-IOM.bin";
+                second.installationForm.applicationFileName = "IOB_STD.BIN";
+                second.installationForm.loaderFile = true;
+                second.installationForm.applicationFile = true;
                 Click(window, "buttonInstall");
-                TextBox status = Find<TextBox>(window, "textBoxStatus");
-                Assert.True(PumpUntil(() => status.Text == "Device 12 IOModule 1 loader successfully installed.", 150), status.Text);
+                Assert.True(PumpUntil(() => status.Text == "Device 12 IOModule 2 loader successfully installed.", 150), status.Text);
                 Click(window, "buttonStop");
                 PumpUntil(() => false, 3);
-
-                Assert.Equal(System.Drawing.Color.Red, module.ForeColor);
-                Assert.True(module.Checked);
-                Assert.Equal(application, File.ReadAllBytes(Path.Combine(device, "io1_fw.bin")));
+                Assert.Equal(System.Drawing.Color.Red, second.ForeColor);
+                Assert.True(second.Checked);
+                Assert.Equal(module2, File.ReadAllBytes(Path.Combine(device, "io2_fw.bin")));
             });
         }
 

@@ -86,7 +86,8 @@ namespace FirmwareTool.Tests
         /// J20: stand-alone panels take their loader and application from the Stand-alone Firmware
         /// Folder. Panel 16 receives them under their own names; panel 17, which answers only at
         /// .249 while in its loader, is reached there and receives PANEL_BL.BIN and PANEL_FW.BIN.
-        /// Both end in their application, at their own number and address.
+        /// Both end in their application, at their own number and address. Panel 17, stopped in
+        /// a second run after it was reached at the alias, gets them back too.
         /// </summary>
         [Fact]
         public void StandAlonePanelsGetTheirFilesFromTheStandAloneFolder()
@@ -128,39 +129,19 @@ namespace FirmwareTool.Tests
                     byte[] type = Reply(window, number, ZalleLor_Global_DotNet.PAT_MSG_TYPE.MG_ES_MT_TYPE);
                     Assert.Equal(0, type.Length == 110 ? type[4] : type[2] & 1);
                 }
-            });
-        }
 
-        /// <summary>
-        /// J20 Stop: a panel stopped after it was reached at the .249 alias gets back its own
-        /// number and address once the run ends.
-        /// </summary>
-        [Fact]
-        public void StopAfterAPanelMovedToItsAliasGivesItBackItsAddress()
-        {
-            StartDevice(17, "--type", "WIPERS-CPL", "--alias");
-            string standAlone = _folder + "/StandAlone/";
-            Write(standAlone + "WIPERS_BL.BIN", Image("CPL-BL-USB", "WIPERS-CPL", "1.0.0.5", 4));
-            Write(standAlone + "WIPERS_FW.BIN", Image("CPL-FW", "WIPERS-CPL", "2.1.0.9", 4));
-            Directory.CreateDirectory(_folder + "/setup");
-
-            RunWindow(window =>
-            {
-                window.SetSetupFolder(_folder + "/setup/");
-                window.SetFirmwareFolderStdAlone(standAlone);
-                Detect(window, 17);
-                PraxisDeviceNode panel = Node(window, 17);
-                panel.TreeView.SelectedNode = panel;
-                panel.Checked = true;
+                PraxisDeviceNode aliasedNode = Node(window, 17);
+                Node(window, 16).Checked = false;
+                aliasedNode.TreeView.SelectedNode = aliasedNode;
+                aliasedNode.Checked = true;
                 Click(window, "buttonSelectAll");
+                status.Text = "";
                 Click(window, "buttonInstall");
-                Assert.True(PumpUntil(() => panel.DeviceNumber == 249, 60));
+                Assert.True(PumpUntil(() => aliasedNode.DeviceNumber == 249, 60));
                 Click(window, "buttonStop");
-
-                TextBox status = Find<TextBox>(window, "textBoxStatus");
                 Assert.True(PumpUntil(() => status.Text == "Partial installation success." || status.Text == "Full installation failure.", 120), status.Text);
-                Assert.Equal(17, panel.DeviceNumber);
-                Assert.Equal(StandInDevices.Address(17), panel.IPAddress);
+                Assert.Equal(17, aliasedNode.DeviceNumber);
+                Assert.Equal(StandInDevices.Address(17), aliasedNode.IPAddress);
             });
         }
 

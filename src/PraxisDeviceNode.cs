@@ -167,8 +167,6 @@ namespace FirmwareTool
                 // Node additions are also queued with BeginInvoke when off the UI thread, so
                 // SetIOMNodes is queued after them there, to read the nodes once they are added.
                 AddIOMNodes( devInfo.iomoduleCount );
-                // give some time to complete adding nodes
-                System.Threading.Thread.Sleep(100);
                 if ( TreeView != null &&
                      TreeView.InvokeRequired )
                 {

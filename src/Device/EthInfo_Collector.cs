@@ -82,9 +82,10 @@ namespace FirmwareTool.Device
             state.client = this._udpClient;
             // Begin to continually receive data in an async fasion
             IPAddress multicastAddress = System.Net.IPAddress.Parse("239.255.239.253");
-            // Joins the multicast group on the host address chosen by GetHostIP; if that returns
-            // null the join goes out on the default interface.
-            this._udpClient.JoinMulticastGroup(multicastAddress, this.GetHostIP());
+            // Joins the multicast group on the host address chosen by GetHostIP; the membership is
+            // kept, so that CollectionEnd leaves the group on the interface it was joined on.
+            this._membership = new MulticastOption(multicastAddress, this.GetHostIP());
+            this._udpClient.JoinMulticastGroup(multicastAddress, this._membership.LocalAddress);
             // Only one receive is outstanding at a time; each completion re-arms the next one
             // through WaitForData, so this call starts the chain.
             this._udpClient.BeginReceive(new AsyncCallback(this.ReceiveCallBack), state);
@@ -106,8 +107,7 @@ namespace FirmwareTool.Device
             if (this._culler != null)
                 this._culler.RequestStop();
             // Leaves the group CollectionStart joined, so that a later start can join it again.
-            this._udpClient.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.DropMembership,
-                new MulticastOption(System.Net.IPAddress.Parse("239.255.239.253"), this.GetHostIP()));
+            this._udpClient.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.DropMembership, this._membership);
         }
 
         /// <summary>
@@ -543,6 +543,8 @@ namespace FirmwareTool.Device
         private Byte[] ipaddress_found = new byte[4];
         private static IPAddress ipAddress_Found;
         private bool _IOServerRunning;
+        // The multicast group and interface CollectionStart joined.
+        private MulticastOption _membership;
     }
 
     //Used to ask each PAT responding with information for a time check reply

@@ -63,7 +63,16 @@ namespace FirmwareTool.Installation
         {
             _allowThread = true;
             LinkedList<PraxisDeviceNode> failedList = ResetDevicesTApplication(listToRestart, infoCollector);
-            foreach (PraxisDeviceNode device in listToRestart)
+            RestoreAliasedDevices(listToRestart);
+            return failedList;
+        }
+
+        /// <summary>
+        /// Gives the devices switched to the .249 alias back their configured number and address.
+        /// </summary>
+        private static void RestoreAliasedDevices(LinkedList<PraxisDeviceNode> deviceList)
+        {
+            foreach (PraxisDeviceNode device in deviceList)
             {
                 if (device.DeviceNumber != device.DeviceNumberConfig)
                 {
@@ -71,7 +80,6 @@ namespace FirmwareTool.Installation
                     device.IPAddress = IPAddress.Parse(string.Format("{0}.1.{1}", Settings.device_network, device.DeviceNumber));
                 }
             }
-            return failedList;
         }
 
         /// <summary>
@@ -133,18 +141,14 @@ namespace FirmwareTool.Installation
                 // A stop request stops further queuing and returns only the loader failures
                 // collected so far. Installers already queued keep running; those from this one
                 // on never run, so their events are set for RequestStop, which waits on them. The
-                // devices get back their configured number and address, as at the end below.
+                // devices reached at the .249 alias get back their configured number and address.
                 if (!_allowThread)
                 {
                     for (LinkedListNode<DeviceInstaller> notQueued = deviceInstallers.Find(deviceInstaller); notQueued != null; notQueued = notQueued.Next)
                     {
                         notQueued.Value.DoneEvent.Set();
                     }
-                    foreach (PraxisDeviceNode device in listToInstall)
-                    {
-                        device.DeviceNumber = device.DeviceNumberConfig;
-                        device.IPAddress = IPAddress.Parse(string.Format("{0}.1.{1}", Settings.device_network, device.DeviceNumber));
-                    }
+                    RestoreAliasedDevices(listToInstall);
                     return failedToInstall;
                 }
 
@@ -191,11 +195,7 @@ namespace FirmwareTool.Installation
 
             if (!_allowThread)
             {
-                foreach (PraxisDeviceNode device in listToInstall)
-                {
-                    device.DeviceNumber = device.DeviceNumberConfig;
-                    device.IPAddress = IPAddress.Parse(string.Format("{0}.1.{1}", Settings.device_network, device.DeviceNumber));
-                }
+                RestoreAliasedDevices(listToInstall);
                 return failedToInstall;
             }
 

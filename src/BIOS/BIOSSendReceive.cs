@@ -579,12 +579,12 @@ namespace FirmwareTool.BIOS
             /// </summary>
             public void Recieve(object threadContext)
             {
-                object[] objArrays = (object[])threadContext;
-                string item = (string)objArrays[0];
-                bool item1 = (bool)objArrays[1];
-                bool item2 = (bool)objArrays[2];
+                object[] threadArgs = (object[])threadContext;
+                string setupFolder = (string)threadArgs[0];
+                bool forceLoader = (bool)threadArgs[1];
+                bool autoRestart = (bool)threadArgs[2];
                 this._allowThread = true;
-                this.BIOSDownloadHandler(this.DeviceNode, item, item1, item2);
+                this.BIOSDownloadHandler(this.DeviceNode, setupFolder, forceLoader, autoRestart);
                 // Set after the handler returns, so the coordinator's WaitOne only ends once this
                 // device is finished.
                 this._doneEvent.Set();
@@ -597,30 +597,30 @@ namespace FirmwareTool.BIOS
 
             private void BIOSDownloadHandler(PraxisDeviceNode nodeToDownload, string setupFolder, bool forceLoader, bool autoRestart)
             {
-                string str = nodeToDownload.IPAddress.ToString();
-                TFTPClient tFTPClient = new TFTPClient(str);
-                int num = 120;
-                int num1 = 2;
-                int num2 = 0;
+                string ipAddress = nodeToDownload.IPAddress.ToString();
+                TFTPClient tftpClient = new TFTPClient(ipAddress);
+                int pingRounds = 120;
+                int pingTries = 2;
+                int pingResult = 0;
                 // Up to 120 rounds of 2 pings each, so a device can take several minutes to come
                 // back after its reset.
-                for (int i = 0; i < num && num2 == 0 && this._allowThread; i++)
+                for (int i = 0; i < pingRounds && pingResult == 0 && this._allowThread; i++)
                 {
-                    num2 = BIOSSendReceive.XPPinger(str, num1, this._textBoxStatus, i);
+                    pingResult = BIOSSendReceive.XPPinger(ipAddress, pingTries, this._textBoxStatus, i);
                 }
                 // When ping fails, SuccessfulRetrieve keeps its default of false, so the device is
                 // counted as failed.
-                if (num2 != 1)
+                if (pingResult != 1)
                 {
                     nodeToDownload.ForeColor = BIOSSendReceive.timeoutUploadColor;
-                    string str1 = string.Concat("No Update, Ping Error, No Communication With ", str);
-                    Console.WriteLine(str1);
-                    InvokeMethods.InvokeUpdateText(this._textBoxStatus, str1);
+                    string message = string.Concat("No Update, Ping Error, No Communication With ", ipAddress);
+                    Console.WriteLine(message);
+                    InvokeMethods.InvokeUpdateText(this._textBoxStatus, message);
                     return;
                 }
                 if (this._allowThread)
                 {
-                    this._successfulRetrieve = this.BIOSDownload(nodeToDownload, tFTPClient, setupFolder);
+                    this._successfulRetrieve = this.BIOSDownload(nodeToDownload, tftpClient, setupFolder);
                 }
             }
 
@@ -636,7 +636,7 @@ namespace FirmwareTool.BIOS
                     return;
                 }
                 FileInfo[] files = directoryInfo.GetFiles();
-                for (int i = 0; i < (int)files.Length; i++)
+                for (int i = 0; i < files.Length; i++)
                 {
                     FileInfo fileInfo = files[i];
                     if (fileInfo.Name.StartsWith("BIOSXP") && fileInfo.Name.EndsWith(".BIN"))
@@ -648,41 +648,38 @@ namespace FirmwareTool.BIOS
 
             private bool BIOSDownload(PraxisDeviceNode nodeToHandle, TFTPClient deviceTFTPClient, string setupFolder)
             {
-                string str = this.DeviceStringRepresentation(nodeToHandle);
+                string deviceString = this.DeviceStringRepresentation(nodeToHandle);
                 DateTime now = DateTime.Now;
                 // For device 7 this gives "BIOSXP07_" followed by today's date as yyyyMMdd and
                 // ".BIN".
-                string str1 = string.Concat("BIOSXP", str, "_", now.ToString("yyyyMMdd"), ".BIN");
+                string fileName = string.Concat("BIOSXP", deviceString, "_", now.ToString("yyyyMMdd"), ".BIN");
                 // setupFolder is joined with no separator, so it must end with one. For example,
                 // "C:\\Setup\\" with device 7 gives "C:\\Setup\\XP\\XP07".
-                string str2 = string.Concat(new string[] { setupFolder, "XP", "\\", "XP", str });
-                string[] strArrays = new string[] { "Retrieving BIOS file from device number: ", str, "." };
-                string str3 = string.Concat(strArrays);
-                Console.WriteLine(str3);
-                InvokeMethods.InvokeUpdateText(this._textBoxStatus, str3);
+                string fileDirectory = string.Concat(setupFolder, "XP", "\\", "XP", deviceString);
+                string startMessage = string.Concat("Retrieving BIOS file from device number: ", deviceString, ".");
+                Console.WriteLine(startMessage);
+                InvokeMethods.InvokeUpdateText(this._textBoxStatus, startMessage);
                 try
                 {
                     // An old file that cannot be deleted fails this retrieve like a failed Get.
-                    this.DeleteOldBIOSFiles(str2);
-                    if (!Directory.Exists(str2))
+                    this.DeleteOldBIOSFiles(fileDirectory);
+                    if (!Directory.Exists(fileDirectory))
                     {
-                        Directory.CreateDirectory(str2);
+                        Directory.CreateDirectory(fileDirectory);
                     }
-                    deviceTFTPClient.Get("bios.bin", string.Concat(str2, "\\", str1), 512);
+                    deviceTFTPClient.Get("bios.bin", string.Concat(fileDirectory, "\\", fileName), deviceTFTPBlockSize);
                     // The local path is recorded on the node only after Get completes without an
                     // exception.
-                    nodeToHandle.installationForm.biosFileName = string.Concat(str2, "\\", str1);
-                    string[] strArrays1 = new string[] { "Device ", str, " BIOS file retrieved." };
-                    string str4 = string.Concat(strArrays1);
-                    Console.WriteLine(str4);
-                    InvokeMethods.InvokeUpdateText(this._textBoxStatus, str4);
+                    nodeToHandle.installationForm.biosFileName = string.Concat(fileDirectory, "\\", fileName);
+                    string doneMessage = string.Concat("Device ", deviceString, " BIOS file retrieved.");
+                    Console.WriteLine(doneMessage);
+                    InvokeMethods.InvokeUpdateText(this._textBoxStatus, doneMessage);
                 }
                 catch
                 {
-                    string[] strArrays2 = new string[] { "Failed to retrieve BIOS file from device ", str, "." };
-                    string str5 = string.Concat(strArrays2);
-                    Console.WriteLine(str5);
-                    InvokeMethods.InvokeUpdateText(this._textBoxStatus, str5);
+                    string failMessage = string.Concat("Failed to retrieve BIOS file from device ", deviceString, ".");
+                    Console.WriteLine(failMessage);
+                    InvokeMethods.InvokeUpdateText(this._textBoxStatus, failMessage);
                     return false;
                 }
                 return true;
@@ -694,16 +691,16 @@ namespace FirmwareTool.BIOS
             /// </summary>
             private string DeviceStringRepresentation(PraxisDeviceNode nodeToHandle)
             {
-                string str = "";
+                string deviceString = "";
                 if (nodeToHandle.DeviceNumber >= 10)
                 {
-                    str = nodeToHandle.DeviceNumber.ToString();
+                    deviceString = nodeToHandle.DeviceNumber.ToString();
                 }
                 else
                 {
-                    str = string.Concat("0", nodeToHandle.DeviceNumber.ToString());
+                    deviceString = string.Concat("0", nodeToHandle.DeviceNumber.ToString());
                 }
-                return str;
+                return deviceString;
             }
         }
 
@@ -753,70 +750,67 @@ namespace FirmwareTool.BIOS
             /// </summary>
             public void Send(object threadContext)
             {
-                object[] objArrays = (object[])threadContext;
-                string item = (string)objArrays[0];
-                bool item1 = (bool)objArrays[1];
-                bool item2 = (bool)objArrays[2];
+                object[] threadArgs = (object[])threadContext;
+                string setupFolder = (string)threadArgs[0];
+                bool forceLoader = (bool)threadArgs[1];
+                bool autoRestart = (bool)threadArgs[2];
                 this._allowThread = true;
-                this.BIOSUploadHandler(this.DeviceNode, item, item1, item2);
+                this.BIOSUploadHandler(this.DeviceNode, setupFolder, forceLoader, autoRestart);
                 this._doneEvent.Set();
             }
 
             private void BIOSUploadHandler(PraxisDeviceNode nodeToUpload, string setupFolder, bool forceLoader, bool autoRestart)
             {
-                string str = nodeToUpload.IPAddress.ToString();
-                TFTPClient tFTPClient = new TFTPClient(str);
-                int num = 120;
-                int num1 = 2;
-                int num2 = 0;
-                for (int i = 0; i < num && num2 == 0 && this._allowThread; i++)
+                string ipAddress = nodeToUpload.IPAddress.ToString();
+                TFTPClient tftpClient = new TFTPClient(ipAddress);
+                int pingRounds = 120;
+                int pingTries = 2;
+                int pingResult = 0;
+                for (int i = 0; i < pingRounds && pingResult == 0 && this._allowThread; i++)
                 {
-                    num2 = BIOSSendReceive.XPPinger(str, num1, this._textBoxStatus, i);
+                    pingResult = BIOSSendReceive.XPPinger(ipAddress, pingTries, this._textBoxStatus, i);
                 }
                 // On ping failure SuccessfulUpload stays false, and Send then puts the device on
                 // the retry list.
-                if (num2 != 1)
+                if (pingResult != 1)
                 {
                     nodeToUpload.ForeColor = BIOSSendReceive.timeoutUploadColor;
-                    string str1 = string.Concat("No Update, Ping Error, No Communication With ", str);
-                    Console.WriteLine(str1);
-                    InvokeMethods.InvokeUpdateText(this._textBoxStatus, str1);
+                    string message = string.Concat("No Update, Ping Error, No Communication With ", ipAddress);
+                    Console.WriteLine(message);
+                    InvokeMethods.InvokeUpdateText(this._textBoxStatus, message);
                     return;
                 }
                 if (this._allowThread)
                 {
-                    this._successfulUpload = this.BIOSUpload(nodeToUpload, tFTPClient, setupFolder);
+                    this._successfulUpload = this.BIOSUpload(nodeToUpload, tftpClient, setupFolder);
                 }
             }
 
             private bool BIOSUpload(PraxisDeviceNode nodeToHandle, TFTPClient deviceTFTPClient, string setupFolder)
             {
-                string str = this.DeviceStringRepresentation(nodeToHandle);
+                string deviceString = this.DeviceStringRepresentation(nodeToHandle);
                 DateTime now = DateTime.Now;
                 // The upload reads the file carrying today's date in its name. A file retrieved on
                 // an earlier day is not found under this name.
-                string str1 = string.Concat("BIOSXP", str, "_", now.ToString("yyyyMMdd"), ".BIN");
-                string str2 = string.Concat(new string[] { setupFolder, "XP", "\\", "XP", str });
-                string[] strArrays = new string[] { "Sending BIOS file to device number: ", str, "." };
-                string str3 = string.Concat(strArrays);
-                Console.WriteLine(str3);
-                InvokeMethods.InvokeUpdateText(this._textBoxStatus, str3);
+                string fileName = string.Concat("BIOSXP", deviceString, "_", now.ToString("yyyyMMdd"), ".BIN");
+                string fileDirectory = string.Concat(setupFolder, "XP", "\\", "XP", deviceString);
+                string startMessage = string.Concat("Sending BIOS file to device number: ", deviceString, ".");
+                Console.WriteLine(startMessage);
+                InvokeMethods.InvokeUpdateText(this._textBoxStatus, startMessage);
                 try
                 {
                     // Sends the local file to the device as "bios.bin" with 512-byte blocks. Any
                     // exception counts as a failed upload.
-                    deviceTFTPClient.Put("bios.bin", string.Concat(str2, "\\", str1), 512);
-                    string[] strArrays1 = new string[] { "Device ", str, " BIOS file sent." };
-                    string str4 = string.Concat(strArrays1);
-                    Console.WriteLine(str4);
-                    InvokeMethods.InvokeUpdateText(this._textBoxStatus, str4);
+                    deviceTFTPClient.Put("bios.bin", string.Concat(fileDirectory, "\\", fileName), deviceTFTPBlockSize);
+                    string doneMessage = string.Concat("Device ", deviceString, " BIOS file sent.");
+                    Console.WriteLine(doneMessage);
+                    InvokeMethods.InvokeUpdateText(this._textBoxStatus, doneMessage);
                 }
                 catch
                 {
-                    string[] strArrays2 = new string[] { "Failed to send BIOS file to device ", str, "." };
-                    string str5 = string.Concat(strArrays2);
-                    Console.WriteLine(str5);
-                    InvokeMethods.InvokeUpdateText(this._textBoxStatus, str5);
+                    string failMessage = string.Concat("Failed to send BIOS file to device ", deviceString, ".");
+                    Console.WriteLine(failMessage);
+                    InvokeMethods.InvokeUpdateText(this._textBoxStatus, failMessage);
                     return false;
                 }
                 return true;
@@ -828,16 +822,16 @@ namespace FirmwareTool.BIOS
             /// </summary>
             private string DeviceStringRepresentation(PraxisDeviceNode nodeToHandle)
             {
-                string str = "";
+                string deviceString = "";
                 if (nodeToHandle.DeviceNumber >= 10)
                 {
-                    str = nodeToHandle.DeviceNumber.ToString();
+                    deviceString = nodeToHandle.DeviceNumber.ToString();
                 }
                 else
                 {
-                    str = string.Concat("0", nodeToHandle.DeviceNumber.ToString());
+                    deviceString = string.Concat("0", nodeToHandle.DeviceNumber.ToString());
                 }
-                return str;
+                return deviceString;
             }
         }
     }

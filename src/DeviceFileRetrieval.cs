@@ -155,7 +155,6 @@ namespace FirmwareTool
             string deviceIP = nodeToHandle.IPAddress.ToString();
 
             TFTPClient deviceTalker = new TFTPClient(deviceIP);
-            PraxisUDP deviceTalk = new PraxisUDP();
 
             Console.WriteLine("Retrieving files from Device Number: " + nodeToHandle.DeviceNumber.ToString());
             InvokeChangeControlText("Retrieving files from Device Number: " + nodeToHandle.DeviceNumber.ToString());
@@ -212,7 +211,7 @@ namespace FirmwareTool
                     }
 
                     deviceTFTP.Get("retain.bin", savedRetainBinaryFile, deviceTFTPBlockSize);
-                    nodeToHandle.retrieveResultForm.retainBinFile = 1;
+                    nodeToHandle.retrieveResultForm.retainBinFile = (int)DeviceRetrieveResultForm.RetrieveSuccess.Successful;
 
                     Console.WriteLine("Device " + nodeToHandle.DeviceNumber + " retain binary file successfully retrieved.");
                     InvokeChangeControlText(
@@ -220,7 +219,7 @@ namespace FirmwareTool
                 }
                 catch (Exception e)
                 {
-                    nodeToHandle.retrieveResultForm.retainBinFile = 2;
+                    nodeToHandle.retrieveResultForm.retainBinFile = (int)DeviceRetrieveResultForm.RetrieveSuccess.FailedAttempt;
 
                     Console.WriteLine(e.Message);
                     Console.WriteLine("Device " + nodeToHandle.DeviceNumber + " retain binary file retrieval failed.");
@@ -265,7 +264,7 @@ namespace FirmwareTool
                     }
 
                     deviceTFTP.Get("factory.bin", savedFactoryDefaultFile, deviceTFTPBlockSize);
-                    nodeToHandle.retrieveResultForm.FactoryDefaultFile = 1;
+                    nodeToHandle.retrieveResultForm.FactoryDefaultFile = (int)DeviceRetrieveResultForm.RetrieveSuccess.Successful;
 
                     Console.WriteLine("Device " + nodeToHandle.DeviceNumber + " Factory Defaults successfully retrieved.");
                     InvokeChangeControlText(
@@ -273,7 +272,7 @@ namespace FirmwareTool
                 }
                 catch (Exception e)
                 {
-                    nodeToHandle.retrieveResultForm.FactoryDefaultFile = 2;
+                    nodeToHandle.retrieveResultForm.FactoryDefaultFile = (int)DeviceRetrieveResultForm.RetrieveSuccess.FailedAttempt;
 
                     Console.WriteLine(e.Message);
                     Console.WriteLine("Device " + nodeToHandle.DeviceNumber + " Factory Defaults retrieval failed.");
@@ -371,7 +370,7 @@ namespace FirmwareTool
                 }
                 catch (Exception e)
                 {
-                    nodeToHandle.retrieveResultForm.logFile = 2;
+                    nodeToHandle.retrieveResultForm.logFile = (int)DeviceRetrieveResultForm.RetrieveSuccess.FailedAttempt;
 
                     Console.WriteLine(e.Message);
                     Console.WriteLine("Device " + deviceNumberString + " log file part 1 retrieval failed.");
@@ -386,7 +385,7 @@ namespace FirmwareTool
                 }
                 catch (Exception e)
                 {
-                    nodeToHandle.retrieveResultForm.logFile = 2;
+                    nodeToHandle.retrieveResultForm.logFile = (int)DeviceRetrieveResultForm.RetrieveSuccess.FailedAttempt;
 
                     Console.WriteLine(e.Message);
                     Console.WriteLine("Device " + deviceNumberString + " log file part 2 retrieval failed.");
@@ -414,7 +413,7 @@ namespace FirmwareTool
                     Console.WriteLine("Error in merging log file components.");
                     InvokeChangeControlText("Error in merging log file components.");
 
-                    nodeToHandle.retrieveResultForm.logFile = 2;
+                    nodeToHandle.retrieveResultForm.logFile = (int)DeviceRetrieveResultForm.RetrieveSuccess.FailedAttempt;
                     return 0;
                 }
 
@@ -422,7 +421,7 @@ namespace FirmwareTool
                 InvokeChangeControlText("Device " + deviceNumberString + " log file successfully retrieved.");
 
                 // Our form maintains a log result ENUM as it communicates with the main device form
-                nodeToHandle.retrieveResultForm.logFile = 1;
+                nodeToHandle.retrieveResultForm.logFile = (int)DeviceRetrieveResultForm.RetrieveSuccess.Successful;
 
             }
 
@@ -513,7 +512,7 @@ namespace FirmwareTool
             // A single Read is assumed to fill the buffer, and its return value is not checked.
             part1Log.Read(part1Buffer, 0, (int)part1Log.Length);
 
-            part2Log.Position = (long)seekPosition;
+            part2Log.Position = seekPosition;
             part2Log.Read(part2Buffer, 0, headerOffSet);
 
             _Log.Write(part1Buffer, 0, (int)part1Log.Length);
@@ -647,7 +646,7 @@ namespace FirmwareTool
                 case 110:				// MG-2050
                     // For these lengths the whole byte 4 must equal 1. Any other value, e.g. 3, is
                     // treated as not in loader.
-                    nLoaderStatus = (int)buffTYPE[4];
+                    nLoaderStatus = buffTYPE[4];
                     break;
 
                 case 28:				// MG-II ES 259
@@ -704,13 +703,13 @@ namespace FirmwareTool
                 {
                     return null;
                 }
-                byte[] data0 = pmTYPE.Data.Data;
+                byte[] fullData = pmTYPE.Data.Data;
                 // A TYPE_AND_CRC payload shorter than 21 bytes holds no type data.
-                if (data0.Length < 21)
+                if (fullData.Length < 21)
                     return null;
-                data = new byte[data0.Length - 21];
+                data = new byte[fullData.Length - 21];
                 for (int i = 0; i < data.Length; i++)
-                    data[i] = data0[i + 21];
+                    data[i] = fullData[i + 21];
             }
 
             return data;

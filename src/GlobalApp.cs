@@ -267,9 +267,9 @@ namespace FirmwareTool
         public bool CheckLocalIPv4(NetworkInterfaceType _type, string _sIPAddress)
         {
             string sIPnew = "";
-            string sIPTail = "";
+            string sIPLocalHead = "";
             string sIPHead = "";
-            string sIPReturn = "";
+            string sIPLocalPostfix = "";
             string sPostfix = "";
 
             // The head is computed before the re-entrancy check, but it is unused when the early
@@ -311,11 +311,10 @@ namespace FirmwareTool
                             {
                                 sIPnew = ip.Address.ToString();
 
-                                // sIPTail receives the head of the local address, and the last
-                                // octet goes into sIPReturn, which is not used.
-                                GetLeftAndRightString(sIPnew, ref sIPTail, ref sIPReturn, true); // Check last IP Octet only!!
+                                // The last octet goes into sIPLocalPostfix, which is not used.
+                                GetLeftAndRightString(sIPnew, ref sIPLocalHead, ref sIPLocalPostfix, true); // Check last IP Octet only!!
 
-                                if (sIPTail == sIPHead)
+                                if (sIPLocalHead == sIPHead)
                                 {
                                     retCheckLocalIPv4 = true;
                                     UpdatingLocalIPv4 = false;
@@ -390,14 +389,14 @@ namespace FirmwareTool
         }
 
         // Functions that handles Bios File handling
-        public void GetBIOS(string strFile)
+        public void GetBIOS(string i_strSetupFolder)
         {
-            _biosDirector.GetBIOS(strFile);
+            _biosDirector.GetBIOS(i_strSetupFolder);
         }
 
-        public void SetBIOS(string strFile, bool bValue1, bool bValue2)
+        public void SetBIOS(string i_strSetupFolder, bool i_bForceLoader, bool i_bAutoRestart)
         {
-            _biosDirector.SetBIOS(strFile, bValue1, bValue2);
+            _biosDirector.SetBIOS(i_strSetupFolder, i_bForceLoader, i_bAutoRestart);
         }
 
         /// <summary>
@@ -944,9 +943,7 @@ namespace FirmwareTool
         /// </summary>
         char GetDirectorySeparatorUsedInPath(string path)
         {
-            string sep;
-
-            sep = Path.AltDirectorySeparatorChar.ToString();
+            string sep = Path.AltDirectorySeparatorChar.ToString();
             if (path.Contains(sep)) return Path.AltDirectorySeparatorChar;
             return Path.DirectorySeparatorChar;
         }

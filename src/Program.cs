@@ -90,16 +90,14 @@ namespace FirmwareTool
 
         private static void GlobalUnhandledExceptionHandler( object sender , UnhandledExceptionEventArgs e )
         {
-            Exception err = null;
-            err = (Exception)e.ExceptionObject;
+            Exception err = (Exception)e.ExceptionObject;
 
             log4net.LogManager.GetLogger(typeof(FirmwareTool.Program)).Error(err.Message + "\n" + err.StackTrace);
         }
 
         private static void GlobalThreadExceptionHandler( object sender , System.Threading.ThreadExceptionEventArgs e )
         {
-            Exception err = null;
-            err = e.Exception;
+            Exception err = e.Exception;
             log4net.LogManager.GetLogger(typeof(FirmwareTool.Program)).Error(err.Message + "\n" + err.StackTrace);
         }
     }

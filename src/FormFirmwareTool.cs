@@ -603,8 +603,8 @@ namespace FirmwareTool
             _biosPanelHandler.DebugPortsGroup.optionCheckBoxes = new CheckBox[] { checkBoxDebugPortA, checkBoxDebugPortB, checkBoxDebugPortC, checkBoxDebugPortD };
             _biosPanelHandler.DebugPortsGroup.optionEventHandlers = new EventHandler[] { checkBoxDebugPort_CheckedChanged, checkBoxDebugPort_CheckedChanged, checkBoxDebugPort_CheckedChanged, checkBoxDebugPort_CheckedChanged };
 
-            _biosPanelHandler.ProcectCopyCheckPair.inputFileControl = comboBoxProtectCopy;
-            _biosPanelHandler.ProcectCopyCheckPair.parentPanel = panelProtectCopy;
+            _biosPanelHandler.ProtectCopyCheckPair.inputFileControl = comboBoxProtectCopy;
+            _biosPanelHandler.ProtectCopyCheckPair.parentPanel = panelProtectCopy;
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace FirmwareTool.BIOS {
         public EdgePortInputGroup EdgePortGroup;
         public BIOSInputGroup DebugModePair;
         public EdgePortInputGroup DebugPortsGroup;
-        public BIOSInputGroup ProcectCopyCheckPair;
+        public BIOSInputGroup ProtectCopyCheckPair;
 
         /// <summary>
         /// Network settings run first so that the panels are enabled or disabled before the
@@ -43,7 +43,7 @@ namespace FirmwareTool.BIOS {
             // result.
             DebugModePair.parentPanel.Enabled = true;
             DebugPortsGroup.parentPanel.Enabled = true;
-            ProcectCopyCheckPair.parentPanel.Enabled = true;
+            ProtectCopyCheckPair.parentPanel.Enabled = true;
         }
 
         /// <summary>
@@ -129,7 +129,7 @@ namespace FirmwareTool.BIOS {
 
         private void UpdateProtectCopyModeCtrls(DeviceBIOSForm biosForm)
         {
-            var cbox = ProcectCopyCheckPair.inputFileControl as System.Windows.Forms.ComboBox;
+            var cbox = ProtectCopyCheckPair.inputFileControl as System.Windows.Forms.ComboBox;
             // Only the value 1 maps to a named item. Every other value selects "None".
             var text = "None";
 

@@ -74,18 +74,18 @@ namespace FirmwareTool.Device
 			{
 				return;
 			}
-			byte[] tYPE_MSG_Data = this.GetTYPE_MSG_Data(patMSG);
+			byte[] typeMSGData = this.GetTYPE_MSG_Data(patMSG);
 			if (i_bDialog)
 			{
-				this.HandleDeviceLabel(tYPE_MSG_Data);
-				this.HandleLoaderModeLabel(tYPE_MSG_Data);
+				this.HandleDeviceLabel(typeMSGData);
+				this.HandleLoaderModeLabel(typeMSGData);
 			}
 			this.HandleHWRevLabel(patMSG, i_bDialog);
-			this.HandleLoaderVerLabel(tYPE_MSG_Data, i_bDialog);
-			this.HandleFirmwareVerLabel(tYPE_MSG_Data, i_bDialog);
+			this.HandleLoaderVerLabel(typeMSGData, i_bDialog);
+			this.HandleFirmwareVerLabel(typeMSGData, i_bDialog);
 			if (i_bDialog)
 			{
-				this.UpdateIOMCollection(tYPE_MSG_Data);
+				this.UpdateIOMCollection(typeMSGData);
 			}
 		}
 
@@ -112,27 +112,23 @@ namespace FirmwareTool.Device
 				// Payload length selects the layout. For 14, 26, 38 or 110 bytes the device IDs
 				// sit at bytes 2 and 3. For 28, 42 or 126 bytes they sit at bytes 0 and 1. Any
 				// other length shows "Unknown".
-				int num = msgData.Length;
-				switch (num)
+				switch (msgData.Length)
 				{
 				case 14:
 				case 26:
 				case 38:
 				case 110:
-					deviceType_Function = this.GetDeviceType_Function((int)msgData[2], (int)msgData[3]);
+					deviceType_Function = this.GetDeviceType_Function(msgData[2], msgData[3]);
 					break;
 				case 28:
 				case 42:
 				case 126:
-					deviceType_Function = this.GetDeviceType_Function((int)msgData[0], (int)msgData[1]);
+					deviceType_Function = this.GetDeviceType_Function(msgData[0], msgData[1]);
 					break;
 				default:
 					if (Settings.log_patmsg)
 					{
-						ILog logger = LogManager.GetLogger(typeof(PraxisMessage));
-						string text = "PAT_MSG_TYPE (10): invalid size ";
-						num = msgData.Length;
-						logger.Debug(text + num.ToString() + "bytes");
+						LogManager.GetLogger(typeof(PraxisMessage)).Debug("PAT_MSG_TYPE (10): invalid size " + msgData.Length + "bytes");
 					}
 					deviceType_Function = "Unknown";
 					break;
@@ -180,15 +176,14 @@ namespace FirmwareTool.Device
 			{
 				// 256 can never come from a byte, so an unrecognised length falls through to
 				// "Unknown".
-				int num = 256;
-				int num2 = msgData.Length;
-				switch (num2)
+				int loaderMode = 256;
+				switch (msgData.Length)
 				{
 				case 14:
 				case 26:
 				case 38:
 				case 110:
-					num = (int)msgData[4];
+					loaderMode = msgData[4];
 					break;
 				case 28:
 				case 42:
@@ -196,23 +191,20 @@ namespace FirmwareTool.Device
 					// The longer layouts carry the mode in bit 0 of byte 2, so other bits in that
 					// byte do not affect it. The shorter layouts use the whole of byte 4, so any
 					// value other than 0 or 1 shows "Unknown".
-					num = ((int)msgData[2] & 1);
+					loaderMode = (msgData[2] & 1);
 					break;
 				default:
 					if (Settings.log_patmsg)
 					{
-						ILog logger = LogManager.GetLogger(typeof(PraxisMessage));
-						string text2 = "PAT_MSG_TYPE (9): invalid size ";
-						num2 = msgData.Length;
-						logger.Debug(text2 + num2.ToString() + "bytes");
+						LogManager.GetLogger(typeof(PraxisMessage)).Debug("PAT_MSG_TYPE (9): invalid size " + msgData.Length + "bytes");
 					}
 					break;
 				}
-				if (num == 0)
+				if (loaderMode == 0)
 				{
 					text = "In Application";
 				}
-				else if (num == 1)
+				else if (loaderMode == 1)
 				{
 					text = "In Loader";
 				}
@@ -232,65 +224,64 @@ namespace FirmwareTool.Device
 		{
 			// A null result means the BSP entry could not be read. The revision then shows
 			// "Unknown" and the processor fields are left unchanged.
-			byte[] bSP_MSG_Data = this.GetBSP_MSG_Data(patMSG);
-			string text;
-			if (bSP_MSG_Data != null)
+			byte[] bspMSGData = this.GetBSP_MSG_Data(patMSG);
+			string hwRev;
+			if (bspMSGData != null)
 			{
 				// The revision is byte 2 taken as a single character, so a value of 0x41 shows as
 				// "A".
-				text = ((char)bSP_MSG_Data[2]).ToString() ?? "";
+				hwRev = ((char)bspMSGData[2]).ToString();
 			}
 			else
 			{
-				text = "Unknown";
+				hwRev = "Unknown";
 			}
-			string text2 = text;
 			if (i_bDialog)
 			{
-				this.UpdateText(this.labelHWRevDesc, text2);
+				this.UpdateText(this.labelHWRevDesc, hwRev);
 			}
 			if (!i_bDialog)
 			{
-				this.strHWRev = text2;
+				this.strHWRev = hwRev;
 			}
-			if (bSP_MSG_Data != null)
+			if (bspMSGData != null)
 			{
-				string text3 = "";
+				string strHWProc = "";
 				// Processor codes outside 0 to 5 leave the suffix empty, but the raw code is still
 				// stored in iHWProc.
-				int num = (int)bSP_MSG_Data[0];
-				switch (num)
+				int iHWProc = bspMSGData[0];
+				switch (iHWProc)
 				{
 				case 0:
-					text3 = " [UNKNOWN]";
+					strHWProc = " [UNKNOWN]";
 					break;
 				case 1:
-					text3 = " [LPC-2361]";
+					strHWProc = " [LPC-2361]";
 					break;
 				case 2:
-					text3 = " [LPC-2362]";
+					strHWProc = " [LPC-2362]";
 					break;
 				case 3:
-					text3 = " [LPC-2387]";
+					strHWProc = " [LPC-2387]";
 					break;
 				case 4:
-					text3 = " [LPC-2468]";
+					strHWProc = " [LPC-2468]";
 					break;
 				case 5:
-					text3 = " [LPC-2478]";
+					strHWProc = " [LPC-2478]";
 					break;
 				}
 				if (!i_bDialog)
 				{
-					this.strHWProc = text3;
-					this.iHWProc = num;
+					this.strHWProc = strHWProc;
+					this.iHWProc = iHWProc;
 				}
 				string strHWProcType = "";
-				int num2 = (int)bSP_MSG_Data[1];
+				int iHWProcType = bspMSGData[1];
 				// The top bit of byte 1 is ignored, so 0x85 and 0x05 both map to type 5.
 				// iHWProcType holds the masked value.
-				num2 &= 127;
-				switch (num2)
+				iHWProcType &= 127;
+				switch (iHWProcType)
 				{
 				case 0:
 					strHWProcType = "UNKNOWN";
@@ -350,14 +341,14 @@ namespace FirmwareTool.Device
 				if (!i_bDialog)
 				{
 					this.strHWProcType = strHWProcType;
-					this.iHWProcType = num2;
+					this.iHWProcType = iHWProcType;
 				}
 				// In dialog mode the processor and board type replace the device-type text in two
 				// cases: when the device is not reported as running its application, or when the
 				// table lookup in HandleDeviceLabel found no match.
 				if (i_bDialog && (this.labelLoaderModeDesc.Text != "In Application" || this.labelDevTypeDesc.Text == "Unknown"))
 				{
-					this.UpdateText(this.labelDevTypeDesc, strHWProcType + text3);
+					this.UpdateText(this.labelDevTypeDesc, strHWProcType + strHWProc);
 				}
 			}
 		}
@@ -367,8 +358,7 @@ namespace FirmwareTool.Device
 			VersionInfo versionInfo = new VersionInfo();
 			if (msgData != null)
 			{
-				int num = msgData.Length;
-				switch (num)
+				switch (msgData.Length)
 				{
 				case 14:
 				case 26:
@@ -386,10 +376,7 @@ namespace FirmwareTool.Device
 				default:
 					if (Settings.log_patmsg)
 					{
-						ILog logger = LogManager.GetLogger(typeof(PraxisMessage));
-						string text = "PAT_MSG_TYPE (8): invalid size ";
-						num = msgData.Length;
-						logger.Debug(text + num.ToString() + "bytes");
+						LogManager.GetLogger(typeof(PraxisMessage)).Debug("PAT_MSG_TYPE (8): invalid size " + msgData.Length + "bytes");
 					}
 					versionInfo.MakeInvalid();
 					break;
@@ -414,8 +401,7 @@ namespace FirmwareTool.Device
 			VersionInfo versionInfo = new VersionInfo();
 			if (msgData != null)
 			{
-				int num = msgData.Length;
-				switch (num)
+				switch (msgData.Length)
 				{
 				case 14:
 				case 26:
@@ -431,10 +417,7 @@ namespace FirmwareTool.Device
 				default:
 					if (Settings.log_patmsg)
 					{
-						ILog logger = LogManager.GetLogger(typeof(PraxisMessage));
-						string text = "PAT_MSG_TYPE (7): invalid size ";
-						num = msgData.Length;
-						logger.Debug(text + num.ToString() + "bytes");
+						LogManager.GetLogger(typeof(PraxisMessage)).Debug("PAT_MSG_TYPE (7): invalid size " + msgData.Length + "bytes");
 					}
 					versionInfo.MakeInvalid();
 					break;
@@ -545,10 +528,10 @@ namespace FirmwareTool.Device
 				string iomfver = this.GetIOMFVer(moduleInfoFromEthernet);
 				string iomcpu = this.GetIOMCPU(moduleInfoFromEthernet);
 				string iomrev = this.GetIOMRev(moduleInfoFromEthernet);
-				int num = i + 1;
+				int moduleNumber = i + 1;
 				ListViewItem value = new ListViewItem(new string[]
 				{
-					num.ToString(),
+					moduleNumber.ToString(),
 					iomtype,
 					iomlver,
 					iomfver,
@@ -574,8 +557,7 @@ namespace FirmwareTool.Device
 					break;
 				}
 				array[i] = new ModuleInfoFromEthernet();
-				int num = typeMSGData.Length;
-				switch (num)
+				switch (typeMSGData.Length)
 				{
 				case 14:
 				case 26:
@@ -587,12 +569,12 @@ namespace FirmwareTool.Device
 					if (typeMSGData.Length > 14 + i * 12)
 					{
 						array[i].FromNetwork(typeMSGData, 14 + i * 12, 12U);
-						string msgData = this.GetIOMType(array[i]);
-						string msgData2 = this.GetIOMLVer(array[i]);
-						string msgData3 = this.GetIOMFVer(array[i]);
-						this.SubItemUpdate(i, 1, msgData);
-						this.SubItemUpdate(i, 2, msgData2);
-						this.SubItemUpdate(i, 3, msgData3);
+						string iomType = this.GetIOMType(array[i]);
+						string loaderVersion = this.GetIOMLVer(array[i]);
+						string firmwareVersion = this.GetIOMFVer(array[i]);
+						this.SubItemUpdate(i, 1, iomType);
+						this.SubItemUpdate(i, 2, loaderVersion);
+						this.SubItemUpdate(i, 3, firmwareVersion);
 					}
 					break;
 				case 28:
@@ -603,25 +585,22 @@ namespace FirmwareTool.Device
 					if (typeMSGData.Length > 14 + i * 14)
 					{
 						array[i].FromNetwork(typeMSGData, 14 + i * 14, 14U);
-						string msgData4 = this.GetIOMType(array[i]);
-						string msgData5 = this.GetIOMLVer(array[i]);
-						string msgData6 = this.GetIOMFVer(array[i]);
-						string msgData7 = this.GetIOMCPU(array[i]);
-						string msgData8 = this.GetIOMRev(array[i]);
-						this.SubItemUpdate(i, 1, msgData4);
-						this.SubItemUpdate(i, 2, msgData5);
-						this.SubItemUpdate(i, 3, msgData6);
-						this.SubItemUpdate(i, 4, msgData7);
-						this.SubItemUpdate(i, 5, msgData8);
+						string iomType = this.GetIOMType(array[i]);
+						string loaderVersion = this.GetIOMLVer(array[i]);
+						string firmwareVersion = this.GetIOMFVer(array[i]);
+						string cpu = this.GetIOMCPU(array[i]);
+						string revision = this.GetIOMRev(array[i]);
+						this.SubItemUpdate(i, 1, iomType);
+						this.SubItemUpdate(i, 2, loaderVersion);
+						this.SubItemUpdate(i, 3, firmwareVersion);
+						this.SubItemUpdate(i, 4, cpu);
+						this.SubItemUpdate(i, 5, revision);
 					}
 					break;
 				default:
 					if (Settings.log_patmsg)
 					{
-						ILog logger = LogManager.GetLogger(typeof(PraxisMessage));
-						string text = "PAT_MSG_TYPE (6): invalid size ";
-						num = typeMSGData.Length;
-						logger.Debug(text + num.ToString() + "bytes");
+						LogManager.GetLogger(typeof(PraxisMessage)).Debug("PAT_MSG_TYPE (6): invalid size " + typeMSGData.Length + "bytes");
 					}
 					break;
 				}
@@ -657,18 +636,18 @@ namespace FirmwareTool.Device
 		private string GetIOMCPU(ModuleInfoFromEthernet data)
 		{
 			string result;
-			ushort num = data.Get_CPU();
+			ushort cpu = data.Get_CPU();
 			if (!data.IsValid())
 			{
 				result = "Unknown";
 			}
-			else if (num == 0)
+			else if (cpu == 0)
 			{
 				result = "Unavailabe";
 			}
 			else
 			{
-				result = string.Format("{0}", num);
+				result = string.Format("{0}", cpu);
 			}
 			return result;
 		}
@@ -701,17 +680,17 @@ namespace FirmwareTool.Device
 			}
 			else if (data.IsPresent())
 			{
-				uint num = data.Get_Version_Loader();
-				int num2 = (int)(num >> 24 & 255U);
-				int num3 = (int)(num >> 16 & 255U);
-				int num4 = (int)(num >> 8 & 255U);
-				int num5 = (int)(num & 255U);
+				uint version = data.Get_Version_Loader();
+				int byte3 = (int)(version >> 24 & 255U);
+				int byte2 = (int)(version >> 16 & 255U);
+				int byte1 = (int)(version >> 8 & 255U);
+				int byte0 = (int)(version & 255U);
 				text = string.Format("{0}.{1}.{2}.{3}", new object[]
 				{
-					num5,
-					num4,
-					num3,
-					num2
+					byte0,
+					byte1,
+					byte2,
+					byte3
 				});
 			}
 			else if (BoardType.BOARD_TYPE_NONE != data.Get_HwType())
@@ -732,17 +711,17 @@ namespace FirmwareTool.Device
 			}
 			else if (data.IsPresent())
 			{
-				uint num = data.Get_Version_App();
-				int num2 = (int)(num >> 24 & 255U);
-				int num3 = (int)(num >> 16 & 255U);
-				int num4 = (int)(num >> 8 & 255U);
-				int num5 = (int)(num & 255U);
+				uint version = data.Get_Version_App();
+				int byte3 = (int)(version >> 24 & 255U);
+				int byte2 = (int)(version >> 16 & 255U);
+				int byte1 = (int)(version >> 8 & 255U);
+				int byte0 = (int)(version & 255U);
 				text = string.Format("{0}.{1}.{2}.{3}", new object[]
 				{
-					num5,
-					num4,
-					num3,
-					num2
+					byte0,
+					byte1,
+					byte2,
+					byte3
 				});
 			}
 			else if (BoardType.BOARD_TYPE_NONE != data.Get_HwType())
@@ -754,7 +733,7 @@ namespace FirmwareTool.Device
 
 		private void SubItemUpdate(int itemIndex, int subItemIndex, string text)
 		{
-			string a = "";
+			string itemText = "";
 			if (this.listViewIOM.InvokeRequired)
 			{
 				// EndInvoke blocks this thread until the UI thread has read the current text. The
@@ -764,15 +743,15 @@ namespace FirmwareTool.Device
 					itemIndex,
 					subItemIndex
 				});
-				a = (string)this.listViewIOM.EndInvoke(asyncResult);
+				itemText = (string)this.listViewIOM.EndInvoke(asyncResult);
 			}
 			else
 			{
-				a = this.listViewIOM.Items[itemIndex].SubItems[subItemIndex].Text;
+				itemText = this.listViewIOM.Items[itemIndex].SubItems[subItemIndex].Text;
 			}
 			// When the text is unchanged, the write is skipped, which avoids a redundant UI update
 			// and marshal.
-			if (a.Equals(text))
+			if (itemText.Equals(text))
 			{
 				return;
 			}

@@ -178,8 +178,6 @@ namespace FirmwareTool
             {
                 // Runs on a pool thread. It reads the tree without Invoke, and adds nodes only
                 // through Invoke.
-                TreeNodeCollection nodesCL = myTreeView.Nodes;
-
                 object[] Paramters = threadContext as object[];
                 int deviceNumber = (int)Paramters[0];
                 IPAddress deviceIP = (IPAddress)Paramters[1];
@@ -190,13 +188,13 @@ namespace FirmwareTool
                 // atomic, but each number is handled by only one item per pass.
                 int nodeCollectionPosition = SearchNodeCollection(deviceNumber);
 
-                if (deviceResponse == 1 && nodeCollectionPosition == -1)
+                if (deviceResponse == (int)ERROR_CODE.NO_ERROR && nodeCollectionPosition == -1)
                 {
                     // We create a node and a Device event, and populate the arguments with the info we used to
                     // construct our node.
                     PraxisDeviceNode fennozaToAdd = new PraxisDeviceNode(myCMS, deviceNumber, deviceIP, deviceDefault);
-                    fennozaToAdd.ImageIndex = 0;
-                    fennozaToAdd.SelectedImageIndex = 0;
+                    fennozaToAdd.ImageIndex = (int)ImgIndex.OFFLINE;
+                    fennozaToAdd.SelectedImageIndex = (int)ImgIndex.OFFLINE;
 
 
                     // The delegate object is required so that we can add to a treenode collection from an
@@ -235,7 +233,7 @@ namespace FirmwareTool
                 int nodeCollectionPosition = 0;
                 foreach (PraxisDeviceNode node in nodesCL)
                 {
-                    if (node.DeviceNumber == (int)deviceNumber)
+                    if (node.DeviceNumber == deviceNumber)
                     {
                         return nodeCollectionPosition;
                     }

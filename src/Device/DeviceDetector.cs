@@ -44,8 +44,8 @@ namespace FirmwareTool.Device
             // Wrapper method for use with thread pool.
             public void StartProbe(object threadContext)
             {
-                // The ping times out after 500; only a return value of 1 counts as found.
-                if (FormFirmwareTool.MyApp.DoPingFunction(IPAddress.ToString(), 500) == 1)
+                // The ping times out after 500; only NO_ERROR counts as found.
+                if (FormFirmwareTool.MyApp.DoPingFunction(IPAddress.ToString(), 500) == (int)ERROR_CODE.NO_ERROR)
                     DeviceFound = true;
                 _doneEvent.Set();
             }

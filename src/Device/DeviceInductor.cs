@@ -116,7 +116,6 @@ namespace FirmwareTool.Device
                 // BeginInvoke is not seen and a duplicate address in the same list can be added
                 // twice.
                 int index = SearchNodeCollection(ip, treeToAdd);                            // If the node is already in the tree then do not re-add.  If the device changes between runs the tree will not see the device as new.  
-                int nodeInTree = SearchNodeCollection(ip, treeToAdd);
 
                 // Only addresses not yet in the tree are identified and added; the returned list
                 // holds just these new nodes.
@@ -126,8 +125,8 @@ namespace FirmwareTool.Device
                     PraxisDeviceNode nodeToAdd = new PraxisDeviceNode(cms, deviceNumber, ip, _defaultDevice);
 
                     // Set the base icons for the display.
-                    nodeToAdd.ImageIndex = 0;
-                    nodeToAdd.SelectedImageIndex = 0;
+                    nodeToAdd.ImageIndex = (int)ImgIndex.OFFLINE;
+                    nodeToAdd.SelectedImageIndex = (int)ImgIndex.OFFLINE;
 
                     // Information discovery
                     AssignDeviceType(nodeToAdd, setupFolder);

@@ -141,7 +141,7 @@ namespace FirmwareTool.Device
             {
                 PraxisDeviceNode node = new PraxisDeviceNode(deviceCMS, deviceKVP.Value.DeviceNumber, deviceKVP.Value.DeviceIP, defaultDevice);
 
-                node.ImageIndex = 0;
+                node.ImageIndex = (int)ImgIndex.OFFLINE;
                 node.SelectedImageIndex = node.ImageIndex;
 
                 string productID = deviceKVP.Value.ProductID;

@@ -214,7 +214,6 @@ namespace FirmwareTool.Device
         /// </summary>
         private static void FlagApp(PraxisDeviceNode nodeToHandle, byte[] crcMsgData)
         {
-            var fileInfo = nodeToHandle.DeviceFileInfo;
             var appFileName = nodeToHandle.installationForm.applicationFileName;
 
             if ((appFileName == null) || (appFileName.Length < 1))
@@ -231,7 +230,7 @@ namespace FirmwareTool.Device
             var fileCRC = FirmwareChecker.GetFileCRC(nodeToHandle.installationForm.applicationFileName);
             // Only the low 16 bits are taken, little endian from bytes 4 and 5; for example 0x34
             // then 0x12 gives 0x1234.
-            ushort ethCrc = (ushort)(crcMsgData[4] | (ushort)(crcMsgData[5] << 8));
+            ushort ethCrc = (ushort)(crcMsgData[4] | (crcMsgData[5] << 8));
 
             // Force upgrade of firmware if the loader is flagged for upgrade.
             nodeToHandle.installationForm.applicationFile = (fileCRC == ethCrc && !nodeToHandle.installationForm.loaderFile) ? false : true;
@@ -371,12 +370,12 @@ namespace FirmwareTool.Device
                             goto default;
                         typeVersData.nHwType = msgData[14 + nModuleIndex * 14];
                         typeVersData.nSwType = msgData[15 + nModuleIndex * 14];
-                        int btrate = msgData[16 + nModuleIndex * 14];
+                        int moduleFlags = msgData[16 + nModuleIndex * 14];
 
                         // In this layout bit 0 of the mode byte gives bootloader mode and bit 1
                         // gives presence.
-                        typeVersData.nBootloaderMode = (byte)(((btrate & 0x01) == 0) ? 0 : 1);
-                        typeVersData.nPresent = (byte)(((btrate & 0x02) == 0) ? 0 : 1);
+                        typeVersData.nBootloaderMode = (byte)(((moduleFlags & 0x01) == 0) ? 0 : 1);
+                        typeVersData.nPresent = (byte)(((moduleFlags & 0x02) == 0) ? 0 : 1);
                         typeVersData.nRevision = msgData[17 + nModuleIndex * 14];
 
                         byte[] cpuBytes = new byte[2];
@@ -408,9 +407,9 @@ namespace FirmwareTool.Device
                         break;
                 }
 
-                // Hardware type 255 is treated the same as an absent module: nothing is installed
-                // on it.
-                if (typeVersData.nPresent != 0 && typeVersData.nHwType != 255)
+                // Hardware type BOARD_TYPE_NONE is treated the same as an absent module: nothing is
+                // installed on it.
+                if (typeVersData.nPresent != 0 && typeVersData.nHwType != (byte)BoardType.BOARD_TYPE_NONE)
                 {
                     FlagIOMLoader(iomNodeToHandle, typeVersData, firmwareFolder, firmwareFolderStdAlone);
                     FlagIOMApp(iomNodeToHandle, typeVersData, firmwareFolder, firmwareFolderStdAlone);

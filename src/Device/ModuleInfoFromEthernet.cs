@@ -53,12 +53,12 @@ namespace FirmwareTool.Device
                 // Offset 8 .. 11  :  Version App
 
                 m_nHWType = (BoardType)Module[Offset + 0];	// 1 byte case of ENETBOARD
-                m_nSWType = (byte)Module[Offset + 1];
+                m_nSWType = Module[Offset + 1];
                 m_nHWRev = '\0';
-                m_bPresent = (byte)(Module[Offset + 3]);
+                m_bPresent = Module[Offset + 3];
                 // In the 12-byte layout the whole flag bytes are stored as they are, so any
                 // nonzero value counts as present or as loader mode.
-                m_nLoaderMode = (byte)(Module[Offset + 2]);
+                m_nLoaderMode = Module[Offset + 2];
                 m_wCPU = 0;
                 m_nDummy = 0;
                 // BitConverter reads in host order, so versions stay little-endian here, unlike
@@ -76,7 +76,7 @@ namespace FirmwareTool.Device
                 // Offset 6 .. 9   :  Version Loader  
                 // Offset 10 ..  13 : Version App
                 m_nHWType = (BoardType)Module[Offset + 0];	// 1 byte case of ENETBOARD
-                m_nSWType = (byte)Module[Offset + 1];
+                m_nSWType = Module[Offset + 1];
                 m_nHWRev = (char)Module[Offset + 3];
                 // In the 14-byte layout bit 1 of the flags byte is the present flag and bit 0 the
                 // loader-mode flag, and byte 3 is kept as the hardware revision.

@@ -117,9 +117,7 @@ namespace FirmwareTool.Device
 
         private string GetCharRep(byte data)
         {
-            string retVal = data.ToString("X2");
-
-            return retVal;
+            return data.ToString("X2");
         }
 
         private byte[] GetTYPE_MSG_Data(PraxisUDPMessage patMSG)

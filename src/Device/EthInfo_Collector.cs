@@ -74,7 +74,6 @@ namespace FirmwareTool.Device
             // Reuses the port the shared client is already bound to, so replies to the life-check
             // requests arrive on the same socket that sends them.
             int port = ((IPEndPoint)this._udpClient.Client.LocalEndPoint).Port;
-            hostEndPoint = null;
             hostEndPoint = new IPEndPoint(IPAddress.Any, port);
 
             EthInfo_Collector.UdpState state = new EthInfo_Collector.UdpState();
@@ -361,11 +360,10 @@ namespace FirmwareTool.Device
             {
                 EthInfo_Collector.UdpState state = (EthInfo_Collector.UdpState)(ar.AsyncState);
                 UdpClient client = state.client;
-                IPEndPoint endPoint = null;
                 // Port 502 here only seeds the endpoint; EndReceive overwrites it with the
                 // sender's address, so the value has no effect on filtering.
                 int portNum = 502;
-                endPoint = new IPEndPoint(IPAddress.Any, portNum);
+                IPEndPoint endPoint = new IPEndPoint(IPAddress.Any, portNum);
                 UdpState newState = new UdpState();
                 newState.endPoint = endPoint;
                 newState.client = this._udpClient;

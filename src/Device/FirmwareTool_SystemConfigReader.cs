@@ -161,8 +161,6 @@ namespace FirmwareTool.Device
             // container holds the type used and the value for that type
             Dictionary<int, SystemConfigDevice> dictDevices =
                 new Dictionary<int, SystemConfigDevice>();
-            // count is only incremented and is never used.
-            int count = 0;
             while (xmlConfigReader.Read())
             {
                 // Found an element with an open tag that contains information within
@@ -200,8 +198,6 @@ namespace FirmwareTool.Device
                                             = newDeviceConfig;
                                     }
                                 }
-                                // Increment the temporary device number
-                                ++count;
                                 break;
                             }
                     }

@@ -133,8 +133,7 @@ namespace FirmwareTool.Device
         private string GetDeviceFolder(int deviceNumber, string setupDirectory)
         {
             string numberString = GetNumberString(deviceNumber);
-            string deviceFolder = setupDirectory + @"\XP\XP" + numberString;
-            return deviceFolder;
+            return setupDirectory + @"\XP\XP" + numberString;
         }
 
         /// <summary>

@@ -110,12 +110,12 @@ namespace FirmwareTool.Device
         /// The parameters are in a different order from the writer's element order; the reader
         /// passes loader before app to match this signature.
         /// </summary>
-        public SystemConfigIOM(int iomNumber, bool isChecked, string isApplication,
+        public SystemConfigIOM(int iomNumber, bool isChecked, string application,
             bool isCheckLoader, bool isCheckApp)
         {
             this._iomNumber = iomNumber;
             this._checked = isChecked;
-            this._application = isApplication;
+            this._application = application;
             this._checkLoader = isCheckLoader;
             this._checkApp = isCheckApp;
         }

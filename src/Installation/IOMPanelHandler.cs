@@ -14,14 +14,14 @@ namespace FirmwareTool.Installation
         private static Color failedUploadColor = Color.Red;
 
         /// <summary>
-        /// Indexed by the integer value of UploadSuccess; the order must match None, Successful,
-        /// Failed.
+        /// Indexed by the integer value of UploadSuccess; the order must match NoAttempt, Successful,
+        /// FailedAttempt.
         /// </summary>
         private static Color[] controlBoxColors = new Color[]
         {
-        defaultColor,  /* DeviceInstallResultForm.UploadSuccess.None */
+        defaultColor,  /* DeviceInstallResultForm.UploadSuccess.NoAttempt */
         successfulUploadColor,  /* DeviceInstallResultForm.UploadSuccess.Successful */
-        failedUploadColor /* DeviceInstallResultForm.UploadSuccess.Failed */
+        failedUploadColor /* DeviceInstallResultForm.UploadSuccess.FailedAttempt */
         };
 
         public GroupBox MainIOMGroupBox;
@@ -110,9 +110,9 @@ namespace FirmwareTool.Installation
 
             //Update Setting Loader and Application
             InvokeMethods.InvokeUpdateText( TextBoxLoader , installForm.loaderFileName );
-            InvokeMethods.InvokeUpdateForeColor( TextBoxLoader , controlBoxColors[ (int)iomNodeToHandle.uploadResultForm.loaderUpload ] );
+            InvokeMethods.InvokeUpdateForeColor( TextBoxLoader , controlBoxColors[ iomNodeToHandle.uploadResultForm.loaderUpload ] );
             IOMAppComboBoxSelector( installForm.applicationFileName );
-            InvokeMethods.InvokeUpdateForeColor( ComboBoxApplication , controlBoxColors[ (int) iomNodeToHandle.uploadResultForm.applicationUpload ] );
+            InvokeMethods.InvokeUpdateForeColor( ComboBoxApplication , controlBoxColors[ iomNodeToHandle.uploadResultForm.applicationUpload ] );
         }
         #region Combobox Control
         /// <summary>

@@ -25,11 +25,11 @@ namespace FirmwareTool.Installation
 
 			switch( devInfo.EthID_HW )
 			{
-				case 0x82:
-				case 0x83:
-				case 0x85:
-				case 0x86:
-				case 0x87:
+				case GlobalApp._brdType_WinWipers:
+				case GlobalApp._brdType_NavLight:
+				case GlobalApp._brdType_16chAP:
+				case GlobalApp._brdType_FireAP:
+				case GlobalApp._brdType_Bnwas:
 					result = true;
 					break;
 			}

@@ -17,14 +17,14 @@ namespace FirmwareTool.Installation
 
         /// <summary>
         /// Indexed by the integer value of UploadSuccess, so the order here must match that enum:
-        /// None, Successful, Failed. A new enum member needs a colour added here, or the lookup
+        /// NoAttempt, Successful, FailedAttempt. A new enum member needs a colour added here, or the lookup
         /// throws IndexOutOfRangeException.
         /// </summary>
         private static Color[] controlBoxColors = new Color[]
         {
-        defaultColor,  /* DeviceInstallResultForm.UploadSuccess.None */
+        defaultColor,  /* DeviceInstallResultForm.UploadSuccess.NoAttempt */
         successfulUploadColor,  /* DeviceInstallResultForm.UploadSuccess.Successful */
-        failedUploadColor /* DeviceInstallResultForm.UploadSuccess.Failed */
+        failedUploadColor /* DeviceInstallResultForm.UploadSuccess.FailedAttempt */
         };
 
         private FormDeviceInputPair _loaderPair;
@@ -104,11 +104,11 @@ namespace FirmwareTool.Installation
             //Determine if device is an SPM or PMD
             switch ( devInfo.EthID_HW )
             {
-            case 130:
-            case 131:
-            case 133:
-            case 134:
-            case 135:
+            case GlobalApp._brdType_WinWipers:
+            case GlobalApp._brdType_NavLight:
+            case GlobalApp._brdType_16chAP:
+            case GlobalApp._brdType_FireAP:
+            case GlobalApp._brdType_Bnwas:
                 result = true;
                 break;
             }
@@ -211,7 +211,7 @@ namespace FirmwareTool.Installation
                 InvokeMethods.InvokeUpdateSelectedText( comboAppCBox , null );
                 // The colour reflects the last application upload for this device, even before an
                 // item is selected.
-                InvokeMethods.InvokeUpdateForeColor( comboAppCBox , controlBoxColors[ (int)nodeToHandle.uploadResultForm.applicationUpload ] );
+                InvokeMethods.InvokeUpdateForeColor( comboAppCBox , controlBoxColors[ nodeToHandle.uploadResultForm.applicationUpload ] );
                 InvokeMethods.InvokeUpdateEnable( comboAppCBox , true );
 
                 //Populate Combo Box
@@ -411,7 +411,7 @@ namespace FirmwareTool.Installation
                 InvokeMethods.InvokeComboBoxClear( cbox );
                 InvokeMethods.InvokeUpdateSelectedItem( cbox , null );
                 InvokeMethods.InvokeUpdateSelectedText( cbox , null );
-                InvokeMethods.InvokeUpdateForeColor( cbox , controlBoxColors[ (int)nodeToHandle.uploadResultForm.languagePackUpload ] );
+                InvokeMethods.InvokeUpdateForeColor( cbox , controlBoxColors[ nodeToHandle.uploadResultForm.languagePackUpload ] );
                 InvokeMethods.InvokeUpdateEnable( cbox , true );
 
                 //Populate Combo Box

@@ -49,11 +49,11 @@ namespace FirmwareTool.Installation
             bool retVal = false;
             switch (devInfo.EthID_HW)
             {
-                case 130:
-                case 131:
-                case 133:
-                case 134:
-                case 135:
+                case GlobalApp._brdType_WinWipers:
+                case GlobalApp._brdType_NavLight:
+                case GlobalApp._brdType_16chAP:
+                case GlobalApp._brdType_FireAP:
+                case GlobalApp._brdType_Bnwas:
                     retVal = true;
                     break;
                 default:
@@ -75,7 +75,7 @@ namespace FirmwareTool.Installation
 
             switch (devInfo.EthID_HW)
             {
-                case 138:
+                case GlobalApp._brdType_TCP:
                     retVal = true;
                     break;
                default:
@@ -144,10 +144,10 @@ namespace FirmwareTool.Installation
             {
                 if (iomInstaller.SuccessfulInstall == false)
                 {
-                    PraxisDeviceNode nodeEvent = iomInstaller.DeviceNode;
+                    PraxisDeviceNode failedNode = iomInstaller.DeviceNode;
                     // Expanding goes through BeginInvoke because the tree belongs to the UI
                     // thread; the failing device opens so its red modules can be seen.
-                    nodeEvent.TreeView.BeginInvoke(new ExpandNode(NodeExpander), nodeEvent);
+                    failedNode.TreeView.BeginInvoke(new ExpandNode(NodeExpander), failedNode);
                     failedDevices.AddLast(iomInstaller.DeviceNode);
                 }
             }
@@ -230,8 +230,8 @@ namespace FirmwareTool.Installation
             {
                 if (iomInstaller.SuccessfulInstall == false)
                 {
-                    PraxisDeviceNode nodeEvent = iomInstaller.DeviceNode;
-                    nodeEvent.TreeView.BeginInvoke(new ExpandNode(NodeExpander), nodeEvent);
+                    PraxisDeviceNode failedNode = iomInstaller.DeviceNode;
+                    failedNode.TreeView.BeginInvoke(new ExpandNode(NodeExpander), failedNode);
                     failedDevices.AddLast(iomInstaller.DeviceNode);
                 }
             }
@@ -420,18 +420,18 @@ namespace FirmwareTool.Installation
                 return false;
             }
 
-            int XpType;
-            // The payload length selects the layout: 14, 26, 38 and 110 bytes carry the type in
-            // byte 4, while 28, 42 and 126 bytes carry it in bit 0 of byte 2. Any other length is
+            int loaderStatus;
+            // The payload length selects the layout: 14, 26, 38 and 110 bytes carry the loader flag
+            // in byte 4, while 28, 42 and 126 bytes carry it in bit 0 of byte 2. Any other length is
             // logged and treated as unknown (255), which reads as not loaded.
             if ((patMsgData.Length == 14) || (patMsgData.Length == 26) ||
                 (patMsgData.Length == 38) || (patMsgData.Length == 110))
             {
-                XpType = patMsgData[4];
+                loaderStatus = patMsgData[4];
             }
             else if ((patMsgData.Length == 28) || (patMsgData.Length == 42) || (patMsgData.Length == 126))
             {
-                XpType = patMsgData[2] & 1;
+                loaderStatus = patMsgData[2] & 1;
             }
             else
             {
@@ -439,13 +439,13 @@ namespace FirmwareTool.Installation
                 {
                     log4net.LogManager.GetLogger(typeof(PraxisMessage)).Debug("PAT_MSG_TYPE (3): invalid size " + patMsgData.Length + "bytes");
                 }
-                XpType = 255;
+                loaderStatus = 255;
             }
 
-            // Only 1 means the device is running its loader; 0, unknown types and missing data all
+            // Only 1 means the device is running its loader; 0, unknown values and missing data all
             // report false, so a device whose status can't be read is treated as in the
             // application.
-            switch (XpType)
+            switch (loaderStatus)
             {
                 case 0:
                     return false;
@@ -458,35 +458,35 @@ namespace FirmwareTool.Installation
 
         internal static byte[] GetTYPE_MSG_Data(PraxisUDPMessage patMSG)
         {
-            PraxisMessage pratTypeMSG = null;
+            PraxisMessage patTypeMSG = null;
 
             try
             {
-                pratTypeMSG = patMSG.Messages[PAT_MSG_TYPE.MG_ES_MT_TYPE];
+                patTypeMSG = patMSG.Messages[PAT_MSG_TYPE.MG_ES_MT_TYPE];
             }
             catch
             {
-                pratTypeMSG = null;
+                patTypeMSG = null;
             }
 
             byte[] MsgData = null;
 
-            if (pratTypeMSG != null)
+            if (patTypeMSG != null)
             {
-                MsgData = pratTypeMSG.Data.Data;
+                MsgData = patTypeMSG.Data.Data;
             }
             else
             {
                 try
                 {
-                    pratTypeMSG = patMSG.Messages[PAT_MSG_TYPE.MG_ES_MT_TYPE_AND_CRC];
+                    patTypeMSG = patMSG.Messages[PAT_MSG_TYPE.MG_ES_MT_TYPE_AND_CRC];
                 }
                 catch
                 {
                     return null;
                 }
 
-                byte[] dataNotStripped = pratTypeMSG.Data.Data;
+                byte[] dataNotStripped = patTypeMSG.Data.Data;
 
                 // The TYPE_AND_CRC payload carries 21 leading bytes before the type data, which
                 // are dropped here so GetLoaderStatus sees the same layout as MG_ES_MT_TYPE. A

@@ -166,11 +166,11 @@ namespace FirmwareTool.Installation
                 // the default case and returns false.
                 switch (_currentDevInfo.EthID_HW)
                 {
-                    case 0x0082:
-                    case 0x0083:
-                    case 0x0085:
-                    case 0x0086:
-                    case 0x0087:
+                    case GlobalApp._brdType_WinWipers:
+                    case GlobalApp._brdType_NavLight:
+                    case GlobalApp._brdType_16chAP:
+                    case GlobalApp._brdType_FireAP:
+                    case GlobalApp._brdType_Bnwas:
                         {
                             isAStandAloneDevice = true;
                             break;
@@ -207,7 +207,7 @@ namespace FirmwareTool.Installation
             // Populate the combo-box items.
             foreach(string item in items)
             {
-                comboBoxDeviceType.Items.Add((object)item);
+                comboBoxDeviceType.Items.Add(item);
             }
         }
 
@@ -225,7 +225,7 @@ namespace FirmwareTool.Installation
             {
                 if(item != null)
                 {
-                    comboBoxIOMApp.Items.Add((object)item);
+                    comboBoxIOMApp.Items.Add(item);
                 }
             }
         }

@@ -38,7 +38,7 @@ namespace FirmwareTool
 
                 // Slots that are still empty hold a module with no file names, so the first one
                 // ends the loop, and a module with either file name missing counts as a free slot.
-                for (valueAtCollectionCounter = 0; valueAtCollectionCounter < 8 && _iomCollection[valueAtCollectionCounter].ApplicationFile != null && _iomCollection[valueAtCollectionCounter].LoaderFile != null; valueAtCollectionCounter++)
+                for (valueAtCollectionCounter = 0; valueAtCollectionCounter < maxNumberOfIOM && _iomCollection[valueAtCollectionCounter].ApplicationFile != null && _iomCollection[valueAtCollectionCounter].LoaderFile != null; valueAtCollectionCounter++)
                 {
                     
                 }

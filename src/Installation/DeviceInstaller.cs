@@ -220,7 +220,7 @@ namespace FirmwareTool.Installation
                 PraxisUDP LFTtool = new PraxisUDP();
                 // The processor is reset into its loader first, and the 3 s sleep gives it time to
                 // restart before it is queried.
-                LFTtool.fResetXProcessor(deviceToHandle.IPAddress.ToString(), (byte)2);
+                LFTtool.fResetXProcessor(deviceToHandle.IPAddress.ToString(), 2);
                 Thread.Sleep(3000);
             }
 
@@ -241,8 +241,8 @@ namespace FirmwareTool.Installation
 	   				this.iHWProc = infoCollect.userControlGeneralDevInfo1.iHWProc;
 	   				this.strHWProcType = infoCollect.userControlGeneralDevInfo1.strHWProcType;
 					this.iHWProcType = infoCollect.userControlGeneralDevInfo1.iHWProcType;
-	   				this.uiLoaderVersion = infoCollect.userControlGeneralDevInfo1.ver_LoaderVersion.IsValid() ? (UInt32)infoCollect.userControlGeneralDevInfo1.ver_LoaderVersion.Get() : 0;
-	   				this.uiFirmwareVersion = infoCollect.userControlGeneralDevInfo1.ver_FirmwareVersion.IsValid() ? (UInt32)infoCollect.userControlGeneralDevInfo1.ver_FirmwareVersion.Get() : 0;
+	   				this.uiLoaderVersion = infoCollect.userControlGeneralDevInfo1.ver_LoaderVersion.IsValid() ? infoCollect.userControlGeneralDevInfo1.ver_LoaderVersion.Get() : 0;
+	   				this.uiFirmwareVersion = infoCollect.userControlGeneralDevInfo1.ver_FirmwareVersion.IsValid() ? infoCollect.userControlGeneralDevInfo1.ver_FirmwareVersion.Get() : 0;
 	   				break;
 				}
 			} while (i <= iWaitLoops);
@@ -390,7 +390,7 @@ namespace FirmwareTool.Installation
                                 VersionInfo CurVer = new VersionInfo();
                                 VersionInfo TestVer = new VersionInfo();
                                 VersionInfo ToVer = new VersionInfo();
-                                bool thebug = Settings.debug;
+                                bool debug = Settings.debug;
 								InstVer.Set( this.uiLoaderVersion );
 							    CurVer.Set( FirmwareChecker.GetFileVersion(strDirName + strFileName) );
 
@@ -399,12 +399,12 @@ namespace FirmwareTool.Installation
 								ToVer.Set(33949952);
                                 if (Settings.skip_test_6006u09)
                                 {
-                                    if (thebug)
+                                    if (debug)
                                         Console.WriteLine("SKIP Check upgrade TFT Loader to Release: 2014-06-28 (6.0.0.6_U09)");
                                 }
                                 else
 								{
-                                    if (thebug)
+                                    if (debug)
                                     {
 							   		    Console.WriteLine("Debug: " + strFileName + " Version: v" + InstVer.ToString() + " to v" + CurVer.ToString() + " Check range v" + TestVer.ToString() + "-v" + ToVer.ToString() );
 							   		    Console.WriteLine("Check upgrade TFT Loader to Release: 2014-06-28 Update 09 (6.0.0.6_U09)");
@@ -430,12 +430,12 @@ namespace FirmwareTool.Installation
 								ToVer.Set(35061760);
                                 if (Settings.skip_test_60111u00)
                                 {
-                                    if (thebug)
+                                    if (debug)
                                         Console.WriteLine("SKIP Check upgrade TFT Loader to Release: 2019-12-07 (6.0.1.11)");
                                 }
                                 else
 								{
-                                    if (thebug)
+                                    if (debug)
                                     {
 							    	    Console.WriteLine("Debug: " + strFileName + " Version: v" + InstVer.ToString() + " to v" + CurVer.ToString() + " Check range v" + TestVer.ToString() + "-v" + ToVer.ToString() );
 							    	    Console.WriteLine("Check upgrade TFT Loader to Release: 2019-12-07 (6.0.1.11)");
@@ -643,23 +643,23 @@ namespace FirmwareTool.Installation
 
 		private void ResetInstallList(PraxisDeviceNode nodeToHandle)
 		{
-			nodeToHandle.uploadResultForm.applicationUpload = 0;
-			nodeToHandle.uploadResultForm.setupUpload = 0;
-			nodeToHandle.uploadResultForm.retainUpload = 0;
-			nodeToHandle.uploadResultForm.factoryDefaultUpload = 0;
-			nodeToHandle.uploadResultForm.p1131rUpload = 0;
-			nodeToHandle.uploadResultForm.p1131gUpload = 0;
-			nodeToHandle.uploadResultForm.languagePackUpload = 0;
-			nodeToHandle.uploadResultForm.afasUpload = 0;
+			nodeToHandle.uploadResultForm.applicationUpload = (int)DeviceInstallResultForm.UploadSuccess.NoAttempt;
+			nodeToHandle.uploadResultForm.setupUpload = (int)DeviceInstallResultForm.UploadSuccess.NoAttempt;
+			nodeToHandle.uploadResultForm.retainUpload = (int)DeviceInstallResultForm.UploadSuccess.NoAttempt;
+			nodeToHandle.uploadResultForm.factoryDefaultUpload = (int)DeviceInstallResultForm.UploadSuccess.NoAttempt;
+			nodeToHandle.uploadResultForm.p1131rUpload = (int)DeviceInstallResultForm.UploadSuccess.NoAttempt;
+			nodeToHandle.uploadResultForm.p1131gUpload = (int)DeviceInstallResultForm.UploadSuccess.NoAttempt;
+			nodeToHandle.uploadResultForm.languagePackUpload = (int)DeviceInstallResultForm.UploadSuccess.NoAttempt;
+			nodeToHandle.uploadResultForm.afasUpload = (int)DeviceInstallResultForm.UploadSuccess.NoAttempt;
 		}
 
 		/// <summary>
 		/// It is true only when a loader is selected and has not already been sent with success
-		/// (status 1).
+		/// (status Successful).
 		/// </summary>
 		private bool InstallLoader(PraxisDeviceNode nodeToHandle)
 		{
-			if (nodeToHandle.installationForm.loaderFile && nodeToHandle.uploadResultForm.loaderUpload != 1)
+			if (nodeToHandle.installationForm.loaderFile && nodeToHandle.uploadResultForm.loaderUpload != (int)DeviceInstallResultForm.UploadSuccess.Successful)
 			{
 				return true;
 			}
@@ -667,7 +667,7 @@ namespace FirmwareTool.Installation
 		}
 
 		/// <summary>
-		/// Selected files are added in this fixed order. A file already marked successful (1) is
+		/// Selected files are added in this fixed order. A file already marked Successful is
 		/// skipped unless the mode is Full. If nothing is selected, the list is empty and the run
 		/// is reported as a success.
 		/// </summary>
@@ -676,56 +676,56 @@ namespace FirmwareTool.Installation
 			LinkedList<FileInstallInfo> installFiles = new LinkedList<FileInstallInfo>();
 			if (nodeToHandle.installationForm.applicationFile)
 			{
-				if (nodeToHandle.uploadResultForm.applicationUpload != 1 || mode == InstallModes.Full)
+				if (nodeToHandle.uploadResultForm.applicationUpload != (int)DeviceInstallResultForm.UploadSuccess.Successful || mode == InstallModes.Full)
 				{
 					installFiles.AddLast(GetInstallInfo(nodeToHandle, FileType.Application));
 				}
 			}
 			if (nodeToHandle.installationForm.setupFile)
 			{
-				if (nodeToHandle.uploadResultForm.setupUpload != 1 || mode == InstallModes.Full)
+				if (nodeToHandle.uploadResultForm.setupUpload != (int)DeviceInstallResultForm.UploadSuccess.Successful || mode == InstallModes.Full)
 				{
 					installFiles.AddLast(GetInstallInfo(nodeToHandle, FileType.Setup));
 				}
 			}
 			if (nodeToHandle.installationForm.retainFile)
 			{
-				if (nodeToHandle.uploadResultForm.retainUpload != 1 || mode == InstallModes.Full)
+				if (nodeToHandle.uploadResultForm.retainUpload != (int)DeviceInstallResultForm.UploadSuccess.Successful || mode == InstallModes.Full)
 				{
 					installFiles.AddLast(GetInstallInfo(nodeToHandle, FileType.Retain));
 				}
 			}
 			if (nodeToHandle.installationForm.factoryDefaultFile)
 			{
-				if (nodeToHandle.uploadResultForm.factoryDefaultUpload != 1 || mode == InstallModes.Full)
+				if (nodeToHandle.uploadResultForm.factoryDefaultUpload != (int)DeviceInstallResultForm.UploadSuccess.Successful || mode == InstallModes.Full)
 				{
 					installFiles.AddLast(GetInstallInfo(nodeToHandle, FileType.Factory));
 				}
 			}
 			if (nodeToHandle.installationForm.p1131rFile)
 			{
-				if (nodeToHandle.uploadResultForm.p1131rUpload != 1 || mode == InstallModes.Full)
+				if (nodeToHandle.uploadResultForm.p1131rUpload != (int)DeviceInstallResultForm.UploadSuccess.Successful || mode == InstallModes.Full)
 				{
 					installFiles.AddLast(GetInstallInfo(nodeToHandle, FileType.P1131R));
 				}
 			}
 			if (nodeToHandle.installationForm.p1131gFile)
 			{
-				if (nodeToHandle.uploadResultForm.p1131gUpload != 1 || mode == InstallModes.Full)
+				if (nodeToHandle.uploadResultForm.p1131gUpload != (int)DeviceInstallResultForm.UploadSuccess.Successful || mode == InstallModes.Full)
 				{
 					installFiles.AddLast(GetInstallInfo(nodeToHandle, FileType.P1131G));
 				}
 			}
 			if (nodeToHandle.installationForm.lpFile)
 			{
-				if (nodeToHandle.uploadResultForm.languagePackUpload != 1 || mode == InstallModes.Full)
+				if (nodeToHandle.uploadResultForm.languagePackUpload != (int)DeviceInstallResultForm.UploadSuccess.Successful || mode == InstallModes.Full)
 				{
 					installFiles.AddLast(GetInstallInfo(nodeToHandle, FileType.LangPack));
 				}
 			}
 			if (nodeToHandle.installationForm.afasFile)
 			{
-				if (nodeToHandle.uploadResultForm.afasUpload != 1 || mode == InstallModes.Full)
+				if (nodeToHandle.uploadResultForm.afasUpload != (int)DeviceInstallResultForm.UploadSuccess.Successful || mode == InstallModes.Full)
 				{
 					installFiles.AddLast(GetInstallInfo(nodeToHandle, FileType.AFASCFG));
 				}
@@ -969,9 +969,9 @@ namespace FirmwareTool.Installation
 						}
 					}
 
-					String str = (string)Properties.Settings.Default["UploadDelay"];
-					if (string.IsNullOrEmpty(str) == false)
-						iFileUploadDelay= Int32.Parse(str);
+					String strUploadDelay = (string)Properties.Settings.Default["UploadDelay"];
+					if (string.IsNullOrEmpty(strUploadDelay) == false)
+						iFileUploadDelay= Int32.Parse(strUploadDelay);
 
 					if (info.fileType == FileType.P1131G)
 					{

@@ -66,8 +66,6 @@ namespace FirmwareTool.Installation
         public void Install(string firmwareFolder, bool forceLoader, bool autoRestart, string firmwareFolderStdAlone, bool isNonLoopMode)
         {
             LinkedList<PraxisDeviceNode> nonStartableDevices = new LinkedList<PraxisDeviceNode>();
-            LinkedList<PraxisDeviceNode> streamOneList = new LinkedList<PraxisDeviceNode>();
-            LinkedList<PraxisDeviceNode> streamTwoList = new LinkedList<PraxisDeviceNode>();
 
             try
             {
@@ -269,7 +267,6 @@ namespace FirmwareTool.Installation
 
         private LinkedList<PraxisDeviceNode> HandleCheckDeviceInApp (bool forceLoader, bool autoRestart, bool isNonLoopMode)
         {
-            LinkedList<PraxisDeviceNode> re_nonStartableDevices = new LinkedList<PraxisDeviceNode>();
             LinkedList<PraxisDeviceNode> re_list = new LinkedList<PraxisDeviceNode>();
 
             foreach (PraxisDeviceNode item in _deviceCollection)
@@ -286,7 +283,6 @@ namespace FirmwareTool.Installation
         private LinkedList<PraxisDeviceNode> HandleIOMInstallation(LinkedList<PraxisDeviceNode> failedDeviceInstallations)
         {
             LinkedList<PraxisDeviceNode> iomInstallationList = new LinkedList<PraxisDeviceNode>();
-            LinkedList<PraxisDeviceNode> firstTryNonStartableIOMModules = new LinkedList<PraxisDeviceNode>();
             LinkedList<PraxisDeviceNode> skippedIOMList = new LinkedList<PraxisDeviceNode>();
             LinkedList<PraxisDeviceNode> NonStartableIOMModules = new LinkedList<PraxisDeviceNode>();
 
@@ -521,14 +517,14 @@ namespace FirmwareTool.Installation
 
         private int NumberofIOMSets(TreeNodeCollection collectionToInstall)
         {
-            int numberOfDevicesToInstall = 0;
+            int numberOfIOMSets = 0;
             for (int positionIndex = 0; positionIndex < collectionToInstall.Count; positionIndex++)
             {
                 PraxisDeviceNode nodeToCheck = collectionToInstall[positionIndex] as PraxisDeviceNode;
-                numberOfDevicesToInstall += (IOModulesToUpload(nodeToCheck) ? 1 : 0);
+                numberOfIOMSets += (IOModulesToUpload(nodeToCheck) ? 1 : 0);
             }
 
-            return numberOfDevicesToInstall;
+            return numberOfIOMSets;
         }
 
         #region Async textBoxStatus change

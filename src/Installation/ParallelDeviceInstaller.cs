@@ -720,7 +720,7 @@ namespace FirmwareTool.Installation
                     if (result == 1)
                     {
                         ZalleLor_Global_DotNet.PraxisUDPMessage packet = new ZalleLor_Global_DotNet.PraxisUDPMessage();
-                        for (int counter = 0; counter < 3 && gotDevice == false; counter++) // try to get device infostatus
+                        for (int counter = 0; counter < getInfoMaxTries && gotDevice == false; counter++) // try to get device infostatus
                         {
                             gotDevice = infoCollector.GetDeviceInfo(device.IPAddress, packet);
                             Thread.Sleep(100);

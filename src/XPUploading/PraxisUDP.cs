@@ -36,7 +36,7 @@ namespace XPUploading
 
             pmhMsgHeader.MsgID = 195;     // Reset X-Processor request
             pmMsg.Header = pmhMsgHeader;
-            mhMHeader.SetMBAPHdrForProtocol((UInt16)(pmMsg.fnReturnPROT_PRAXIS_IOES()));
+            mhMHeader.SetMBAPHdrForProtocol(pmMsg.fnReturnPROT_PRAXIS_IOES());
             mhMHeader.UnitID = 0x00;
             ufpPayLoad.Header = mhMHeader;
             // Only values 1 and 2 add the reset payload; any other value sends the message with
@@ -119,7 +119,7 @@ namespace XPUploading
 
             // Total frame is 6 bytes of transaction, protocol and length plus the host-order
             // length, which already counts the unit byte.
-            int length = (int)(6 + mhTestMHeader.ReturnMBAPHdrLength());
+            int length = 6 + mhTestMHeader.ReturnMBAPHdrLength();
 
             byte[] TempPacketArray = new byte[length];
 

@@ -351,8 +351,7 @@ namespace XPUploading
             {
                 const string workStr1 = "blksize";
                 const string workStr2 = "tsize";
-                // Despite its name this holds the block size value for blksize.
-                string tsizeStr = blockSize.ToString();
+                string blockSizeStr = blockSize.ToString();
                 string fSize = iFileSize.ToString();
 
                 // 4 covers the 2 opcode bytes and the NULs after the file name and mode; each +1
@@ -360,7 +359,7 @@ namespace XPUploading
                 var tmpByteArray =
                     new byte[
                         strType.Length + remoteFile.Length + 4 + workStr1.Length + 1 + workStr2.Length + 1 +
-                        tsizeStr.Length + 1 + fSize.Length + 1];
+                        blockSizeStr.Length + 1 + fSize.Length + 1];
 
                 tmpByteArray[iPos++] = 0;
                 tmpByteArray[iPos++] = (byte)opCode;
@@ -378,7 +377,7 @@ namespace XPUploading
 		
 		        tmpByteArray[iPos++] = 0;
 		
-                iPos += Encoding.ASCII.GetBytes(tsizeStr, 0, tsizeStr.Length, tmpByteArray, iPos);
+                iPos += Encoding.ASCII.GetBytes(blockSizeStr, 0, blockSizeStr.Length, tmpByteArray, iPos);
 
                 tmpByteArray[iPos++] = 0;
           

@@ -88,7 +88,7 @@ namespace XPUploading
     public class UDP_FRAME_PAYLOAD
     {
         #region User Variables
-        private static UInt16 MAX_PRX_PAYLOAD = 1471;	/* Maximum payload of a PRAXIS Packet */
+        private static UInt16 MAX_PRX_PAYLOAD = PRAXIS_MSG.MAX_PRX_PAYLOAD;	/* Maximum payload of a PRAXIS Packet */
 
         public MBAP_HEADER Header;
         public PRAXIS_MSG Message;
@@ -128,7 +128,7 @@ namespace XPUploading
             o_pHeader.SetMBAPHdrLength((MBTOHs(hHeader.ReturnMBAPHdrLength())));
 
             // UnitID is a single byte and has no byte order, so it is copied unswapped.
-            o_pHeader.UnitID = (byte)hHeader.UnitID;
+            o_pHeader.UnitID = hHeader.UnitID;
 
             return (1);
 

@@ -68,7 +68,7 @@ namespace ZalleLor_Global_DotNet
         {
             // Unlike MBAP_HEADER, this writes every word high byte first directly, with no byte
             // swap in place.
-            byte[] dataArray = new byte[7] 
+            byte[] dataArray = new byte[Length] 
             {
                 (byte)(TransactionID >> 8),
                 (byte)(TransactionID & 0xFF),

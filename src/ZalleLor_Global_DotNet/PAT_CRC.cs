@@ -8,7 +8,7 @@ namespace ZalleLor_Global_DotNet
         #region Constants
 
         /// <summary>
-        /// Same value as the Crc16 polynomial; not used in the code shown.
+        /// Same value as the Crc16 polynomial; not used.
         /// </summary>
         private const ushort _seed = 0xA001;
         private const ushort _defaultStartValue = 0xFFFF;
@@ -97,9 +97,7 @@ namespace ZalleLor_Global_DotNet
         private static UInt32 GetBinFileHeaderLength(byte[] binaryData)
         {
             // Reads a 32-bit little-endian value from bytes 68 to 71.
-            UInt32 hLength = ((UInt32)binaryData[71] << 24) | ((UInt32)binaryData[70] << 16) | ((UInt32)binaryData[69] << 8) | (UInt32)binaryData[68];
-        
-            return hLength; 
+            return ((UInt32)binaryData[71] << 24) | ((UInt32)binaryData[70] << 16) | ((UInt32)binaryData[69] << 8) | (UInt32)binaryData[68];
         }
     
         #endregion

@@ -16,7 +16,7 @@ namespace ZalleLor_Global_DotNet
         /// length by the length-changed handler.
         /// </summary>
         public int Length { get { return _length; } private set { _length = value; } }
-        private int _length = 7;
+        private int _length = MBAP.Length;
         private MBAP _header = new MBAP();
         private PraxisMessageCollection _messages = new PraxisMessageCollection();
         public PraxisUDPMessage()
@@ -36,7 +36,7 @@ namespace ZalleLor_Global_DotNet
         public void Populate(byte[] dataArray)
         {
             // Check that buffer is big enough
-            if(dataArray == null || dataArray.Length < 7)
+            if(dataArray == null || dataArray.Length < MBAP.Length)
                 return;
             // Populate the Header
             Header.TransactionID = (ushort)((dataArray[0] << 8) | (dataArray[1]));
@@ -45,16 +45,16 @@ namespace ZalleLor_Global_DotNet
             Header.MessageLength = (ushort)((dataArray[4] << 8) | (dataArray[5]));
             Header.UnitID = dataArray[6];
             // Populate the message list
-            byte[] remainingPayload = new byte[dataArray.Length - 7]; // Extract remainder of the data buffer
+            byte[] remainingPayload = new byte[dataArray.Length - MBAP.Length]; // Extract remainder of the data buffer
             for(int i = 0; i < remainingPayload.Length; i++)
             {
-                remainingPayload[i] = dataArray[i + 7];
+                remainingPayload[i] = dataArray[i + MBAP.Length];
             }
             _messages.Populate(remainingPayload);
         }
         private void Messages_LengthChanged(object sender, EventArgs e)
         {
-            Length = _messages.ByteLength + 7;
+            Length = _messages.ByteLength + MBAP.Length;
             // MessageLength counts the unit ID byte as well as the payload, so a 10-byte
             // collection gives 11 while Length gives 17.
             Header.MessageLength = (ushort)(_messages.ByteLength + 1);
@@ -63,9 +63,9 @@ namespace ZalleLor_Global_DotNet
         {
             // The buffer size comes from the collection's current byte length, not from the
             // header's MessageLength.
-            byte[] buffer = new byte[7 + Messages.ByteLength];
+            byte[] buffer = new byte[MBAP.Length + Messages.ByteLength];
             Header.ToArray().CopyTo(buffer, 0); // Copy the Header
-            Messages.ToArray().CopyTo(buffer, 7); // Copy the messages
+            Messages.ToArray().CopyTo(buffer, MBAP.Length); // Copy the messages
             return buffer;
         }
     }

@@ -166,7 +166,7 @@ namespace FirmwareTool.Export
                 FileExportNode newExportFile = new FileExportNode(oldExportFile.BinaryType);
                 newExportFile.FileExportForm = oldExportFile.FileExportForm;
                 newExportFile.FileExportResult = oldExportFile.FileExportResult;
-                newExportFile.Text = ParseDeviceFolderName(newFilePath); ;
+                newExportFile.Text = ParseDeviceFolderName(newFilePath);
                 switch (newExportFile.BinaryType)
                 {
                     case (int)FileExportNode.binaryTypeSignatures.CPL_RETAIN:
@@ -360,7 +360,7 @@ namespace FirmwareTool.Export
             LogFileHeader currentHeader = new LogFileHeader();
             // The type tag is read as a 16-byte zero-terminated ASCII field at the start of the
             // file and compared with the default LogFileHeader's FileType.
-            byte[] dataReadBuffer = new byte[16]; // Size of Filetype string field
+            byte[] dataReadBuffer = new byte[LogHeaderText.ByteLength]; // Size of Filetype string field
             BinaryReader tftLogFileReader = new BinaryReader(tftLogFileStream);
             // A file shorter than 16 bytes leaves the remaining bytes zero, so the tag just ends
             // early.

@@ -57,15 +57,15 @@ namespace FirmwareTool.TFT_Logging
             {
                 throw new System.ArgumentOutOfRangeException(index.ToString(), "Index is out of bounds.");
             }
-            System.Collections.Generic.LinkedListNode<TFTLogSector> LinkedListNode = _logSectorList.First;
+            System.Collections.Generic.LinkedListNode<TFTLogSector> logListNode = _logSectorList.First;
             for (int i = 0; i <= index; i++)
             {
                 if (i == index) break;
-                LinkedListNode = LinkedListNode.Next;
+                logListNode = logListNode.Next;
             }
-            if (LinkedListNode == null)
+            if (logListNode == null)
                 return null;
-            return LinkedListNode.Value;
+            return logListNode.Value;
         }
 
         public TFTLogSector this[int index]
@@ -114,14 +114,14 @@ namespace FirmwareTool.TFT_Logging
             }
             else
             {
-                System.Collections.Generic.LinkedListNode<TFTLogSector> LinkedListNode = _logSectorList.First;
+                System.Collections.Generic.LinkedListNode<TFTLogSector> logListNode = _logSectorList.First;
                 for (int i = 0; i <= sequenceIndex; i++)
                 {
                     if (i == sequenceIndex) break;
-                    LinkedListNode = LinkedListNode.Next;
+                    logListNode = logListNode.Next;
                 }
-                _logSectorList.AddBefore(LinkedListNode, sectorToAdd);
-                _logSectorList.Remove(LinkedListNode);
+                _logSectorList.AddBefore(logListNode, sectorToAdd);
+                _logSectorList.Remove(logListNode);
             }
             // The whole list is sorted again after every Add, so adding n sectors costs O(n² log
             // n).
@@ -483,15 +483,15 @@ namespace FirmwareTool.TFT_Logging
             {
                 throw new System.ArgumentOutOfRangeException(index.ToString(), "Index out of bounds.");
             }
-            System.Collections.Generic.LinkedListNode<TFTLogMemory> LinkedListNode = _logMemoryList.First;
+            System.Collections.Generic.LinkedListNode<TFTLogMemory> logListNode = _logMemoryList.First;
             for (int i = 0; i <= index; i++)
             {
                 if (i == index) break;
-                LinkedListNode = LinkedListNode.Next;
+                logListNode = logListNode.Next;
             }
-            if (LinkedListNode == null)
+            if (logListNode == null)
                 return null;
-            return LinkedListNode.Value;
+            return logListNode.Value;
         }
 
         public TFTLogMemory this[int index]
@@ -701,15 +701,15 @@ namespace FirmwareTool.TFT_Logging
             {
                 throw new System.ArgumentOutOfRangeException(index.ToString(), "Index out of bounds.");
             }
-            System.Collections.Generic.LinkedListNode<EventInfo> LinkedListNode = _eventInfoList.First;
+            System.Collections.Generic.LinkedListNode<EventInfo> logListNode = _eventInfoList.First;
             for (int i = 0; i <= index; i++)
             {
                 if (i == index) break;
-                LinkedListNode = LinkedListNode.Next;
+                logListNode = logListNode.Next;
             }
-            if (LinkedListNode == null)
+            if (logListNode == null)
                 return null;
-            return LinkedListNode.Value;
+            return logListNode.Value;
         }
 
         public EventInfo this[int index]

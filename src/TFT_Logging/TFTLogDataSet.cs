@@ -83,7 +83,7 @@ namespace FirmwareTool.TFT_Logging
             PopulateTFTLogFileHeader(ref logFileStream, 0);
 
             // Get setup version and data start point, then populate setup data
-            int logFileHeaderSize = 80;
+            int logFileHeaderSize = LogFileHeader.ByteLength;
             // The setup block directly follows the 80-byte file header.
             int setupVersion = GetLogSetupVersion(ref logFileStream, logFileHeaderSize);
             if (setupVersion > 2)                                                                       // only deal with up to TFT v13
@@ -145,9 +145,9 @@ namespace FirmwareTool.TFT_Logging
             // The header is 80 bytes; only the setup size at bytes 52..55 is kept.
             logFileStream.Position = startingPoint;
             
-            byte[] rawTFTLogFileHeader  = new byte[80];
+            byte[] rawTFTLogFileHeader  = new byte[LogFileHeader.ByteLength];
 
-            logFileStream.Read(rawTFTLogFileHeader, 0, 80);
+            logFileStream.Read(rawTFTLogFileHeader, 0, LogFileHeader.ByteLength);
 
             _currentFileHeader = new LogFileHeader();
             // Little-endian 32-bit value, e.g. bytes 52..55 = B4 DD 00 00 gives 0x0000DDB4 =
@@ -172,24 +172,24 @@ namespace FirmwareTool.TFT_Logging
             _currentLogSetup.Channels.Clear();
 
             // status text store: 4 * 16 status texts of 92 bytes + 4 texts of 22 bytes
-            byte[] rawTFTLogSetup0 = new byte[5976];
+            byte[] rawTFTLogSetup0 = new byte[StatusTextStore.ByteLength];
             // 5976 = 4 * 16 * 92 (5888) for the system texts plus 4 * 22 (88) for Average,
             // Inhibit, RateOfChange and Skip.
-            byte[] rawTFTLogSetup1 = new byte[5976];
+            byte[] rawTFTLogSetup1 = new byte[StatusTextStore.ByteLength];
             
             // Read in setups for each screen
             logFileStream.Position = logPosition;
-            logFileStream.Read(rawTFTLogSetup0, 0, 5976);
+            logFileStream.Read(rawTFTLogSetup0, 0, StatusTextStore.ByteLength);
             StatusTextStore statusTexts0 = PopulateStatusTextStore(ref rawTFTLogSetup0, 0);
             _currentLogSetup.StatusTexts[0] = statusTexts0;
 
-            logPosition += 5976;
+            logPosition += StatusTextStore.ByteLength;
 
-            logFileStream.Read(rawTFTLogSetup1, 0, 5976);
+            logFileStream.Read(rawTFTLogSetup1, 0, StatusTextStore.ByteLength);
             StatusTextStore statusTexts1 = PopulateStatusTextStore(ref rawTFTLogSetup1, 0);
             _currentLogSetup.StatusTexts[1] = statusTexts1;
 
-            logPosition += 5976;
+            logPosition += StatusTextStore.ByteLength;
             
 
             // Find out how many channels we have to read
@@ -201,10 +201,10 @@ namespace FirmwareTool.TFT_Logging
             logPosition += 2;
 
             // Read and process the channel setups    
-            byte[] rawTFTLogSetup2 = new byte[56 * validEntries];
+            byte[] rawTFTLogSetup2 = new byte[LoggingChannelInfo.ByteLength * validEntries];
             // Each channel record is 56 bytes: 2 + 3 + 1 + 2 + 1 + 1 + 22 + 24, matching the
             // stride in PopulateLoggingChannelInfoCollection.
-            logFileStream.Read(rawTFTLogSetup2, 0, 56 * validEntries);
+            logFileStream.Read(rawTFTLogSetup2, 0, LoggingChannelInfo.ByteLength * validEntries);
             PopulateLoggingChannelInfoCollection(ref rawTFTLogSetup2, 0, validEntries); // startingPoint 0 because we've already seeked ahead a few dozen bytes
         }
 
@@ -431,7 +431,7 @@ namespace FirmwareTool.TFT_Logging
             logFileStream.Position = logDataPosition;                               // go to start of log data
             // Integer division drops any trailing bytes shorter than a full sector; e.g. 300000
             // bytes of data give 2 sectors and 37856 ignored bytes.
-            int nrOfSectors = (int)((logFileStream.Length - logDataPosition) / 131072);
+            int nrOfSectors = (int)((logFileStream.Length - logDataPosition) / TFTLogSector.SectorSize);
 
             LinkedList<byte[]> validSectors = new LinkedList<byte[]>();
 
@@ -439,8 +439,8 @@ namespace FirmwareTool.TFT_Logging
             for (int i = 0; i < nrOfSectors; i++)
             {
                 // Create a buffer to hold the next sector's worth of bytes (131072 = 128bytes * 64sectors * 16pages)
-                byte[] tempSectorStorage = new byte[131072];
-                logFileStream.Read(tempSectorStorage, 0, 131072);       // reads one sector's worth of bytes from file stream at a time (fs.Position incremented i/r)
+                byte[] tempSectorStorage = new byte[TFTLogSector.SectorSize];
+                logFileStream.Read(tempSectorStorage, 0, TFTLogSector.SectorSize);       // reads one sector's worth of bytes from file stream at a time (fs.Position incremented i/r)
 
                 // Sectors whose 18-byte header is entirely 0xFF are skipped and never reach
                 // LogSectors.
@@ -478,12 +478,10 @@ namespace FirmwareTool.TFT_Logging
         /// <param name="sectorInformation"></param>
         private void FillSectorCollection(LinkedList<byte[]> sectorInformation)
         {
-            int i = 0;
             foreach (byte[] rawSectorData in sectorInformation)
             {
                 TFTLogSector temporaryTFTLog = FillSectorData(rawSectorData);
                 _currentLogData.LogSectors.Add(temporaryTFTLog);
-                i++;
             }
         }
 
@@ -605,7 +603,7 @@ namespace FirmwareTool.TFT_Logging
             for (int i = 0; i < count; i++)
             {
                 // Memories are packed back to back at 18-byte stride from startingPoint.
-                TFTLogMemory tempMemory = ReadLogMemory(ref rawSectorData, i * 18 + startingPoint);
+                TFTLogMemory tempMemory = ReadLogMemory(ref rawSectorData, i * TFTLogMemory.ByteLength + startingPoint);
                 sectorToAdd.LogMemoryCollection.Add(tempMemory);
             }
         }
@@ -646,10 +644,10 @@ namespace FirmwareTool.TFT_Logging
         {
             // Every 16-byte slot to the end of the sector is decoded; empty slots are dropped by
             // EventInfoValid.
-            long eventInfoCount = (rawSectorData.Length - startingPoint) / 16;
+            long eventInfoCount = (rawSectorData.Length - startingPoint) / EventInfo.ByteLength;
             for (long i = 0; i < eventInfoCount; i++)
             {
-                EventInfo tempEvent = FillEventInfo(ref rawSectorData, i * 16 + startingPoint);
+                EventInfo tempEvent = FillEventInfo(ref rawSectorData, i * EventInfo.ByteLength + startingPoint);
                 if (EventInfoValid(tempEvent))
                 {
                     sectorToAdd.EventCollection.Add(tempEvent);
@@ -695,13 +693,13 @@ namespace FirmwareTool.TFT_Logging
             logFileStream.Position = 0xA4;
             byte[] tempValues = new byte[4];
             logFileStream.Read(tempValues, 0, 4);
-            return (int)(((int)tempValues[3] << 24) | (tempValues[2] << 16) | (tempValues[1] << 8) | tempValues[0]);
+            return (tempValues[3] << 24) | (tempValues[2] << 16) | (tempValues[1] << 8) | tempValues[0];
         }
 
         private long GetLogDataPosition(long fileStartPosition)
         {
             // Sector data follows the 80-byte file header and SetupSize bytes of setup.
-            return fileStartPosition + _currentFileHeader.SetupSize + 80;
+            return fileStartPosition + _currentFileHeader.SetupSize + LogFileHeader.ByteLength;
         }
 
 

@@ -353,29 +353,29 @@ namespace FirmwareTool.TFT_Logging
             // Right-to-left match finds the last token of the name, used to locate the bracketed
             // suffix that is then cut off.
             string sPattern = @"\b..\w*\b";
-            string strTemp = "";
-            string strTemp2 = "";
+            string strNameHead = "";
+            string strIndexedName = "";
 
             Match firstMatch = Regex.Match(i_strName, sPattern, RegexOptions.RightToLeft);
             if (firstMatch.Success)
             {
-                strTemp = i_strName.Substring(0, firstMatch.Index);
+                strNameHead = i_strName.Substring(0, firstMatch.Index);
                 // Second pass finds the last token starting with '[' in what is left; text before
                 // it is kept and "[index]" is appended.
                 sPattern = @"\b[[]\w*\b";
-                Match secondMatch = Regex.Match(strTemp, sPattern, RegexOptions.RightToLeft);
+                Match secondMatch = Regex.Match(strNameHead, sPattern, RegexOptions.RightToLeft);
                 if (secondMatch.Success)
                 {
-                    strTemp2 = strTemp.Substring(0, secondMatch.Index);
-                    strTemp2 = strTemp2 + '[' + Convert.ToString(i_iIndex) + ']';
+                    strIndexedName = strNameHead.Substring(0, secondMatch.Index);
+                    strIndexedName = strIndexedName + '[' + Convert.ToString(i_iIndex) + ']';
                 }
             }
             else
             {
                 // Names with no match are returned unchanged.
-                strTemp2 = i_strName;
+                strIndexedName = i_strName;
             }
-            return strTemp2;
+            return strIndexedName;
         }
         /// <summary>
         /// Converts the TFTLogTimeDate object to the Date portion of the Chronological or Statistical Log files.

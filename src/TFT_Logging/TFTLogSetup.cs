@@ -67,12 +67,12 @@ namespace FirmwareTool.TFT_Logging
         #region Methods
         public string GetAssociatedEngUnit(EventInfo eventRelation)
         {
-            return GetAssociatedEngUnit((ushort)eventRelation.ChannelNumber);
+            return GetAssociatedEngUnit(eventRelation.ChannelNumber);
         }
 
         public string GetAssociatedEngUnit(TFTLogMemory memoryRelation)
         {
-            return GetAssociatedEngUnit((ushort)memoryRelation.ChannelNumber);
+            return GetAssociatedEngUnit(memoryRelation.ChannelNumber);
         }
 
         /// <summary>
@@ -98,12 +98,12 @@ namespace FirmwareTool.TFT_Logging
 
         public string GetAssociatedTag(EventInfo eventRelation)
         {
-            return GetAssociatedTag((ushort)eventRelation.ChannelNumber);
+            return GetAssociatedTag(eventRelation.ChannelNumber);
         }
 
         public string GetAssociatedTag(TFTLogMemory memoryRelation)
         {
-            return GetAssociatedTag((ushort)memoryRelation.ChannelNumber);
+            return GetAssociatedTag(memoryRelation.ChannelNumber);
         }
 
         public string GetAssociatedTag(ushort channelIndex)
@@ -120,7 +120,7 @@ namespace FirmwareTool.TFT_Logging
 
         public string GetAssociatedTrigger(EventInfo eventRelation)
         {
-            return GetAssociatedTrigger((ushort)eventRelation.ChannelNumber, (EventInfo.EventTypes)eventRelation.EventType);
+            return GetAssociatedTrigger(eventRelation.ChannelNumber, (EventInfo.EventTypes)eventRelation.EventType);
         }
 
         /// <summary>
@@ -133,11 +133,11 @@ namespace FirmwareTool.TFT_Logging
             {
                 case EventInfo.EventTypes.Alarm:
                     {
-                        return GetAssociatedTrigger((ushort)logMemory.ChannelNumber, eventType);
+                        return GetAssociatedTrigger(logMemory.ChannelNumber, eventType);
                     }
                 case EventInfo.EventTypes.Event:
                     {
-                        return GetAssociatedTrigger((ushort)logMemory.ChannelNumber, eventType);
+                        return GetAssociatedTrigger(logMemory.ChannelNumber, eventType);
                     }
                 default:
                     {
@@ -218,12 +218,12 @@ namespace FirmwareTool.TFT_Logging
 
         public string GetAssociatedStatus(EventInfo eventRelation)
         {
-            return GetAssociatedStatus((ushort)eventRelation.ChannelNumber, (int)eventRelation.Status);
+            return GetAssociatedStatus(eventRelation.ChannelNumber, eventRelation.Status);
         }
 
         public string GetAssociatedStatus(TFTLogMemory memoryRelation)
         {
-            return GetAssociatedStatus((ushort)memoryRelation.ChannelNumber, (int)memoryRelation.Status);
+            return GetAssociatedStatus(memoryRelation.ChannelNumber, memoryRelation.Status);
         }
 
         /// <summary>

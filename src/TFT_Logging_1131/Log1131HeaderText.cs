@@ -25,8 +25,8 @@ namespace FirmwareTool.TFT_Logging_1131
             {
                 var valueToSet = value;
 
-                // An oversized array keeps its first 50 bytes, whereas the Text setter keeps the
-                // last 50 characters.
+                // An oversized array keeps its first 50 bytes, as the Text setter keeps the first
+                // 50 characters.
                 if (valueToSet.Length > MaxTextLength)
                 {
                     // in this case, there are too many items and the end needs to be cut off

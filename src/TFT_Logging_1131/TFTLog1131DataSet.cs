@@ -77,7 +77,7 @@ namespace FirmwareTool.TFT_Logging_1131
             // log data starts.
             PopulateTFTLogFileHeader(ref logFileStream, 0);
 
-            long iStart = 80;
+            long iStart = LogFileHeader.ByteLength;
             int iRet = GetLogSetupVersion(ref logFileStream, iStart);
 
             // Only versions 1 and 2 have a setup start point.
@@ -139,48 +139,48 @@ namespace FirmwareTool.TFT_Logging_1131
         private long PopulateTFT1131HeaderLog(ref FileStream logFileStream, long startingPoint)
         {
             long kStart = startingPoint;
-            long m;
+            long position;
 
             logFileStream.Position = startingPoint;
-            byte[] headerData = new byte[22];
-            logFileStream.Read(headerData, 0, 22);
+            byte[] headerData = new byte[LogFile1131StartHeader.ByteLength];
+            logFileStream.Read(headerData, 0, LogFile1131StartHeader.ByteLength);
             _currentFile1131StartHeader = new LogFile1131StartHeader();
 
             //SeqNr (2 bytes)
-            m = 0;
-            _currentFile1131StartHeader.SeqNr = (UInt16)((ushort)(headerData[m + 1] << 8) |
-                headerData[m]);
+            position = 0;
+            _currentFile1131StartHeader.SeqNr = (UInt16)(headerData[position + 1] << 8 |
+                headerData[position]);
 
             //iNrOfItems (4 bytes)
-            m = 2;
-            _currentFile1131StartHeader.NrOfItems = (UInt32)(headerData[m + 3] << 24 |
-                headerData[m + 2] << 16 |
-                headerData[m + 1] << 8 |
-                headerData[m]);
+            position = 2;
+            _currentFile1131StartHeader.NrOfItems = (UInt32)(headerData[position + 3] << 24 |
+                headerData[position + 2] << 16 |
+                headerData[position + 1] << 8 |
+                headerData[position]);
 
             //cCurTimeDate (7 bytes)
-            m = 6;
-            _currentFile1131StartHeader.TimeDate.Year = Convert.ToString(headerData[m]);
-            _currentFile1131StartHeader.TimeDate.Month = Convert.ToString(headerData[m + 1]);
-            _currentFile1131StartHeader.TimeDate.Day = Convert.ToString(headerData[m + 2]);
-            _currentFile1131StartHeader.TimeDate.Hour = Convert.ToString(headerData[m + 3]);
-            _currentFile1131StartHeader.TimeDate.Minute = Convert.ToString(headerData[m + 4]);
-            _currentFile1131StartHeader.TimeDate.Second = Convert.ToString(headerData[m + 5]);
+            position = 6;
+            _currentFile1131StartHeader.TimeDate.Year = Convert.ToString(headerData[position]);
+            _currentFile1131StartHeader.TimeDate.Month = Convert.ToString(headerData[position + 1]);
+            _currentFile1131StartHeader.TimeDate.Day = Convert.ToString(headerData[position + 2]);
+            _currentFile1131StartHeader.TimeDate.Hour = Convert.ToString(headerData[position + 3]);
+            _currentFile1131StartHeader.TimeDate.Minute = Convert.ToString(headerData[position + 4]);
+            _currentFile1131StartHeader.TimeDate.Second = Convert.ToString(headerData[position + 5]);
 
 
             //after getting the headerData, seek when the start of the log item header
-            m = startingPoint + m + 8;
+            position = startingPoint + position + 8;
             int itemsCount = (int)_currentFile1131StartHeader.NrOfItems;
             int valueCount = 0;
             //go through the log item header until all items are read
             for (int headerItemCount = 0; headerItemCount < 120; headerItemCount++)
             {
-                logFileStream.Position = m;
+                logFileStream.Position = position;
 
                 LogFile1131ItemHeader logHeader = new LogFile1131ItemHeader();
-                byte[] header = new byte[8];
+                byte[] header = new byte[LogFile1131ItemHeader.ByteLength];
 
-                logFileStream.Read(header, 0, 8);
+                logFileStream.Read(header, 0, LogFile1131ItemHeader.ByteLength);
                 int offset = 0;
                 logHeader.usIndexNr = (UInt16)(header[offset + 1] << 8 |
                     header[offset]);
@@ -194,16 +194,16 @@ namespace FirmwareTool.TFT_Logging_1131
                 logHeader.Deviation = (UInt16)(header[offset + 1] << 8 |
                     header[offset]);
 
-                m += 8;
+                position += LogFile1131ItemHeader.ByteLength;
 
-                logFileStream.Position = m;
-                byte[] varname = new byte[50];
-                logFileStream.Read(varname, 0, 50);
+                logFileStream.Position = position;
+                byte[] varname = new byte[LogFile1131ItemHeader.ByteLengthStr];
+                logFileStream.Read(varname, 0, LogFile1131ItemHeader.ByteLengthStr);
                 logHeader.VarName.TextArray = varname;
 
                 _currentFile1131ItemHeader[headerItemCount] = logHeader;
 
-                m += 50;
+                position += LogFile1131ItemHeader.ByteLengthStr;
 
                 // Each header holds nArrayEnd - nArrayStart + 1 values, so a header with a span of
                 // 0..9 holds 10.
@@ -214,7 +214,7 @@ namespace FirmwareTool.TFT_Logging_1131
                 if (valueCount >= itemsCount)
                 {
                     NrOfLogFile1131ItemHeader = headerItemCount + 1;
-                    kStart = m;
+                    kStart = position;
                     break;
                 }
 
@@ -231,8 +231,8 @@ namespace FirmwareTool.TFT_Logging_1131
         private void PopulateTFTLogFileHeader(ref FileStream logFileStream, int startingPoint)
         {
             logFileStream.Position = startingPoint;
-            byte[] headerData = new byte[80];
-            logFileStream.Read(headerData, 0, 80);
+            byte[] headerData = new byte[LogFileHeader.ByteLength];
+            logFileStream.Read(headerData, 0, LogFileHeader.ByteLength);
             _currentFileHeader = new LogFileHeader();
             // The setup size is a little-endian uint at bytes 52..55 of the 80-byte file header.
             _currentFileHeader.SetupSize = (uint)headerData[55] << 24 |
@@ -256,14 +256,14 @@ namespace FirmwareTool.TFT_Logging_1131
             // The entry count is a little-endian ushort; each entry takes 32 bytes, e.g. 3 entries
             // read 96 bytes.
             ushort usEntries = (ushort)logFileStream.ReadByte();
-            usEntries = (ushort)(usEntries | ((ushort)logFileStream.ReadByte() << 8));
+            usEntries = (ushort)(usEntries | (logFileStream.ReadByte() << 8));
             _currentLogSetup.ValidEntries = usEntries;
             kStart += SIZEOF.USHORT;
 
 
             byte[] channelInfoData =
-                new byte[32 * usEntries];
-            logFileStream.Read(channelInfoData, 0, 32 * usEntries);
+                new byte[LoggingChannelInfo.ByteLength * usEntries];
+            logFileStream.Read(channelInfoData, 0, LoggingChannelInfo.ByteLength * usEntries);
 
             PopulateLoggingChannelInfoCollection(ref channelInfoData, 0, usEntries);
         }
@@ -292,7 +292,7 @@ namespace FirmwareTool.TFT_Logging_1131
             for (ushort i = 0; i < validEntries; i++)
             {
                 _currentLogSetup.Channels.Add(PopulateLoggingChannelInfo(ref rawSetupData, kStart));
-                kStart += 32;
+                kStart += LoggingChannelInfo.ByteLength;
             }
         }
 
@@ -331,7 +331,7 @@ namespace FirmwareTool.TFT_Logging_1131
             kStart += SIZEOF.CHAR;
 
             logChanInfo.Tag = PopulateChannelTag(ref rawSetupData, kStart);
-            kStart += 22;
+            kStart += ChannelTag.ByteLength;
 
             return logChanInfo;
         }
@@ -363,8 +363,8 @@ namespace FirmwareTool.TFT_Logging_1131
             ChannelTag tag = new ChannelTag();
             long kStart = startingPoint;
 
-            byte[] tagArray = new byte[22];
-            ushort[] usTextArray = new ushort[22 / SIZEOF.USHORT];
+            byte[] tagArray = new byte[ChannelTag.ByteLength];
+            ushort[] usTextArray = new ushort[ChannelTag.ByteLength / SIZEOF.USHORT];
             for (int i = 0; i < tagArray.Length; i++)
             {
                 tagArray[i] = rawSetupData[kStart + i];
@@ -393,12 +393,12 @@ namespace FirmwareTool.TFT_Logging_1131
 
             // Integer division drops a trailing partial sector; sectors whose first 14 bytes are
             // all 0xFF are skipped.
-            int logSectors = (int)((logFileStream.Length - logDataPosition) / 131072);
+            int logSectors = (int)((logFileStream.Length - logDataPosition) / TFTLog1131Sector.SectorSize);
             LinkedList<byte[]> tempList = new LinkedList<byte[]>();
             for (int i = 0; i < logSectors; i++)
             {
-                byte[] logSector = new byte[131072];
-                logFileStream.Read(logSector, 0, 131072);
+                byte[] logSector = new byte[TFTLog1131Sector.SectorSize];
+                logFileStream.Read(logSector, 0, TFTLog1131Sector.SectorSize);
                 if (SectorValid(ref logSector))
                 {
                     tempList.AddLast(logSector);
@@ -425,12 +425,10 @@ namespace FirmwareTool.TFT_Logging_1131
 
         private void FillSectorCollection(System.Collections.Generic.LinkedList<byte[]> sectorInformation)
         {
-            int iCount = 0;
             foreach (byte[] arr in sectorInformation)
             {
                 TFTLog1131Sector sectorToAdd = FillSectorData(arr);
                 _currentLogData.LogSectors.Add(sectorToAdd);
-                iCount++;
             }
         }
 
@@ -469,8 +467,8 @@ namespace FirmwareTool.TFT_Logging_1131
                 
                 int ilItemsLength = NrOfLogFile1131ItemHeader * 58;
                 
-                ilItemsLength = ilItemsLength + 22; //22 is LogFile1131StartHeader length
-                int last14ByteMemSize = (131072 - ilItemsLength) % 14;
+                ilItemsLength = ilItemsLength + LogFile1131StartHeader.ByteLength;
+                int last14ByteMemSize = (TFTLog1131Sector.SectorSize - ilItemsLength) % 14;
                 ilItemsLength = ilItemsLength + last14ByteMemSize;
                 addedValues += ilItemsLength;
                 AllItemsCount = (int)uiNrOfItems;
@@ -620,7 +618,7 @@ namespace FirmwareTool.TFT_Logging_1131
             UInt16 memIndex = (ushort)(rawSectorData[startingPoint + 9] << 8 |
                 rawSectorData[startingPoint + 8]);
             // The value is assembled little-endian from bytes 10..13.
-            int memValue = (int)(rawSectorData[startingPoint + 13] << 24 |
+            int memValue = (rawSectorData[startingPoint + 13] << 24 |
                 rawSectorData[startingPoint + 12] << 16 |
                 rawSectorData[startingPoint + 11] << 8 |
                 rawSectorData[startingPoint + 10]);
@@ -633,7 +631,7 @@ namespace FirmwareTool.TFT_Logging_1131
                     if (rawSectorData[startingPoint + 12] != 0 // not 12
                         && rawSectorData[startingPoint + 13] != 0) //13
                     {
-                        memValue = (int)(rawSectorData[startingPoint + 13] << 8 |
+                        memValue = (rawSectorData[startingPoint + 13] << 8 |
                             rawSectorData[startingPoint + 12]);
                     }
                 }
@@ -645,7 +643,7 @@ namespace FirmwareTool.TFT_Logging_1131
                     if (rawSectorData[startingPoint + 10] != 0 // not 10
                         && rawSectorData[startingPoint + 13] != 0) // not 13
                     {
-                        memValue = (int)(rawSectorData[startingPoint + 10] << 8 |
+                        memValue = (rawSectorData[startingPoint + 10] << 8 |
                             rawSectorData[startingPoint + 13]);
                     }
                 }
@@ -657,7 +655,7 @@ namespace FirmwareTool.TFT_Logging_1131
                     if (rawSectorData[startingPoint + 10] != 0 // not 10
                         && rawSectorData[startingPoint + 12] != 0) // not 12
                     {
-                        memValue = (int)(rawSectorData[startingPoint + 10] << 8 |
+                        memValue = (rawSectorData[startingPoint + 10] << 8 |
                             rawSectorData[startingPoint + 12]);
                     }
                 }
@@ -667,12 +665,11 @@ namespace FirmwareTool.TFT_Logging_1131
                 && rawSectorData[startingPoint + 11] != 0 // not 11
                 && rawSectorData[startingPoint + 13] != 0) // not 13
             {
-                memValue = (int)(rawSectorData[startingPoint + 11] << 8 |
+                memValue = (rawSectorData[startingPoint + 11] << 8 |
                     rawSectorData[startingPoint + 13]);
             }
             
-            TFTLog1131Memory eventMemory = new TFTLog1131Memory(memIndex, memValue, time);
-            return eventMemory;
+            return new TFTLog1131Memory(memIndex, memValue, time);
         }
 
         /// <summary>
@@ -698,20 +695,19 @@ namespace FirmwareTool.TFT_Logging_1131
                 {
                     iLookThis = 14;
                     iLookThis = iLookThis + (iAllItems * 14);
-                    int ff = (131072 - (int)iLookThis) % 14; //remainder would be the 14byte memory
-                    skipValues = ff;
+                    skipValues = (TFTLog1131Sector.SectorSize - (int)iLookThis) % 14; //remainder would be the 14byte memory
                 }
                 iLookThis = (i * 14) + startingPoint + skipValues;
 
-                if ((iLookThis + 14) > 131072)
+                if ((iLookThis + 14) > TFTLog1131Sector.SectorSize)
                 {
                     break;
                 }
                 EventInfo1131 eventToAdd = FillEventInfo(ref rawSectorData, iLookThis);               
                 // EventInfoValid returns 0 for all 0xFF, 1 for all zero, 2 for an implausible date
                 // and 3 for a valid date.
-                int iNr = EventInfoValid(eventToAdd);
-                if (iNr > 2)
+                int iValidity = EventInfoValid(eventToAdd);
+                if (iValidity > 2)
                 {
                     // After zero-filled records, scan forward to the next plausible date and take
                     // the record there; the skipped distance shifts every later offset.
@@ -720,7 +716,7 @@ namespace FirmwareTool.TFT_Logging_1131
                         long lastFoundPos = LookForDate(ref rawSectorData, iLookThis);
                         skipValues = skipValues + lastFoundPos;
                         trackValuesHeldEvent = 0;
-                        if ((iLookThis + lastFoundPos + 14) > 131072)
+                        if ((iLookThis + lastFoundPos + 14) > TFTLog1131Sector.SectorSize)
                         {
                             break;
                         }
@@ -732,17 +728,17 @@ namespace FirmwareTool.TFT_Logging_1131
                         sectorToAdd.EventCollection.Add(eventToAdd);
                     }
                 }
-                else if (iNr == 1)
+                else if (iValidity == 1)
                 {
                     trackValuesHeldEvent++;
                 }
-                else if (iNr == 2)
+                else if (iValidity == 2)
                 {
                     long lastFoundPos = LookForDate(ref rawSectorData,
                         iLookThis);
                     skipValues = skipValues + lastFoundPos;
                     trackValuesHeldEvent = 0;
-                    if ((iLookThis + lastFoundPos + 14) > 131072)
+                    if ((iLookThis + lastFoundPos + 14) > TFTLog1131Sector.SectorSize)
                     {
                         break;
                     }
@@ -772,7 +768,7 @@ namespace FirmwareTool.TFT_Logging_1131
             };
             UInt16 Index = (ushort)(rawSectorData[startingPoint + 9] << 8 |
                 rawSectorData[startingPoint + 8]);
-            int iValue = (int)(rawSectorData[startingPoint + 13] << 24 |
+            int iValue = (rawSectorData[startingPoint + 13] << 24 |
                 rawSectorData[startingPoint + 12] << 16 |
                 rawSectorData[startingPoint + 11] << 8 |
                 rawSectorData[startingPoint + 10]);
@@ -784,7 +780,7 @@ namespace FirmwareTool.TFT_Logging_1131
                 if (rawSectorData[startingPoint + 12] != 0 // not 12
                     && rawSectorData[startingPoint + 13] != 0) //13
                 {
-                    iValue = (int)(rawSectorData[startingPoint + 13] << 8 |
+                    iValue = (rawSectorData[startingPoint + 13] << 8 |
                         rawSectorData[startingPoint + 12]);
                 }
             }
@@ -794,7 +790,7 @@ namespace FirmwareTool.TFT_Logging_1131
                 if (rawSectorData[startingPoint + 10] != 0 // not 10
                     && rawSectorData[startingPoint + 13] != 0) // not 13
                 {
-                    iValue = (int)(rawSectorData[startingPoint + 10] << 8 |
+                    iValue = (rawSectorData[startingPoint + 10] << 8 |
                         rawSectorData[startingPoint + 13]);
                 }
             }
@@ -804,7 +800,7 @@ namespace FirmwareTool.TFT_Logging_1131
                 if (rawSectorData[startingPoint + 10] != 0 // not 10
                     && rawSectorData[startingPoint + 12] != 0) // not 12
                 {
-                    iValue = (int)(rawSectorData[startingPoint + 10] << 8 |
+                    iValue = (rawSectorData[startingPoint + 10] << 8 |
                         rawSectorData[startingPoint + 12]);
                 }
             }
@@ -813,12 +809,11 @@ namespace FirmwareTool.TFT_Logging_1131
                 && rawSectorData[startingPoint + 11] != 0 // not 11
                 && rawSectorData[startingPoint + 13] != 0) // not 13
             {
-                iValue = (int)(rawSectorData[startingPoint + 11] << 8 |
+                iValue = (rawSectorData[startingPoint + 11] << 8 |
                     rawSectorData[startingPoint + 13]);
             }
 
-            EventInfo1131 alarmToAdd = new EventInfo1131(time, Index, iValue);
-            return alarmToAdd;
+            return new EventInfo1131(time, Index, iValue);
         }
 
         /// <summary>
@@ -834,7 +829,7 @@ namespace FirmwareTool.TFT_Logging_1131
             while (true != lookValue)
             {
                 index = index + 1;
-                if ((startingPoint + index + 14) > 131072)
+                if ((startingPoint + index + 14) > TFTLog1131Sector.SectorSize)
                 {
                     returnValue = index;
                     break;
@@ -889,7 +884,7 @@ namespace FirmwareTool.TFT_Logging_1131
             // Log data follows the 80-byte file header plus SetupSize, e.g. SetupSize 1000 gives
             // 1080.
             return (fileStartPosition + _currentFileHeader.SetupSize +
-                80);
+                LogFileHeader.ByteLength);
         }
 
         /// <summary>

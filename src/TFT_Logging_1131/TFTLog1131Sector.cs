@@ -78,7 +78,7 @@ namespace FirmwareTool.TFT_Logging_1131
 
                 // This fires on every update while fewer than 14 bytes remain, not just once. With
                 // 9362 records, 4 bytes remain and each further change raises the event again.
-                if (_sectorRemaining < TFTLog1131Memory.ByteLength || _sectorRemaining < 14)
+                if (_sectorRemaining < TFTLog1131Memory.ByteLength || _sectorRemaining < EventInfo1131.ByteLength)
                 {
                     OnSectorUsageLimitReached(EventArgs.Empty);
                 }
@@ -166,12 +166,12 @@ namespace FirmwareTool.TFT_Logging_1131
         /// <param name="e">usual EventArgs</param>
         private void LogMemoryCollection_CountChanged(object sender, EventArgs e)
         {
-            var _curSectorCount = _logMemoryCollection.ByteLength + _eventCollection.ByteLength;
+            var usage = _logMemoryCollection.ByteLength + _eventCollection.ByteLength;
 
             // Over the limit, the oldest record is dropped. RemoveFirst raises CountChanged again
             // and re-enters this handler until the total fits; that inner call sets SectorUsed and
             // TotalLogCount.
-            if (_curSectorCount > SectorSize)
+            if (usage > SectorSize)
             {
                 _logMemoryCollection.RemoveFirst();
                 // Assigning the same value again re-runs the SectorRemaining check, so the
@@ -182,7 +182,7 @@ namespace FirmwareTool.TFT_Logging_1131
             else
             {
                 TotalLogCount = (uint)_logMemoryCollection.Count;
-                SectorUsed = _curSectorCount;
+                SectorUsed = usage;
                 return;
             }
         }
@@ -194,9 +194,9 @@ namespace FirmwareTool.TFT_Logging_1131
         /// <param name="e">usual EventArgs</param>
         private void EventCollection_CountChanged(object sender, EventArgs e)
         {
-            var _curSectorCount = _logMemoryCollection.ByteLength + _eventCollection.ByteLength;
+            var usage = _logMemoryCollection.ByteLength + _eventCollection.ByteLength;
 
-            if (_curSectorCount > SectorSize)
+            if (usage > SectorSize)
             {
                 // Only event entries are dropped here; memory records stay even when they take
                 // most of the space.
@@ -206,7 +206,7 @@ namespace FirmwareTool.TFT_Logging_1131
             }
             else
             {
-                SectorUsed = _curSectorCount;
+                SectorUsed = usage;
                 return;
             }
         }

@@ -48,7 +48,7 @@ namespace FirmwareTool.TFT_Logging_1131
         /// <param name="e"></param>
         private void ChannelInfo_CountChanged(object sender, EventArgs e)
         {
-            _byteLength = (int)SIZEOF.USHORT + _channelInfo.ByteLength;
+            _byteLength = SIZEOF.USHORT + _channelInfo.ByteLength;
         }
 
         /// <summary>
